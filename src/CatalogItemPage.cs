@@ -1,0 +1,8 @@
+using PlayFab.ClientModels;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class CatalogItemPage : CatalogPage
+{
+    public CatalogItemDisplay[] itemDisplays;
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Same mobile repositioning as OnboardingStep, used for the steps of a PasttimeTutorial.
+/// </summary>
+public class PasttimeTutorialSteps : MonoBehaviour
+{
+    [SerializeField] private Vector2 mobileAnchoredPosition = default;
+    public bool AdjustPositionForMobile;
+    public bool UseInvisibleOverlay;
+
+    private void OnEnable()
+    {
+        // Repositions only on handheld devices with a diagonal under 7 inches; the second device
+        // check repeats the first.
+        if (SystemInfo.deviceType == DeviceType.Handheld && AdjustPositionForMobile && SystemInfo.deviceType == DeviceType.Handheld && DeviceDiagonalSizeInInches() < 7f)
+        {
+            gameObject.GetComponent<RectTransform>().anchoredPosition = mobileAnchoredPosition;
+        }
+    }
+
+    private static float DeviceDiagonalSizeInInches()
+    {
+        // Pixels divided by dpi give inches; 1080x1920 at 440 dpi is about a 5 inch diagonal.
+        var screenWidth = Screen.width / Screen.dpi;
+        var screenHeight = Screen.height / Screen.dpi;
+
+        return Mathf.Sqrt(Mathf.Pow(screenWidth, 2) + Mathf.Pow(screenHeight, 2));
+    }
+}

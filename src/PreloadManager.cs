@@ -1,0 +1,33 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class PreloadManager : MonoBehaviour
+{
+	/// <summary>
+	/// Runs before the first scene loads so the window opens at its saved size.
+	/// </summary>
+	[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
+	static void OnBeforeSceneLoadRuntimeMethod()
+	{
+		if (!Screen.fullScreen)
+		{
+			List<Resolution> list = ResolutionSettings.pickAcceptableResList();
+			// Without saved sizes the second acceptable resolution is used, so the list must hold
+			// at least two entries.
+			int width = PlayerPrefs.GetInt("Windowed_size_width", list[1].width);
+			int height = PlayerPrefs.GetInt("Windowed_size_height", list[1].height);
+			Screen.SetResolution(width, height, false, 60);
+		}
+	}
+
+    // Start is called before the first frame update
+    IEnumerator Start()
+    {
+        // Waits one frame end before loading the splash screen, after the resolution change.
+        yield return new WaitForEndOfFrame();
+
+        SceneManager.LoadScene("SplashScreen");
+    }
+}
