@@ -4,3 +4,4 @@ namespace UnityEngine {
  public class Collider2D : Behaviour {} public struct RaycastHit2D { public Collider2D collider; }
  public static class Physics2D { public static RaycastHit2D[] RaycastAll(Vector2 a, Vector2 b)=>new RaycastHit2D[0]; }
 }
+namespace UnityEngine { public class SpriteRenderer : Component { public Color color; } public class CanvasGroup : Component { public float alpha; } public class AudioClip : Object {} }
