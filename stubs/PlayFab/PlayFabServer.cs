@@ -1,0 +1,297 @@
+// Stands in for the PlayFab title the game talks to: one title loaded from title.json, players kept in
+// memory by CustomId, and the cloud script functions the game calls.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using PlayFab.ClientModels;
+
+namespace PlayFab
+{
+    public class PlayFabPlayer
+    {
+        public string CustomId, PlayFabId, DisplayName;
+        public DateTime Created = DateTime.UtcNow;
+        public Dictionary<string, int> VirtualCurrency = new Dictionary<string, int>();
+        public List<ItemInstance> Inventory = new List<ItemInstance>();
+        public Dictionary<string, string> Data = new Dictionary<string, string>();
+        public Dictionary<string, string> ReadOnlyData = new Dictionary<string, string>();
+        public Dictionary<string, int> Statistics = new Dictionary<string, int>();
+        public List<WriteClientPlayerEventRequest> Events = new List<WriteClientPlayerEventRequest>();
+    }
+
+    public static class PlayFabServer
+    {
+        class Title
+        {
+            public string CatalogVersion;
+            public List<CatalogItem> Catalog;
+            public Dictionary<string, GetStoreItemsResult> Stores;
+            public Dictionary<string, string> TitleData;
+            public List<TitleNewsItem> News;
+            public Dictionary<string, int> InitialCurrency;
+        }
+
+        public class Failure : Exception
+        {
+            public PlayFabError Error;
+            public Failure(PlayFabErrorCode code, string message) : base(message) =>
+                Error = new PlayFabError { HttpCode = 400, HttpStatus = "BadRequest", Error = code, ErrorMessage = message };
+        }
+
+        static Title title;
+        static readonly Dictionary<string, PlayFabPlayer> players = new Dictionary<string, PlayFabPlayer>();
+        static PlayFabPlayer session;
+
+        public static PlayFabPlayer Player(string customId) => players.TryGetValue(customId, out var p) ? p : null;
+
+        public static void Reset()
+        {
+            players.Clear();
+            session = null;
+            title = null;
+        }
+
+        static Title T => title ??= JsonConvert.DeserializeObject<Title>(new StreamReader(
+            typeof(PlayFabServer).Assembly.GetManifestResourceStream("PlayFab.title.json")).ReadToEnd());
+
+        static PlayFabPlayer Me => session ?? throw new Failure(PlayFabErrorCode.NotAuthenticated, "Must be logged in to call this method");
+
+        internal static LoginResult Login(LoginWithCustomIDRequest r)
+        {
+            var created = false;
+            if (!players.TryGetValue(r.CustomId ?? "", out var p))
+            {
+                if (r.CreateAccount != true) throw new Failure(PlayFabErrorCode.AccountNotFound, "User not found");
+                p = players[r.CustomId] = new PlayFabPlayer { CustomId = r.CustomId, PlayFabId = Guid.NewGuid().ToString("N")[..16].ToUpper() };
+                Start(p);
+                created = true;
+            }
+            session = p;
+            return new LoginResult { PlayFabId = p.PlayFabId, SessionTicket = p.PlayFabId + "-" + Guid.NewGuid().ToString("N"), NewlyCreated = created };
+        }
+
+        static void Start(PlayFabPlayer p)
+        {
+            p.VirtualCurrency = new Dictionary<string, int>(T.InitialCurrency);
+            p.Inventory.Clear(); p.Data.Clear(); p.ReadOnlyData.Clear(); p.Statistics.Clear();
+        }
+
+        internal static GetPlayerProfileResult GetPlayerProfile(GetPlayerProfileRequest r)
+        {
+            var p = players.Values.FirstOrDefault(x => x.PlayFabId == (r.PlayFabId ?? Me.PlayFabId)) ?? throw new Failure(PlayFabErrorCode.AccountNotFound, "Player not found");
+            var show = r.ProfileConstraints ?? new PlayerProfileViewConstraints { ShowDisplayName = true };
+            return new GetPlayerProfileResult { PlayerProfile = new PlayerProfileModel {
+                PlayerId = p.PlayFabId, DisplayName = show.ShowDisplayName ? p.DisplayName : null, Created = show.ShowCreated ? p.Created : null } };
+        }
+
+        internal static UpdateUserTitleDisplayNameResult UpdateDisplayName(UpdateUserTitleDisplayNameRequest r)
+        {
+            Me.DisplayName = r.DisplayName;
+            return new UpdateUserTitleDisplayNameResult { DisplayName = r.DisplayName };
+        }
+
+        internal static GetTitleDataResult GetTitleData(GetTitleDataRequest r)
+        {
+            _ = Me;
+            return new GetTitleDataResult { Data = T.TitleData.Where(kv => r.Keys == null || r.Keys.Contains(kv.Key)).ToDictionary(kv => kv.Key, kv => kv.Value) };
+        }
+
+        internal static GetUserDataResult GetUserData(GetUserDataRequest r, bool readOnly)
+        {
+            var data = readOnly ? Me.ReadOnlyData : Me.Data;
+            return new GetUserDataResult { Data = data.Where(kv => r.Keys == null || r.Keys.Contains(kv.Key))
+                .ToDictionary(kv => kv.Key, kv => new UserDataRecord { Value = kv.Value, LastUpdated = DateTime.UtcNow }) };
+        }
+
+        internal static UpdateUserDataResult UpdateUserData(UpdateUserDataRequest r)
+        {
+            foreach (var kv in r.Data ?? new Dictionary<string, string>())
+                if (kv.Value == null) Me.Data.Remove(kv.Key); else Me.Data[kv.Key] = kv.Value;
+            foreach (var key in r.KeysToRemove ?? new List<string>()) Me.Data.Remove(key);
+            return new UpdateUserDataResult();
+        }
+
+        internal static GetUserInventoryResult GetUserInventory() =>
+            new GetUserInventoryResult { Inventory = Me.Inventory, VirtualCurrency = Me.VirtualCurrency };
+
+        internal static GetCatalogItemsResult GetCatalogItems(GetCatalogItemsRequest r)
+        {
+            _ = Me;
+            return new GetCatalogItemsResult { Catalog = (r.CatalogVersion ?? T.CatalogVersion) == T.CatalogVersion ? T.Catalog : new List<CatalogItem>() };
+        }
+
+        internal static GetStoreItemsResult GetStoreItems(GetStoreItemsRequest r)
+        {
+            _ = Me;
+            if (r.CatalogVersion != T.CatalogVersion || !T.Stores.TryGetValue(r.StoreId ?? "", out var store))
+                throw new Failure(PlayFabErrorCode.ItemNotFound, "Store not found");
+            return new GetStoreItemsResult { StoreId = r.StoreId, CatalogVersion = T.CatalogVersion, Store = store.Store, MarketingData = store.MarketingData };
+        }
+
+        internal static PurchaseItemResult PurchaseItem(PurchaseItemRequest r)
+        {
+            var item = T.Catalog.FirstOrDefault(i => i.ItemId == r.ItemId && r.CatalogVersion == T.CatalogVersion);
+            var prices = r.StoreId == null ? item?.VirtualCurrencyPrices
+                : T.Stores.GetValueOrDefault(r.StoreId)?.Store.FirstOrDefault(s => s.ItemId == r.ItemId)?.VirtualCurrencyPrices;
+            if (item == null || prices == null) throw new Failure(PlayFabErrorCode.ItemNotFound, "Item not found");
+            if (r.VirtualCurrency == null || !prices.TryGetValue(r.VirtualCurrency, out var price) || price != r.Price)
+                throw new Failure(PlayFabErrorCode.WrongPrice, "Wrong price or currency");
+            if (Me.VirtualCurrency.GetValueOrDefault(r.VirtualCurrency) < price) throw new Failure(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
+            Me.VirtualCurrency[r.VirtualCurrency] -= (int)price;
+            return new PurchaseItemResult { Items = Grant(Me, item) };
+        }
+
+        // A bundle gives the items it holds; any other item gives itself.
+        static List<ItemInstance> Grant(PlayFabPlayer p, CatalogItem item)
+        {
+            var items = item.Bundle?.BundledItems.Select(id => T.Catalog.First(i => i.ItemId == id)).ToList() ?? new List<CatalogItem> { item };
+            var given = items.Select(i => new ItemInstance { ItemId = i.ItemId, ItemClass = i.ItemClass, CatalogVersion = T.CatalogVersion,
+                DisplayName = i.DisplayName, ItemInstanceId = Guid.NewGuid().ToString("N")[..16].ToUpper(), PurchaseDate = DateTime.UtcNow,
+                BundleParent = item.Bundle != null ? item.ItemId : null }).ToList();
+            p.Inventory.AddRange(given);
+            return given;
+        }
+
+        internal static WriteEventResponse WritePlayerEvent(WriteClientPlayerEventRequest r)
+        {
+            Me.Events.Add(r);
+            return new WriteEventResponse { EventId = Guid.NewGuid().ToString("N") };
+        }
+
+        internal static GetPlayerStatisticsResult GetPlayerStatistics(GetPlayerStatisticsRequest r) =>
+            new GetPlayerStatisticsResult { Statistics = Me.Statistics.Where(kv => r.StatisticNames == null || r.StatisticNames.Contains(kv.Key))
+                .Select(kv => new StatisticValue { StatisticName = kv.Key, Value = kv.Value }).ToList() };
+
+        internal static GetTitleNewsResult GetTitleNews(GetTitleNewsRequest r)
+        {
+            _ = Me;
+            return new GetTitleNewsResult { News = T.News.OrderByDescending(n => n.Timestamp).Take(r.Count ?? 10).ToList() };
+        }
+
+        internal static ExecuteCloudScriptResult ExecuteCloudScript(ExecuteCloudScriptRequest r)
+        {
+            var p = Me;
+            var args = r.FunctionParameter == null ? new JObject() : JObject.FromObject(r.FunctionParameter);
+            var result = new ExecuteCloudScriptResult { FunctionName = r.FunctionName, Logs = new List<LogStatement>() };
+            result.FunctionResult = Cloud(p, r.FunctionName, args);
+            if (result.FunctionResult == null)
+                result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", Message = "No function named " + r.FunctionName + " was found to execute" };
+            return result;
+        }
+
+        // Stores what each function is given where its name says, and answers from the player's state.
+        static JObject Cloud(PlayFabPlayer p, string name, JObject a)
+        {
+            switch (name)
+            {
+                case "setEquippedDecorationsData":
+                    p.ReadOnlyData["EquippedDecorations"] = (string)a["equippedDecorations"];
+                    return new JObject();
+                case "setFirstRunFlag":
+                    var flags = JObject.Parse(p.ReadOnlyData.GetValueOrDefault("CottageFirstRunFlags", "{\"items\":[]}"));
+                    var items = (JArray)flags["items"];
+                    var isNew = !items.Any(i => (string)i["key"] == (string)a["flag"]);
+                    if (isNew) items.Add(new JObject { ["key"] = a["flag"], ["value"] = "true" });
+                    p.ReadOnlyData["CottageFirstRunFlags"] = flags.ToString(Formatting.None);
+                    return Answer(p, new JObject { ["newFlagAccepted"] = isNew });
+                case "advanceOnboarding":
+                    p.ReadOnlyData["CottageOnboardingStepNumber"] = (string)a["currentStep"];
+                    return new JObject { ["currentStep"] = a["currentStep"] };
+                case "advanceGardenOnboarding":
+                    p.ReadOnlyData["GardenOnboardingStepNumber"] = (string)a["currentStep"];
+                    return new JObject { ["currentStep"] = a["currentStep"] };
+                case "setFixStatus":
+                    return SetFixStatus(p, a);
+                case "wonKlondikeGame":
+                case "forfeitKlondikeGame":
+                    if (name[0] == 'w')
+                    {
+                        Count(p, "KlondikeTimesWon");
+                        Stat(p, "KlondikeBestTime", (int)a["timeInSeconds"], Math.Min);
+                        Stat(p, "KlondikeBestMoveCount", (int)a["moveCount"], Math.Min);
+                    }
+                    else Count(p, "KlondikeTimesForfeited");
+                    return Answer(p, null, ("timesWon", "KlondikeTimesWon"), ("timesForfeited", "KlondikeTimesForfeited"),
+                        ("bestTimeInSeconds", "KlondikeBestTime"), ("bestMoveCount", "KlondikeBestMoveCount"));
+                case "wonTripeaksGame":
+                case "loseTripeaksGame":
+                    if (name[0] == 'w') Count(p, "TripeaksTimesWon");
+                    Stat(p, "TripeaksHighScore", (int)a["score"], Math.Max);
+                    return Answer(p, null, ("timesWon", "TripeaksTimesWon"), ("highScore", "TripeaksHighScore"));
+                case "completedSpiderGame":
+                    if ((bool)a["isGameWon"])
+                    {
+                        Count(p, "SpiderTimesWon");
+                        Stat(p, "SpiderBestTime", (int)a["gameTimeInSeconds"], Math.Min);
+                    }
+                    else Count(p, "SpiderTimesForfeited");
+                    return Answer(p, null, ("timesWon", "SpiderTimesWon"), ("timesForfeited", "SpiderTimesForfeited"), ("bestTimeInSeconds", "SpiderBestTime"));
+                case "completedTenByTenGame":
+                    Stat(p, "TenByTenHighScore", (int)a["score"], Math.Max);
+                    return Answer(p, null, ("highScore", "TenByTenHighScore"));
+                case "completedPuzzle":
+                    p.ReadOnlyData["PuzzleCompletions"] = (string)a["puzzleCompletionStats"];
+                    return Answer(p, null);
+                case "completedWordGamePuzzle":
+                    p.ReadOnlyData["WordGameSaveData"] = (string)a["playerData"];
+                    return Answer(p, null);
+                case "getPointGoalStatus":
+                    return Answer(p, null);
+                case "writingDeskReward":
+                    return Answer(p, new JObject { ["wdReward"] = 0 });
+                case "updateEcardRewards":
+                    p.ReadOnlyData["JanusUserID"] = (string)a["janusUserID"];
+                    return new JObject { ["updateSuccessful"] = true };
+                case "getNotifications":
+                    return new JObject { ["notifications"] = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("Notifications", "[]")) };
+                case "claimNoticeReward":
+                    var claimed = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("ClaimedNotices", "[]"));
+                    claimed.Add(a["rewardUuid"]);
+                    p.ReadOnlyData["ClaimedNotices"] = claimed.ToString(Formatting.None);
+                    return Answer(p, new JObject { ["rewardUuid"] = a["rewardUuid"] });
+                case "grantPlayerCurrency":
+                    var currency = (string)a["CurrencyName"];
+                    p.VirtualCurrency[currency] = p.VirtualCurrency.GetValueOrDefault(currency) + (int)a["Amount"];
+                    return new JObject { ["valueAdded"] = a["Amount"], ["currentBalance"] = p.VirtualCurrency[currency] };
+                case "resetPlayfabAccount":
+                    Start(p);
+                    return new JObject();
+            }
+            return null;
+        }
+
+        // The bundle named in title data is given once, when that part of the fix first completes.
+        static JObject SetFixStatus(PlayFabPlayer p, JObject a)
+        {
+            var before = JObject.Parse(p.ReadOnlyData.GetValueOrDefault("PlayerFixStatus", "{}"));
+            var now = JObject.Parse((string)a["fixStatus"]);
+            p.ReadOnlyData["PlayerFixStatus"] = (string)a["fixStatus"];
+            var answer = new JObject();
+            if (!(bool)a["isComplete"]) return answer;
+            foreach (var (part, key) in new[] { ("Cottage", "fixGraduationStarterBundleID"), ("Garden", "gardenFixGraduationStarterBundleID") })
+            {
+                answer[key] = T.TitleData[key];
+                if ((bool?)now[part] == true && (bool?)before[part] != true) Grant(p, T.Catalog.First(i => i.ItemId == T.TitleData[key]));
+            }
+            return answer;
+        }
+
+        static void Count(PlayFabPlayer p, string key) => Stat(p, key, 1, (x, y) => x + y);
+
+        static void Stat(PlayFabPlayer p, string key, int value, Func<int, int, int> keep) =>
+            p.Statistics[key] = p.Statistics.TryGetValue(key, out var old) ? keep(old, value) : value;
+
+        // A game result: no coins are awarded here; the balance and the named statistics are reported.
+        static JObject Answer(PlayFabPlayer p, JObject extra, params (string field, string stat)[] stats)
+        {
+            var o = extra ?? new JObject();
+            o["moneyAwarded"] = 0;
+            o["currentVC"] = p.VirtualCurrency.GetValueOrDefault("CC");
+            foreach (var (field, stat) in stats) o[field] = p.Statistics.GetValueOrDefault(stat);
+            return o;
+        }
+    }
+}
