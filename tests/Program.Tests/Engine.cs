@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -16,7 +17,8 @@ namespace Program.Tests
             EngineHost.Reset();
             Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
             SystemInfo.deviceType = DeviceType.Desktop;
-            Screen.fullScreen = false;
+            Screen.SetResolution(1920, 1080, false);
+            Screen.dpi = 96;
         }
 
         public virtual void Dispose()
@@ -25,15 +27,46 @@ namespace Program.Tests
             try { Directory.Delete(Application.persistentDataPath, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
 
-        /// <summary>Makes a GameObject holding T, with fields set before Awake as a scene would.</summary>
-        protected static T Make<T>(Action<T> setup = null, string name = null) where T : Component
+        /// <summary>Makes a GameObject holding T, its empty inspector fields filled with child objects
+        /// (see Wire), then the test's own settings, all before Awake, as a scene would.</summary>
+        protected static T Make<T>(Action<T> setup = null, Transform parent = null) where T : Component
         {
-            var go = new GameObject(name ?? typeof(T).Name);
+            var go = new GameObject(typeof(T).Name);
             go.SetActive(false);
+            go.transform.SetParent(parent);
             var c = go.AddComponent<T>();
+            Wire(c, 2);
             setup?.Invoke(c);
             go.SetActive(true);
             return c;
+        }
+
+        /// <summary>Fills each empty inspector field that holds a component or GameObject with a new
+        /// child object, as the scene's prefab holds them; the game's own components are wired too.</summary>
+        protected static void Wire(Component c, int depth)
+        {
+            for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool inspector = f.IsPublic || f.GetCustomAttribute<SerializeField>() != null;
+                    if (!inspector || f.GetValue(c) is UnityEngine.Object o && o) continue;
+                    if (f.FieldType == typeof(GameObject))
+                        f.SetValue(c, Child(c, f.Name));
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType != typeof(Transform) && depth > 0)
+                    {
+                        var child = Child(c, f.Name);
+                        var added = child.AddComponent(f.FieldType);
+                        if (f.FieldType.Assembly == typeof(PreloadManager).Assembly) Wire(added, depth - 1);
+                        f.SetValue(c, added);
+                    }
+                }
+        }
+
+        static GameObject Child(Component c, string name)
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(c.transform);
+            return go;
         }
     }
 }
