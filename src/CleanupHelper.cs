@@ -130,7 +130,7 @@ public class CleanupHelper : MonoBehaviour
         isClean = true;
         ApplyCurrentState();
         EventManager.instance.DispatchEvent("onFixAnimationComplete", new FixAnimationEvent());
-        EventManager.instance.DispatchEvent("fadeInAmbient", new FadeInAmbientEvent());        
+        EventManager.instance.DispatchEvent("fadeInAmbient", new EmptyEvent());        
     }
 
 

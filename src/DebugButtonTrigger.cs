@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalvoniaCottagesUI;
 using UnityEngine.UI;
 
 public class DebugButtonTrigger : MonoBehaviour

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GalvoniaCottagesUI;
 using UnityEngine.UI;
 using UnityEngine.Assertions.Must;
 using System;

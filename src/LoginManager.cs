@@ -726,7 +726,7 @@ public class LoginManager : MonoBehaviour
         SaveData.playFabID = result.PlayFabId;
         SaveData.playerSessionTicket = result.SessionTicket;
         Debug.Log("Login Successful!");
-        EventManager.instance.DispatchEvent(EventStrings.onLoginSuccessful) ;
+        EventManager.instance.DispatchEvent(EventStrings.onLoginSuccessful, null) ;
         //Setup the PurchaseAPI
         //If the environment changed, then we need to re-launch the app and re-intialize the iAPManager
         InitializeIAP();

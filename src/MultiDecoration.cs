@@ -53,7 +53,7 @@ public class MultiDecoration : Decoration
                 if (loadedSprites == subDecorations.Length)
                 {
                     setDynamicPositioning(decoration);
-                    EventManager.instance.DispatchEvent("decorationAddressableLoaded", new EventManager.eventObject());
+                    EventManager.instance.DispatchEvent("decorationAddressableLoaded", new EmptyEvent());
                 }
             };
         }

@@ -18,7 +18,7 @@ public class RestartExitModals : MonoBehaviour
     /// </summary>
     public void NewGame()
     {
-        UserProgress.Current.GetGameState<GameState>(UserProgress.Current.CurrentGameId).SetField();
+        UserProgress.Current.GetGameState<GameState>(UserProgress.Current.CurrentGameId).SetField(new int[0]);
         UserProgress.Current.SaveGameState(UserProgress.Current.CurrentGameId);
         UserProgress.Current.Save();
         SceneManager.LoadScene(SceneManager.GetActiveScene().name);

@@ -91,7 +91,7 @@ public class SettingsManager : MonoBehaviour {
                 PlayerPrefs.SetInt("Windowed_size_height", prevWindowHeight);
             }
 
-            EventManager.instance.DispatchEvent("onLogoutSuccessful", new l {});
+            EventManager.instance.DispatchEvent("onLogoutSuccessful", new EmptyEvent());
             SceneManager.LoadScene("LoginScene");
         }, () => {
             ShowSettingsMenu();

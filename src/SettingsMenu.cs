@@ -141,7 +141,7 @@ public class SettingsMenu : MonoBehaviour {
     /// Goes through the logout event so that SettingsManager shows the confirmation modal.
     /// </summary>
     public void logout() {
-        EventManager.instance.DispatchEvent("logout", new l {});
+        EventManager.instance.DispatchEvent("logout", new EmptyEvent());
     }
 
     public void quit() {

@@ -142,7 +142,7 @@ public class WordGamePlayFabManager : MonoBehaviour
                 // A currentVC of 0 is treated as no value, and the local coin count is kept.
                 if (completedStats.currentVC != 0)
                 {
-                    SaveData.chudleighCoins = completedStats.currentVC;
+                    SaveData.fentetiaCoins = completedStats.currentVC;
                 }
 
                 pointGoalModal.FillWordGameModalValues(

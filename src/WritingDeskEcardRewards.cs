@@ -45,7 +45,7 @@ public class WritingDeskEcardRewards : MonoBehaviour
                 
                 if (completedResponse.currentVC != 0)
                 {
-                    SaveData.chudleighCoins = completedResponse.currentVC;
+                    SaveData.fentetiaCoins = completedResponse.currentVC;
                 }
             },
             null, PlayfabUtils.PlayfabErrorResponseType.OpenModal);

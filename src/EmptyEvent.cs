@@ -1,0 +1,6 @@
+/// <summary>
+/// Payload for events that carry no data.
+/// </summary>
+public class EmptyEvent
+{
+}
