@@ -1,3 +1,4 @@
+using PlayFab;
 using PlayFab.ClientModels;
 using System;
 using System.Collections.Generic;
