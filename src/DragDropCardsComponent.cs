@@ -32,7 +32,7 @@ public class DragDropCardsComponent : MonoBehaviour, IPointerDownHandler, IPoint
                 if (c != null) {
                     // A non-talon ace with nothing selected is skipped so that the raycast falls
                     // through to the card beneath it.
-                    if (c.stack is Talon || c.card.rank != Card.RANK.ACE || CardComponent.SelectedInstance != null) { // conditions for ignoring original click to prioritize top foundation card
+                    if (c.stack is Talon || c.card.rank != Rank.Ace || CardComponent.SelectedInstance != null) { // conditions for ignoring original click to prioritize top foundation card
                         pointerObject = raycastResults [i].gameObject;
                         c.OnPointerDown();
                         break;
@@ -52,7 +52,7 @@ public class DragDropCardsComponent : MonoBehaviour, IPointerDownHandler, IPoint
         foreach (GameObject g in eventData.hovered) {
             CardComponent c = g.GetComponent<CardComponent>();
             if (c != null) {
-                if (c.stack is Talon || c.card.rank != Card.RANK.ACE || CardComponent.SelectedInstance != null) { // conditions for ignoring original click to prioritize top foundation card
+                if (c.stack is Talon || c.card.rank != Rank.Ace || CardComponent.SelectedInstance != null) { // conditions for ignoring original click to prioritize top foundation card
                     pointerObject = g;
                     c.OnPointerUp();
                     break;

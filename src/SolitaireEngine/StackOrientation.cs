@@ -1,0 +1,4 @@
+namespace SolitaireEngine
+{
+    public enum StackOrientation { Vertical, Horizontal }
+}

@@ -1,0 +1,4 @@
+/// <summary>
+/// Sound effects, in the order of SoundEffectsComponent.clips.
+/// </summary>
+public enum SoundEffect { Loss }
