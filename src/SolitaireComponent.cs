@@ -36,7 +36,7 @@ public class SolitaireComponent : MonoBehaviour
 
     Sprite[] sprites;
     Cardset cardset;
-    bool timerPaused, gameOver, animating;
+    bool timerPaused, gameOver, animating, boardChanged;
     readonly Dictionary<GameObject, Vector3> targets = new Dictionary<GameObject, Vector3>();
 
     void Start()
@@ -45,6 +45,9 @@ public class SolitaireComponent : MonoBehaviour
         solitaireName = (SolitaireGame)Enum.Parse(typeof(SolitaireGame), info.Get("game", "DEFAULT"));
         game = InstantiateGameClass(gameFile, info);
         game.Init(info);
+        // Taps move cards inside the game too (a select auto-plays), so any move redraws.
+        game.OnMoveAndBuild += (from, index, to) => boardChanged = true;
+        game.OnTalonDeal += () => boardChanged = true;
         SolitaireCardDesignSelector designs = GetComponent<SolitaireCardDesignSelector>();
         if (designs != null)
             designs.LoadCardDesigns(this, out sprites, out cardset);
@@ -148,6 +151,7 @@ public class SolitaireComponent : MonoBehaviour
     /// </summary>
     public void TriggerAutoPlay()
     {
+        boardChanged = false;
         UpdateSprites(true);
         OnUpdateGameStats?.Invoke();
         CheckGameEnd();
@@ -247,6 +251,8 @@ public class SolitaireComponent : MonoBehaviour
             return;
         if (!timerPaused && !gameOver)
             gameTimeSpan += TimeSpan.FromSeconds(Time.deltaTime);
+        if (boardChanged)
+            TriggerAutoPlay();
         if (animating)
         {
             bool done = true;
