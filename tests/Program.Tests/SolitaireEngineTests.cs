@@ -154,7 +154,7 @@ namespace Program.Tests
             Assert.Empty(solver.FindMoves());
         }
 
-#if SOLITAIRE_COMPONENTS
+
         [Fact]
         public void TriPeaksSolverFindsThePlayAndTheLastDealWithoutOneIsALoss()
         {
@@ -186,6 +186,6 @@ namespace Program.Tests
             manager.LoadBoardStateFromText(hashed);
             Assert.Equal(readable, manager.SaveBoardStateToText(true));
         }
-#endif
+
     }
 }
