@@ -184,6 +184,9 @@ namespace UnityEngine
             Time.time = Time.unscaledTime = 0; Time.frameCount = 0; Time.timeScale = 1;
             Input.ResetState();
             Application.ResetState();
+            PlayFab.PlayFabServer.Reset();
+            SIS.DBManager.purchased.Clear();
+            Analytics.AnalyticsEvent.sent.Clear();
         }
 
         static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.enabled && mb.gameObject.activeInHierarchy;

@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using CardService;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -23,6 +27,7 @@ namespace Program.Tests
 
         public virtual void Dispose()
         {
+            cards?.Stop();
             EngineHost.Reset();
             try { Directory.Delete(Application.persistentDataPath, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
         }
@@ -61,6 +66,34 @@ namespace Program.Tests
                     }
                 }
         }
+
+        /// <summary>The persistent objects of the game's first scenes: the event bus, the global popups
+        /// and the loader (its canvas with a setup per LoaderPreset).</summary>
+        protected static (EventManager events, GlobalPopUpWindows popups, LoaderManager loader) Persistent()
+        {
+            var events = Make<EventManager>();
+            var popups = Make<GlobalPopUpWindows>();
+            var loader = Make<LoaderManager>(l => l.loaderCanvas.setups = new LoaderGraphics[3].Select(_ => new LoaderGraphics()).ToArray());
+            return (events, popups, loader);
+        }
+
+        /// <summary>Starts the card service stand-in on a free port of 127.0.0.1 and points the game's
+        /// card-service URLs at it (stage and production alike).</summary>
+        protected CardServiceServer StartCardService()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            cards = new CardServiceServer(port);
+            cards.Start();
+            LoginConfig.stageLoginRequest = LoginConfig.productionLoginRequest = cards.BaseUrl + "/oauth?client_id=";
+            LoginConfig.stageRegisterRequest = LoginConfig.productionRegisterRequest = cards.BaseUrl + "/register?client_id=";
+            LoginConfig.stageAnonymousStatusRequest = LoginConfig.productionAnonymousStatusRequest = cards.BaseUrl + "/user/anonymous?client_id=";
+            LoginConfig.stageDomain = LoginConfig.productionDomain = cards.BaseUrl;
+            return cards;
+        }
+        CardServiceServer cards;
 
         static GameObject Child(Component c, string name)
         {

@@ -121,5 +121,22 @@ namespace Program.Tests
             EventManager.instance.DispatchEvent("ping", 8);
             Assert.Equal(new object[] { 7, 7, 8 }, got);
         }
+    
+
+        [Fact]
+        public void PopupLocksTheSceneUntilItsButtonIsPressed()
+        {
+            var (events, popups, _) = Persistent();
+            var navigation = new List<bool>();
+            events.AddEventListener("setSceneNavigation", e => navigation.Add(((SceneNavEnableEvent)e).enableSceneNavigation));
+            bool cancelled = false;
+            CommonModalPopups.DisplayInsufficientFundsModal(() => cancelled = true);
+            Assert.True(popups.modalPopup.window.gameObject.activeSelf && popups.background.gameObject.activeSelf);
+            Assert.Equal((100f - 903f) / 2, popups.modalPopup.message.rectTransform.anchoredPosition.x); // kept centred
+            popups.modalPopup.button.onClick.Invoke();
+            Assert.True(cancelled);
+            Assert.False(popups.modalPopup.window.gameObject.activeSelf || popups.background.gameObject.activeSelf);
+            Assert.Equal(new[] { false, true }, navigation);
+        }
     }
 }
