@@ -21,6 +21,7 @@ public class WordGamePlayFabManager : MonoBehaviour
         // The listener is removed in OnDestroy with the same method, so a destroyed manager is not
         // called.
         EventManager.instance.AddEventListener("onWordGamePuzzleComplete", CompletedPuzzle);
+        if (SaveData.wordGameRemoteSaveData != null) LoadPlayfabData(SaveData.wordGameRemoteSaveData);
     }
 
 	private void OnDestroy()

@@ -92,7 +92,7 @@ namespace UnityEngine
                 return rt;
             }
             foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-                if (GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+                if (GetComponent(req.m_Type0) == null && !req.m_Type0.IsAbstract) AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type);
             c._gameObject = this;
             components.Add(c);

@@ -7,14 +7,14 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(RectTransform))]
-    public class Graphic : UIBehaviour
+    public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
         public bool raycastTarget = true;
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public RectTransform rectTransform => transform as RectTransform;
     }
-    public class MaskableGraphic : Graphic { }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
