@@ -383,7 +383,7 @@ public class UpdateOperator : MonoBehaviour
 
 	private void OnDestroy()
 	{
-		if (updatingThread != null)
+		if (updatingThread != null && updatingThread.IsAlive)
 		{
 			updatingThread.Abort();
 			AddMessage("[Game Exit] Aborted Patching Thread!");
