@@ -106,6 +106,7 @@ namespace Program.Tests
             button.GetComponent<Button>().onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "WritingDesk", 10));
             Assert.Equal("HomeInterior_Art", PlayerPrefs.GetString("WritingDeskPrevScene"));
+            Assert.Empty(EngineHost.exceptions);
         }
 
         // The scene points the list content at the list's own child.
@@ -137,6 +138,7 @@ namespace Program.Tests
 
             view.Find("backButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(!view.gameObject.activeSelf && modal.transform.Find("newsList").gameObject.activeSelf);
+            Assert.Empty(EngineHost.exceptions);
         }
 
         [Fact]
