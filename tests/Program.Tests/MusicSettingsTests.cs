@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Audio;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -101,6 +104,83 @@ namespace Program.Tests
             EngineHost.RunFrames(30);
             player.audioMixer.GetFloat("MusicPlayerScriptedVolumeControl", out float end);
             Assert.Equal(0f, end);
+        }
+
+        [Fact]
+        public void SoundEffectsPlayByEnumAndSfxButtonSwitchesTheMixer()
+        {
+            var loss = new AudioClip();
+            var effects = Make<SoundEffectsComponent>(s =>
+            {
+                s.gameObject.name = "SoundEffects";
+                typeof(SoundEffectsComponent).GetField("clips", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(s, new[] { loss });
+            });
+            var source = (AudioSource)typeof(SoundEffectsComponent).GetField("source", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(effects);
+            EngineHost.RunFrame();
+            SoundEffectsComponent.PlayEffect(SoundEffect.Loss);
+            Assert.Equal(new[] { loss }, source.oneShots);
+
+            var sfx = Make<PlaySfx>(p => (p.minPitch, p.maxPitch) = (0.8f, 1.2f));
+            Assert.True(sfx.source.isPlaying);
+            Assert.InRange(sfx.source.pitch, 0.8f, 1.2f);
+
+            SfxButton.State State() => new SfxButton.State { snapshot = new AudioMixerSnapshot(), sprite = new Sprite() };
+            var button = Make<SfxButton>(b => (b.sfxOn, b.sfxOff) = (State(), State()));
+            EngineHost.RunFrame();
+            Assert.Equal((button.sfxOn.snapshot, button.sfxOn.sprite), (AudioMixerSnapshot.active, button.icon.sprite));
+            button.ChangeState();
+            Assert.Equal((button.sfxOff.snapshot, button.sfxOff.sprite, 0), (AudioMixerSnapshot.active, button.icon.sprite, PlayerPrefs.GetInt("Sfx", 1)));
+        }
+
+        [Fact]
+        public void SettingsShowTheAccountAndLogoutClearsAllButTheWindowSize()
+        {
+            Make<EventManager>();
+            SceneManager.SetBuildScenes("Portal", "LoginScene");
+            (SaveData.playerDisplayName, SaveData.playFabID, SaveData.createdDate) = ("Rosa", "A1B2C3", new DateTime(2023, 4, 5));
+            var prefabs = new GameObject("prefabs");
+            prefabs.SetActive(false);
+            var prefab = Make<SettingsMenu>(m => (m.selectors, m.tabs, m.logoutButtons) = (Kids(m, 2), Kids(m, 2), new[] { Kids(m, 1)[0].AddComponent<Button>() }), prefabs.transform);
+            var settings = Make<SettingsManager>(s => s.desktopSettingsMenu = prefab.gameObject);
+            var menu = settings.GetComponentInChildren<SettingsMenu>(true);
+
+            Input.SetKey(KeyCode.Escape, true);
+            EngineHost.RunFrame();
+            Assert.True(menu.gameObject.activeSelf && settings.overlay.activeSelf && menu.accountNavButton.activeSelf);
+            Assert.Equal(("Rosa", "A1B2C3", new DateTime(2023, 4, 5).ToShortDateString()), (menu.playerName.text, menu.playfabID.text, menu.cottageDate.text));
+            menu.onCopyPlayfabIDClicked();
+            Assert.Equal("A1B2C3", GUIUtility.systemCopyBuffer);
+            menu.onHelpClicked(); menu.onJLLinkClicked(); menu.onSendAsGiftClicked(); menu.onTermsClicked(); menu.onPrivacyPolicyClicked();
+            Assert.Equal(5, Application.openedURLs.Distinct().Count(u => u.StartsWith("https://")));
+            Make<SettingsButton>().onClick();
+            Assert.False(menu.gameObject.activeSelf || settings.overlay.activeSelf);
+
+            PlayerPrefs.SetInt("Windowed_size_width", 1280); PlayerPrefs.SetInt("Windowed_size_height", 720); PlayerPrefs.SetString("CustomID", "rosa");
+            menu.logout();
+            Assert.True(settings.logoutModal.gameObject.activeSelf && PlayerPrefs.HasKey("CustomID"));
+            settings.logoutModal.onConfirm();
+            EngineHost.RunFrame();
+            Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
+            Assert.Equal((false, 1280, 720, ""), (PlayerPrefs.HasKey("CustomID"), PlayerPrefs.GetInt("Windowed_size_width"), PlayerPrefs.GetInt("Windowed_size_height"), SaveData.playFabID));
+            Assert.False(menu.accountNavButton.activeSelf || menu.logoutButtons[0].interactable);
+        }
+
+        [Fact]
+        public void ResolutionDropdownsSetTheScreenAndSaveTheWindowSize()
+        {
+            var settings = Make<ResolutionSettings>(r => r.fullscreenDropdown.AddOptions(new List<string> { "Fullscreen", "Windowed" }));
+            Assert.Equal(new[] { "1920x1080", "1600x900", "1280x720", "1024x768" }, settings.dropdown.options.Select(o => o.text));
+            Assert.Equal((0, 1), (settings.dropdown.value, settings.fullscreenDropdown.value));
+            Assert.Contains("windowed mode", settings.screenModeText.text);
+
+            settings.dropdown.value = 2;
+            Assert.Equal((1280, 720, false), (Screen.width, Screen.height, Screen.fullScreen));
+            Assert.Equal((1280, 720), (PlayerPrefs.GetInt("Windowed_size_width"), PlayerPrefs.GetInt("Windowed_size_height")));
+            settings.fullscreenDropdown.value = 0;
+            Assert.Equal((1920, 1080, true, 0), (Screen.width, Screen.height, Screen.fullScreen, settings.dropdown.value));
+            Assert.Equal(1280, PlayerPrefs.GetInt("Windowed_size_width"));
+            settings.fullscreenDropdown.value = 1;
+            Assert.Equal((1280, 720, false, 2), (Screen.width, Screen.height, Screen.fullScreen, settings.dropdown.value));
         }
     }
 }
