@@ -19,8 +19,8 @@ public class DebugManager : MonoBehaviour
 
     void Start()
     {
-        confirmModal.SetActive(false);
         confirmModalText = confirmModal.GetComponentInChildren<Text>();
+        confirmModal.SetActive(false);
         catalogVersionInput.text = CottageData.catalogVersion;
     }
 

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
 using UnityEngine.Audio;
@@ -13,6 +15,13 @@ namespace Program.Tests
 {
     public class MusicSettingsTests : EngineTest
     {
+        public override void Dispose()
+        {
+            SaveData.ClearSaveData();
+            CottageData.catalogVersion = "2.0.0";
+            base.Dispose();
+        }
+
         /// <summary>The music player as the persistent scene holds it: its mixer, its two labels and
         /// its panel (tabs, play button art) under it; the lists are loaded and track 0 plays.</summary>
         static MusicPlayer Music()
@@ -181,6 +190,74 @@ namespace Program.Tests
             Assert.Equal(1280, PlayerPrefs.GetInt("Windowed_size_width"));
             settings.fullscreenDropdown.value = 1;
             Assert.Equal((1280, 720, false, 2), (Screen.width, Screen.height, Screen.fullScreen, settings.dropdown.value));
+        }
+
+        /// <summary>A signed-in player and the debug scene's manager (its modal holds the question text).</summary>
+        static PlayFabPlayer DebugSetup(System.Action<DebugManager> opened)
+        {
+            SceneManager.SetBuildScenes("LoginScene", "DebugScene", "HomeExterior");
+            SceneManager.sceneBuilders["DebugScene"] = () => opened(Make<DebugManager>(d => d.confirmModal.AddComponent<Text>()));
+            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "tester", CreateAccount = true }, null, null);
+            EngineHost.RunFrame();
+            return PlayFabServer.Player("tester");
+        }
+
+        [Fact]
+        public void DebugChordOpensTheDebugSceneWhoseToolsReachPlayFabAndGoBack()
+        {
+            Persistent();
+            DebugManager debug = null;
+            var player = DebugSetup(d => debug = d);
+            var trigger = Make<DebugButtonTrigger>(t => { t.DebugButton.AddComponent<DebugButton>(); t.DebugButton.SetActive(false); });
+            foreach (var key in new[] { KeyCode.LeftAlt, KeyCode.LeftShift, KeyCode.D }) Input.SetKey(key, true);
+            EngineHost.RunFrame();
+            Assert.True(trigger.DebugButton.activeSelf);
+            trigger.DebugButton.GetComponent<DebugButton>().DebugButtonPressed();
+            EngineHost.RunFrames(2);
+            Assert.Equal(("DebugScene", "2.0.0"), (SceneManager.GetActiveScene().name, debug.catalogVersionInput.text));
+
+            debug.grantVirtualCurrency();
+            debug.customEventTest();
+            debug.catalogVersionInput.text = "1.0.0";
+            debug.updateCatalog();
+            EngineHost.RunFrame();
+            Assert.Equal((500 + 99999, "gameComplete", 0), (player.VirtualCurrency["CC"], player.Events.Single().EventName, CottageData.itemCatalog.Count));
+            debug.catalogVersionInput.text = "2.0.0";
+            debug.updateCatalog();
+            EngineHost.RunFrame();
+            Assert.NotEmpty(CottageData.itemCatalog);
+
+            debug.back();
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "HomeExterior"));
+            Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 500 + 99999));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void DebugConfirmedToolsDeletePrefsOrResetTheAccountThenGoToLogin()
+        {
+            Persistent();
+            DebugManager debug = null;
+            var player = DebugSetup(d => debug = d);
+            player.VirtualCurrency["CC"] = 7;
+            PlayerPrefs.SetString("CustomID", "tester");
+            Make<DebugButton>().DebugButtonPressed();
+            EngineHost.RunFrames(2);
+            debug.deletePlayerPrefs();
+            Assert.True(debug.confirmModal.activeSelf);
+            debug.onConfirmDialogNo();
+            Assert.True(PlayerPrefs.HasKey("CustomID") && !debug.confirmModal.activeSelf);
+            debug.resetPlayfabAccount();
+            debug.onConfirmDialogYes();
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "LoginScene"));
+            Assert.Equal(500, player.VirtualCurrency["CC"]);
+
+            Make<DebugButton>().DebugButtonPressed();
+            EngineHost.RunFrames(2);
+            debug.deletePlayerPrefs();
+            debug.onConfirmDialogYes();
+            EngineHost.RunFrame();
+            Assert.Equal((false, "LoginScene"), (PlayerPrefs.HasKey("CustomID"), SceneManager.GetActiveScene().name));
         }
     }
 }
