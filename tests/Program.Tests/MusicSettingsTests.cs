@@ -152,6 +152,7 @@ namespace Program.Tests
             var prefab = Make<SettingsMenu>(m => (m.selectors, m.tabs, m.logoutButtons) = (Kids(m, 2), Kids(m, 2), new[] { Kids(m, 1)[0].AddComponent<Button>() }), prefabs.transform);
             var settings = Make<SettingsManager>(s => s.desktopSettingsMenu = prefab.gameObject);
             var menu = settings.GetComponentInChildren<SettingsMenu>(true);
+            var music = Music();
 
             Input.SetKey(KeyCode.Escape, true);
             EngineHost.RunFrame();
@@ -171,7 +172,7 @@ namespace Program.Tests
             EngineHost.RunFrame();
             Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
             Assert.Equal((false, 1280, 720, ""), (PlayerPrefs.HasKey("CustomID"), PlayerPrefs.GetInt("Windowed_size_width"), PlayerPrefs.GetInt("Windowed_size_height"), SaveData.playFabID));
-            Assert.False(menu.accountNavButton.activeSelf || menu.logoutButtons[0].interactable);
+            Assert.False(menu.accountNavButton.activeSelf || menu.logoutButtons[0].interactable || music.musicSource.isPlaying);
         }
 
         [Fact]
