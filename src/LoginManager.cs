@@ -718,6 +718,11 @@ public class LoginManager : MonoBehaviour
 
     private void PlayFabAnonLogin(bool createAccount)
     {
+        PlayfabUtils.LoginWithCustomID(new LoginWithCustomIDRequest
+        {
+            CustomId = SystemInfo.deviceUniqueIdentifier,
+            CreateAccount = createAccount
+        }, OnAnonLoginSuccess, OnAnonLoginError, PlayfabUtils.PlayfabErrorResponseType.OpenModal);
     }
 
     // Upon successful PlayFab login, store the session and start the loader
