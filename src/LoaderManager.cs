@@ -123,6 +123,7 @@ public class LoaderManager : MonoBehaviour
         startSceneLoad();
 
         // run all loader functions appropriately 
+        playfabUtilsModalsSavedState = PlayfabUtils.EnableModalWindowOnError;
         startPlayfabLoaderSteps();
     }
 
@@ -133,9 +134,8 @@ public class LoaderManager : MonoBehaviour
         // The bar's total counts every async and sync step plus every scene. Each completes as
         // exactly one bar step.
         numPlayfabLoaderSteps = loaderSettings.loaderFunctionsAsync.Count + loaderSettings.loaderFunctionsSync.Count;
-        // Error modals are turned off during loading so failures go to the retry logic. The saved
-        // value is restored in onLoadingComplete.
-        playfabUtilsModalsSavedState = PlayfabUtils.EnableModalWindowOnError;
+        // Error modals are turned off during loading so failures go to the retry logic. Load saved
+        // the value before the first pass, and onLoadingComplete restores it.
         PlayfabUtils.EnableModalWindowOnError = false;
 
         if (numPlayfabLoaderSteps == 0)

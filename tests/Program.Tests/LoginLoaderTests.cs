@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using PlayFab;
@@ -100,6 +101,7 @@ namespace Program.Tests
             login.registerEmailInput.text = "bea@example.com";
             login.registerPasswordInput.text = "password";
             login.countryCodeDropdown.value = 2;
+            Assert.Equal("UNITED KINGDOM", LoginCountryCodeLookup.GetCountryCode(login.countryCodeDropdown.value - 1)); // what Register sends
             login.ageToggle.isOn = login.policyToggle.isOn = true;
             login.CheckRegisterButton();
             Assert.True(login.registerButton.interactable);
@@ -173,6 +175,161 @@ namespace Program.Tests
             Assert.True(Loaded(2));
             Assert.Equal(playFabId, SaveData.playFabID);
             Assert.Empty(EngineHost.exceptions);
+        }
+        /// <summary>An anonymous player in the portal: the device's PlayFab session and the sign-up panel.</summary>
+        static (string anonId, AnonUserFlowManager flow) AnonPortal()
+        {
+            PlayfabUtils.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "device-9", CreateAccount = true },
+                r => (SaveData.playFabID, SaveData.playerSessionTicket) = (r.PlayFabId, r.SessionTicket));
+            EngineHost.RunFrame();
+            PlayerPrefs.SetInt("SignedInWithDeviceID", 1);
+            return (SaveData.playFabID, Make<AnonUserFlowManager>(f => f.checkEmailStatusButton.onClick.AddListener(f.GetEmailDetails)));
+        }
+
+        static bool CheckEmail(AnonUserFlowManager flow, string email, GameObject page)
+        {
+            flow.GoToSignUpPage();
+            flow.emailDetailsTextInput.text = email;
+            flow.checkEmailStatusButton.onClick.Invoke();
+            return EngineHost.RunUntil(() => page.activeSelf && !flow.signupPage.activeSelf);
+        }
+
+        [Fact]
+        public void AnonymousPlayerSignsInAsAMemberWithItsSessionTicket()
+        {
+            var cards = StartCardService();
+            var member = cards.AddUser("cy@example.com", "Secret12", "Cy", "Oak");
+            cards.AddUser("dee@example.com", "Secret12", "Dee", "Ash").PlayFabId = "LINKED";
+            string memberPlayFabId = PlayFabPlayerFor(member.CustomId);
+            var (anonId, flow) = AnonPortal();
+            Assert.True(CheckEmail(flow, "dee@example.com", flow.CSPage));
+            Assert.Equal("Playfab ID: " + anonId, flow.playfabIdText.text);
+            Assert.True(CheckEmail(flow, member.Email, flow.loginPage) && !flow.CSPage.activeSelf);
+            Assert.Equal(member.Email, flow.emailTextInput.text);
+            flow.passwordTextInput.text = "Secret12";
+            flow.Login();
+            Assert.True(Loaded());
+            Assert.Equal(anonId, member.PlayFabId); // the ticket tied the device's player to the member
+            Assert.Equal((member.CustomId, 0), (PlayerPrefs.GetString("CustomID"), PlayerPrefs.GetInt("SignedInWithDeviceID")));
+            Assert.Equal(memberPlayFabId, SaveData.playFabID);
+        }
+
+        [Fact]
+        public void AnonymousPlayerRegistersAsAMemberWithItsSessionTicket()
+        {
+            var cards = StartCardService();
+            var (anonId, flow) = AnonPortal();
+            Assert.True(CheckEmail(flow, "eve@example.com", flow.registerPage));
+            Assert.Equal("eve@example.com", flow.registerEmailInput.text);
+            flow.registerFirstNameInput.text = "Eve";
+            flow.registerLastNameInput.text = "Elm";
+            flow.registerPasswordInput.text = "Passw0rd";
+            flow.countryCodeDropdown.value = 1;
+            flow.ageToggle.isOn = flow.policyToggle.isOn = true;
+            flow.Register();
+            Assert.True(EngineHost.RunUntil(() => cards.Users.Count == 1));
+            Assert.Equal(("eve@example.com", anonId), (cards.Users[0].Email, cards.Users[0].PlayFabId));
+            PlayFabPlayerFor(cards.Users[0].CustomId); // the service's account for the new member
+            Assert.True(Loaded());
+            Assert.Equal(cards.Users[0].CustomId, PlayerPrefs.GetString("CustomID"));
+        }
+
+        [Fact]
+        public void LoaderFillsThePlayerDataNamesThePlayerAndLoadsTheNextScene()
+        {
+            PlayFabPlayerFor("loader-id");
+            var player = PlayFabServer.Player("loader-id");
+            player.Inventory.Add(new ItemInstance { ItemId = "ext_door_1", ItemClass = "ext_door" });
+            player.Data["Wishlist"] = "{\"keys\":[\"ext_door\",\"ext_roof\"],\"values\":[{\"entries\":[{\"itemID\":\"ext_door_1\"}]},{\"entries\":[{\"itemID\":\"ext_roof_2\"}]}]}";
+            player.ReadOnlyData["CottageOnboardingStepNumber"] = "14";
+            PlayerPrefs.SetString("CustomID", "loader-id");
+            var bar = new List<float>();
+            LoginScene();
+            Assert.True(EngineHost.RunUntil(() => { bar.Add(loader.loadingBar.slider.value); return seen.Contains("onLoadingComplete"); }));
+            Assert.True(bar.Any(v => v > 0 && v < 1) && bar.Zip(bar.Skip(1)).All(p => p.Second >= p.First));
+            Assert.Equal((1f, "100.00%"), (bar.Last(), loader.loadingBar.displayText.text));
+            Assert.Equal(500, SaveData.fentetiaCoins);
+            Assert.Equal(new[] { "ext_door_1" }, SaveData.ownedDecorations["ext_door"]);
+            Assert.True(CottageData.itemCatalog.ContainsKey("garden_entitlement_key") && CottageData.decorations.ContainsKey("ext_roof_2"));
+            Assert.Equal("cottage_graduation_bundle", CottageData.titleData["fixGraduationStarterBundleID"]);
+            Assert.False(SaveData.tutorialActive);
+            Assert.Equal("ext_roof_2", WishlistManager.wishlistData.wishlistTable.Values.Single().entries.Single().itemID); // the owned door left it
+            Assert.Matches("^[A-Z][a-z]+[A-Z][a-z]+#$", SaveData.playerDisplayName);
+            Assert.Equal(SaveData.playerDisplayName, player.DisplayName);
+            Assert.Equal("Portal", SceneManager.GetActiveScene().name);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void AFailedLoaderStepRetriesOnceThenAsksToTryAgainOrQuit()
+        {
+            string playFabId = PlayFabPlayerFor("retry-id");
+            SaveData.playFabID = "NOBODY"; // the profile step fails
+            int profileCalls = 0;
+            loader.Load(new LoaderSettings
+            {
+                loaderPreset = LoaderPreset.PORTAL, nextScenes = new[] { "Portal" },
+                loaderFunctionsAsync = { isAsync => { profileCalls++; LoaderManager.getPlayerProfile(isAsync); } },
+                loaderFunctionsSync = { LoaderManager.getItemCatalog },
+            });
+            var modal = popups.modalTwoOptionPopup;
+            Assert.True(EngineHost.RunUntil(() => modal.window.gameObject.activeSelf));
+            Assert.Equal((2, "Try again", "Quit"), (profileCalls, modal.leftButtonText.text, modal.rightButtonText.text));
+            Assert.Empty(seen);
+            SaveData.playFabID = playFabId;
+            modal.leftButton.onClick.Invoke();
+            Assert.True(Loaded());
+            Assert.Equal(3, profileCalls);
+            PlayfabUtils.GetPlayerProfile(new GetPlayerProfileRequest { PlayFabId = "NOBODY" }); // after the load, errors open their modal again
+            EngineHost.RunFrame();
+            Assert.True(modal.window.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PlayFabErrorsOpenTheirModalWhoseButtonsRetryOrCancel()
+        {
+            LoginResult ok = null;
+            PlayFabError failed = null;
+            PlayfabUtils.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "late-id" }, r => ok = r, e => failed = e);
+            EngineHost.RunFrame();
+            var two = popups.modalTwoOptionPopup;
+            Assert.Equal(("Our apologies, we are currently experiencing technical difficulties. Please try again later.", "Try again", "Cancel"),
+                (two.message.text, two.leftButtonText.text, two.rightButtonText.text));
+            PlayFabPlayerFor("late-id");
+            two.leftButton.onClick.Invoke(); // the same login again
+            EngineHost.RunFrame();
+            Assert.True(ok != null && failed == null && !two.window.gameObject.activeSelf);
+
+            PlayFabServer.Reset(); // the session ends
+            PlayfabUtils.GetUserInventory(new GetUserInventoryRequest(), null, e => failed = e);
+            EngineHost.RunFrame();
+            Assert.Equal("Re-login", popups.modalPopup.buttonText.text);
+            popups.modalPopup.button.onClick.Invoke();
+            EngineHost.RunFrame();
+            Assert.Equal(PlayFabErrorCode.NotAuthenticated, failed.Error);
+            Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void DisplayNameMenuPicksRefreshesAndSavesAName()
+        {
+            PlayFabPlayerFor("named-id");
+            SaveData.playerDisplayName = "HazelWren#";
+            bool returned = false;
+            var back = new UnityEvent();
+            back.AddListener(() => returned = true);
+            var menu = Make<DisplayNameMenu>(m => typeof(DisplayNameMenu).GetField("onReturnToAccountMenuAfterDelay", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m, back));
+            TMP_Text Field(string name) => menu.transform.Find(name).GetComponent<TMP_Text>();
+            Assert.Equal(("Hazel", "Wren"), (Field("firstFieldText").text, Field("secondFieldText").text));
+            menu.RefreshFirstField();
+            string first = Field("firstFieldText").text;
+            Assert.Contains(first, File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Resources", "displayNameFirst.txt")));
+            menu.OnUpdatePreseed();
+            Assert.Equal("Hold on...", Field("statusText").text);
+            Assert.True(EngineHost.RunUntil(() => returned));
+            Assert.Equal(first + "Wren#", SaveData.playerDisplayName);
+            Assert.Equal(SaveData.playerDisplayName, PlayFabServer.Player("named-id").DisplayName);
+            Assert.Contains(SaveData.playerDisplayName, Field("statusText").text);
         }
     }
 }
