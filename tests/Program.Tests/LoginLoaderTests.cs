@@ -35,7 +35,7 @@ namespace Program.Tests
         }
 
         /// <summary>The login scene: the manager, its status texts and the environment dropdown wired as the scene wires them, and the IAP prefab.</summary>
-        static LoginManager LoginScene() 
+        static LoginManager LoginScene()
         {
             Make<IAPManager>();
             return Make<LoginManager>(l =>
