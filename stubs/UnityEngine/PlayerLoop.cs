@@ -138,7 +138,7 @@ namespace UnityEngine
         public static void RunFrame()
         {
             SceneManager.ApplyPendingLoad();
-            while (posted.TryDequeue(out var action))
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var action); n--)
             {
                 try { action(); } catch (Exception ex) { Debug.LogException(ex); }
             }
