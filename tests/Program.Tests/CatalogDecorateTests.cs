@@ -85,11 +85,63 @@ namespace Program.Tests
                 _ => "?",
             }).ToArray();
 
+        const string RoofWishlist = "{\"keys\":[\"ext_roof\"],\"values\":[{\"entries\":[{\"itemID\":\"ext_roof_2\"}]}]}";
+
         static CatalogItemDisplay Display(Catalog c, string itemId) =>
             c.GetComponentsInChildren<CatalogItemDisplay>(true).First(d => d.associatedItemID == itemId);
 
         static string WishlistOnServer(PlayFabPlayer p) => string.Join(",",
             WishlistDataSerializer.Deserialize(p.Data["Wishlist"]).wishlistTable.Values.SelectMany(w => w.entries).Select(e => e.itemID));
+
+        [Fact]
+        public void BuyingInTheCatalogTakesCoinsShowsOwnedAndLeavesTheWishlistElseOpensInsufficientFunds()
+        {
+            Catalog catalog = null;
+            Enter("HomeExterior", () => catalog = MakeCatalog(), p => p.Data["Wishlist"] = RoofWishlist);
+            var roof = Display(catalog, "ext_roof_2");
+            Assert.Equal("remove", roof.wishlistButtonSprite.sprite.name);
+            roof.buyButton.onClick.Invoke();
+            EngineHost.RunFrames(2);
+            Assert.Equal((238, 238), (SaveData.fentetiaCoins, player.VirtualCurrency["CC"]));
+            Assert.False(roof.buyButton.gameObject.activeSelf);
+            Assert.Equal("own", roof.wishlistButtonSprite.sprite.name);
+            Assert.Contains(player.Inventory, i => i.ItemId == "ext_roof_2");
+            Assert.Equal("", WishlistOnServer(player));
+
+            var fireplace = Display(catalog, "int_fireplace_2");
+            fireplace.buyButton.onClick.Invoke();
+            EngineHost.RunFrames(2);
+            var modal = GlobalPopUpWindows.instance.modalPopup;
+            Assert.True(modal.window.gameObject.activeSelf);
+            Assert.Contains("budget", modal.message.text);
+            modal.button.onClick.Invoke();
+            Assert.True(fireplace.buyButton.interactable && fireplace.buyButton.gameObject.activeSelf);
+            Assert.Equal((238, 238), (SaveData.fentetiaCoins, player.VirtualCurrency["CC"]));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void WishlistIsLoadedWithoutOwnedItemsChangedInTheCatalogAndUploadedOnClose()
+        {
+            Catalog catalog = null;
+            const string saved = "{\"keys\":[\"ext_roof\",\"ext_door\"],\"values\":[{\"entries\":[{\"itemID\":\"ext_roof_1\"}]},{\"entries\":[{\"itemID\":\"ext_door_2\"}]}]}";
+            Enter("HomeExterior", () => catalog = MakeCatalog(), p => { p.Data["Wishlist"] = saved; Own(p, "ext_door_2"); });
+            Assert.False(WishlistManager.ContainsItem("ext_door_2"));
+            Assert.Equal("own", Display(catalog, "ext_door_2").wishlistButtonSprite.sprite.name);
+            var roof = Display(catalog, "ext_roof_1");
+            var fireplace = Display(catalog, "int_fireplace_2");
+            Assert.Equal(("remove", "add"), (roof.wishlistButtonSprite.sprite.name, fireplace.wishlistButtonSprite.sprite.name));
+
+            catalog.Open();
+            roof.wishlistButton.onClick.Invoke();
+            fireplace.wishlistButton.onClick.Invoke();
+            Assert.Equal(("add", "remove"), (roof.wishlistButtonSprite.sprite.name, fireplace.wishlistButtonSprite.sprite.name));
+            EngineHost.RunFrames(2);
+            Assert.Equal("ext_roof_1", WishlistOnServer(player));
+            catalog.Close();
+            EngineHost.RunFrames(2);
+            Assert.Equal("int_fireplace_2", WishlistOnServer(player));
+        }
 
         [Fact]
         public void CatalogBookBuildsItsPagesFromTheStoreAndPages()
