@@ -52,21 +52,17 @@ public class MultiDecoration : Decoration
                 loadedSprites++;
                 if (loadedSprites == subDecorations.Length)
                 {
+                    // Snapshot of the equipped sprites, which EndPreview restores.
+                    spritesBeforePreview.Clear();
+                    foreach (SubdecorationEntry loaded in subDecorations)
+                    {
+                        spritesBeforePreview.Add(loaded.subItemRenderer.sprite);
+                    }
                     setDynamicPositioning(decoration);
                     EventManager.instance.DispatchEvent("decorationAddressableLoaded", new EmptyEvent());
                 }
             };
         }
-
-        // Snapshot taken right after the loads are started, so it holds the sprites shown before
-        // they finish arriving, not the new ones.
-        spritesBeforePreview.Clear();
-        foreach( SubdecorationEntry entry in subDecorations)
-        {
-            spritesBeforePreview.Add(entry.subItemRenderer.sprite);
-        }
-
-
     }
 
     public override void Preview(CatalogItem previewDecoration)

@@ -21,6 +21,13 @@ namespace Program.Tests
             WishlistManager.wishlistDirty = false;
         }
 
+        /// <summary>Every job here must run clean.</summary>
+        public override void Dispose()
+        {
+            Assert.Empty(EngineHost.exceptions);
+            base.Dispose();
+        }
+
         /// <summary>A new player, given state by setup, goes through the loader's PlayFab steps into the
         /// cottage scene that build makes.</summary>
         void Enter(string scene, Action build, Action<PlayFabPlayer> setup, bool sceneDependentLoad = false)
@@ -117,7 +124,6 @@ namespace Program.Tests
             modal.button.onClick.Invoke();
             Assert.True(fireplace.buyButton.interactable && fireplace.buyButton.gameObject.activeSelf);
             Assert.Equal((238, 238), (SaveData.fentetiaCoins, player.VirtualCurrency["CC"]));
-            Assert.Empty(EngineHost.exceptions);
         }
 
         [Fact]
@@ -141,6 +147,129 @@ namespace Program.Tests
             catalog.Close();
             EngineHost.RunFrames(2);
             Assert.Equal("int_fireplace_2", WishlistOnServer(player));
+        }
+
+        /// <summary>The scene's decoration manager: a button per decoration, and its context menu.</summary>
+        static DecorationManager MakeDecorationManager(params Decoration[] decorations) => Make<DecorationManager>(m =>
+        {
+            m.decorationButtons = decorations.Select(d => Make<DecorationButton>(b => b.decoration = d)).ToList();
+            var menu = m.contextMenu;
+            UnityEngine.Object.Destroy(menu.catalog.gameObject); // hidden in the inspector: Awake finds the scene's catalog
+            menu.catalog = null;
+            menu.itemPrefab = Make<DecorationContextMenuItem>(i =>
+            {
+                i.buttonAssets = new DecorationContextMenuItem.ButtonAssets();
+                i.gameObject.AddComponent<LayoutElement>().minWidth = 300;
+            });
+            menu.menuObjects = new[] { new GameObject("menu") };
+            menu.scrollRect.content = new GameObject("content").AddComponent<RectTransform>();
+            menu.scrollRect.viewport = new GameObject("viewport").AddComponent<RectTransform>();
+        });
+
+        static string[] Panels(DecorationContextMenu m) => m.scrollRect.content.Cast<Transform>().Select(t => t.GetComponent<DecorationContextMenuItem>())
+            .Select(p => p.name + (p.actionButton.gameObject.activeSelf ? " " + p.actionButtonText.text : "")).ToArray();
+
+        static void Press(DecorationContextMenu m, int panel)
+        {
+            m.scrollRect.content.GetChild(panel).GetComponent<DecorationContextMenuItem>().actionButton.onClick.Invoke();
+            EngineHost.RunFrames(2);
+        }
+
+        [Fact]
+        public void DecorateModeMenuAppliesPreviewsBuysAndSavesTheEquippedSet()
+        {
+            Catalog catalog = null;
+            Decoration roof = null;
+            DecorationManager manager = null;
+            Button modeButton = null;
+            Enter("HomeExterior", () =>
+            {
+                catalog = MakeCatalog();
+                roof = Make<Decoration>(d => { d.itemClass = "ext_roof"; d.gameObject.AddComponent<SpriteRenderer>(); });
+                manager = MakeDecorationManager(roof);
+                modeButton = Make<DecorateModeButton>(b => new GameObject("icon").AddComponent<Image>().transform.SetParent(b.transform)).gameObject.AddComponent<Button>();
+            }, p => { Own(p, "ext_roof_1"); p.Data["Wishlist"] = RoofWishlist; });
+
+            var (button, menu) = (manager.decorationButtons[0], manager.contextMenu);
+            Assert.False(button.gameObject.activeSelf);
+            modeButton.onClick.Invoke();
+            Assert.True(button.gameObject.activeSelf);
+            modeButton.onClick.Invoke();
+            Assert.False(button.gameObject.activeSelf);
+            modeButton.onClick.Invoke();
+            button.SelectDecoration();
+            Assert.True(menu.menuObjects[0].activeSelf);
+            Assert.Equal(new[] { "Item Panel (Owned ext_roof_1) Apply", "Wishlist Panel (ext_roof_2) Preview", "Catalog Panel Catalogue" }, Panels(menu));
+
+            Press(menu, 0);
+            Assert.Equal("ext_roof[ext_roof_1]", roof.GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal(new[] { "Equipped Item (ext_roof_1)", "Wishlist Panel (ext_roof_2) Preview", "Catalog Panel Catalogue" }, Panels(menu));
+            Press(menu, 1);
+            Assert.Equal("ext_roof[ext_roof_2]", roof.GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal("Wishlist Panel (ext_roof_2) Buy Now", Panels(menu)[1]);
+            Press(menu, 1);
+            EngineHost.RunFrames(2);
+            Assert.Equal(new[] { "Equipped Item (ext_roof_2)", "Item Panel (Owned ext_roof_1) Apply", "Catalog Panel Catalogue" }, Panels(menu));
+            Assert.Equal(238, player.VirtualCurrency["CC"]);
+            Assert.False(player.ReadOnlyData.ContainsKey("EquippedDecorations"));
+
+            Press(menu, 2);
+            Assert.False(menu.menuObjects[0].activeSelf);
+            Assert.Equal(new[] { "2:Thatched Roof,Slate Roof", "WINDOWS" }, Shown(catalog));
+            Assert.Equal("ext_roof_2", JSONUtils.FromJSON(player.ReadOnlyData["EquippedDecorations"])["ext_roof"]);
+        }
+
+        [Fact]
+        public void EquippedDecorationsAreDrawnAndPlacedAtSceneLoadThenTheLoaderCloses()
+        {
+            Decoration table = null;
+            MultiDecoration window = null;
+            PrefabDecoration desk = null;
+            Transform top = null;
+            Enter("HomeInterior_Art", () =>
+            {
+                top = new GameObject("table top").transform;
+                top.position = new Vector3(0, 2, 3);
+                table = Make<Decoration>(d =>
+                {
+                    d.itemClass = "int_fgtable";
+                    d.gameObject.AddComponent<SpriteRenderer>();
+                    d.dynamicallyPositionedObjects = new[] { Make<DynamicallyPositionedTransform>(t => t.myTransform = top) };
+                });
+                window = Make<MultiDecoration>(d =>
+                {
+                    d.itemClass = "int_window";
+                    d.subDecorations = new[] { "_l", "_r" }.Select(x => new MultiDecoration.SubdecorationEntry
+                        { subItemSuffix = x, subItemRenderer = new GameObject(x).AddComponent<SpriteRenderer>() }).ToArray();
+                });
+                desk = Make<PrefabDecoration>(d => { d.itemClass = "int_deskchair"; new GameObject("old desk").transform.SetParent(d.transform); });
+                MakeDecorationManager(table, window, desk);
+            }, p => p.ReadOnlyData["EquippedDecorations"] = JSONUtils.ToJSON(new Dictionary<string, string>
+            {
+                ["int_fgtable"] = "int_fgtable_2", ["int_window"] = "int_window_2", ["int_deskchair"] = "int_deskchair_3", ["ext_roof"] = "ext_roof_2",
+            }), sceneDependentLoad: true);
+
+            Assert.Equal(new[] { "Start", "End" }, loader.loaderTransition.triggers);
+            Assert.Equal("int_fgtable[int_fgtable_2]", table.GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal(new Vector3(1.5f, 2, 3), top.position);
+            Assert.Equal(new[] { "int_window[int_window_2_l]", "int_window[int_window_2_r]" }, window.subDecorations.Select(e => e.subItemRenderer.sprite.name));
+            Assert.Equal("int_deskchair_3(Clone)", desk.transform.Cast<Transform>().Single().name);
+        }
+
+        [Fact]
+        public void EndingAPreviewOnAMultiDecorationShowsTheEquippedItemAgain()
+        {
+            Persistent();
+            SaveData.equippedDecorations = new Dictionary<string, string>();
+            var window = Make<MultiDecoration>(d => d.subDecorations = new[] { "_l", "_r" }.Select(x => new MultiDecoration.SubdecorationEntry
+                { subItemSuffix = x, subItemRenderer = new GameObject(x).AddComponent<SpriteRenderer>() }).ToArray());
+            window.setDecoration(new CatalogItem { ItemId = "int_window_2", ItemClass = "int_window" });
+            EngineHost.RunFrames(2);
+            window.Preview(new CatalogItem { ItemId = "int_window_1", ItemClass = "int_window" });
+            EngineHost.RunFrames(2);
+            Assert.Equal("int_window[int_window_1_l]", window.subDecorations[0].subItemRenderer.sprite.name);
+            window.EndPreview();
+            Assert.Equal(new[] { "int_window[int_window_2_l]", "int_window[int_window_2_r]" }, window.subDecorations.Select(e => e.subItemRenderer.sprite.name));
         }
 
         [Fact]
@@ -173,7 +302,6 @@ namespace Program.Tests
             Assert.Equal(new[] { "4:Blue Door", "ROOF" }, Shown(catalog));
             ui.ClickCurrencyButton();
             Assert.False(catalog.catalogUI.catalogBookGameObject.activeSelf || catalog.catalogUI.catalogCoverPage.gameObject.activeSelf);
-            Assert.Empty(EngineHost.exceptions);
         }
     }
 }
