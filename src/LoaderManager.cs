@@ -509,6 +509,7 @@ public class LoaderManager : MonoBehaviour
         else
         {
             Debug.Log("No Wishlist found");
+            WishlistManager.wishlistData = new WishlistData();
         }
         instance.onUpdateComplete(isAsync);
     }

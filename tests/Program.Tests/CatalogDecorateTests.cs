@@ -273,6 +273,15 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void APlayerWithoutASavedWishlistGetsNoneOfThePreviousPlayersWishlist()
+        {
+            WishlistManager.wishlistData = WishlistDataSerializer.Deserialize(RoofWishlist); // left by the player before a logout
+            Catalog catalog = null;
+            Enter("HomeExterior", () => catalog = MakeCatalog(), p => { });
+            Assert.Equal("add", Display(catalog, "ext_roof_2").wishlistButtonSprite.sprite.name);
+        }
+
+        [Fact]
         public void CatalogBookBuildsItsPagesFromTheStoreAndPages()
         {
             Catalog catalog = null;
