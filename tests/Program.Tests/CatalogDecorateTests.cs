@@ -101,6 +101,38 @@ namespace Program.Tests
             WishlistDataSerializer.Deserialize(p.Data["Wishlist"]).wishlistTable.Values.SelectMany(w => w.entries).Select(e => e.itemID));
 
         [Fact]
+        public void CatalogBookBuildsItsPagesFromTheStoreAndPages()
+        {
+            Catalog catalog = null;
+            GlobalUIManager ui = null;
+            Enter("HomeExterior", () => { catalog = MakeCatalog(); ui = Make<GlobalUIManager>(); }, p => { });
+            Assert.False(catalog.catalogUI.catalogBookGameObject.activeSelf);
+
+            ui.ClickCurrencyButton();
+            Assert.True(catalog.catalogUI.catalogCoverPage.gameObject.activeSelf);
+            catalog.ExitCoverPage();
+            Assert.True(catalog.catalogUI.catalogBookGameObject.activeSelf);
+            var spreads = new List<string[]> { Shown(catalog) };
+            for (int i = 0; i < 7; i++) { catalog.catalogUI.nextButton.onClick.Invoke(); spreads.Add(Shown(catalog)); }
+            Assert.Equal(new[]
+            {
+                "Everything for a cottage.|Front Door|Roof|Windows|Table|Writing Desk|Fireplace", "FRONT DOOR", "4:Blue Door", "ROOF",
+                "2:Thatched Roof,Slate Roof", "WINDOWS", "4:Lace Curtains", "TABLE", "4:Tea Table", "WRITING DESK",
+                "4:Writing Chair,Desk and Chair", "FIREPLACE", "1:Brick Fireplace",
+            }, spreads.Take(7).SelectMany(s => s));
+            Assert.Equal(spreads[7], spreads[6]);
+            Assert.False(catalog.catalogUI.nextButton.gameObject.activeSelf);
+            catalog.catalogUI.prevButton.onClick.Invoke();
+            Assert.Equal(new[] { "4:Writing Chair,Desk and Chair", "FIREPLACE" }, Shown(catalog));
+
+            catalog.GoToPage(0);
+            catalog.catalogUI.leftPagePosition.GetComponentInChildren<CatalogTableOfContentsPage>().buttonParent.GetChild(0).GetComponent<CatalogChapterPanel>().button.onClick.Invoke();
+            Assert.Equal(new[] { "4:Blue Door", "ROOF" }, Shown(catalog));
+            ui.ClickCurrencyButton();
+            Assert.False(catalog.catalogUI.catalogBookGameObject.activeSelf || catalog.catalogUI.catalogCoverPage.gameObject.activeSelf);
+        }
+
+        [Fact]
         public void BuyingInTheCatalogTakesCoinsShowsOwnedAndLeavesTheWishlistElseOpensInsufficientFunds()
         {
             Catalog catalog = null;
@@ -279,38 +311,6 @@ namespace Program.Tests
             Catalog catalog = null;
             Enter("HomeExterior", () => catalog = MakeCatalog(), p => { });
             Assert.Equal("add", Display(catalog, "ext_roof_2").wishlistButtonSprite.sprite.name);
-        }
-
-        [Fact]
-        public void CatalogBookBuildsItsPagesFromTheStoreAndPages()
-        {
-            Catalog catalog = null;
-            GlobalUIManager ui = null;
-            Enter("HomeExterior", () => { catalog = MakeCatalog(); ui = Make<GlobalUIManager>(); }, p => { });
-            Assert.False(catalog.catalogUI.catalogBookGameObject.activeSelf);
-
-            ui.ClickCurrencyButton();
-            Assert.True(catalog.catalogUI.catalogCoverPage.gameObject.activeSelf);
-            catalog.ExitCoverPage();
-            Assert.True(catalog.catalogUI.catalogBookGameObject.activeSelf);
-            var spreads = new List<string[]> { Shown(catalog) };
-            for (int i = 0; i < 7; i++) { catalog.catalogUI.nextButton.onClick.Invoke(); spreads.Add(Shown(catalog)); }
-            Assert.Equal(new[]
-            {
-                "Everything for a cottage.|Front Door|Roof|Windows|Table|Writing Desk|Fireplace", "FRONT DOOR", "4:Blue Door", "ROOF",
-                "2:Thatched Roof,Slate Roof", "WINDOWS", "4:Lace Curtains", "TABLE", "4:Tea Table", "WRITING DESK",
-                "4:Writing Chair,Desk and Chair", "FIREPLACE", "1:Brick Fireplace",
-            }, spreads.Take(7).SelectMany(s => s));
-            Assert.Equal(spreads[7], spreads[6]);
-            Assert.False(catalog.catalogUI.nextButton.gameObject.activeSelf);
-            catalog.catalogUI.prevButton.onClick.Invoke();
-            Assert.Equal(new[] { "4:Writing Chair,Desk and Chair", "FIREPLACE" }, Shown(catalog));
-
-            catalog.GoToPage(0);
-            catalog.catalogUI.leftPagePosition.GetComponentInChildren<CatalogTableOfContentsPage>().buttonParent.GetChild(0).GetComponent<CatalogChapterPanel>().button.onClick.Invoke();
-            Assert.Equal(new[] { "4:Blue Door", "ROOF" }, Shown(catalog));
-            ui.ClickCurrencyButton();
-            Assert.False(catalog.catalogUI.catalogBookGameObject.activeSelf || catalog.catalogUI.catalogCoverPage.gameObject.activeSelf);
         }
     }
 }
