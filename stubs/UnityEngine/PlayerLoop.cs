@@ -176,7 +176,7 @@ namespace UnityEngine
         /// <summary>Destroys every object and clears the engine's state, for a fresh start.</summary>
         public static void Reset()
         {
-            foreach (var go in GameObject.live.ToList()) if (go.transform.parent == null) go.DestroyNow();
+            foreach (var go in Enumerable.Reverse(GameObject.live.ToList())) if (go.transform.parent == null) go.DestroyNow();
             GameObject.live.Clear();
             while (posted.TryDequeue(out _)) { }
             exceptions.Clear();
