@@ -1,0 +1,69 @@
+using System.Linq;
+using PlayFab;
+using PlayFab.ClientModels;
+using SolitaireEngine;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class SolitaireBoardTests : EngineTest
+    {
+        static string Run(char suit, int count) => string.Join(",", "A23456789TJQK".Take(count).Select(r => $"{r}{suit}"));
+
+        /// <summary>A solitaire component as its scene holds it: the game file, a board state manager
+        /// beside it, then whatever else the test adds to its object.</summary>
+        static T Board<T>(string file, System.Action<T> more = null) where T : SolitaireComponent => Make<T>(c =>
+        {
+            c.gameFile = file;
+            c.gameResultPopup.AddComponent<CanvasGroup>();
+            c.loseGamePopup.AddComponent<CanvasGroup>();
+            c.gameObject.AddComponent<SolitaireStateManager>().solitairegame = c;
+            more?.Invoke(c);
+        });
+
+        /// <summary>Lays open cards ("KS,QH"; "?KS" face down) on the given stack ids, the rest empty,
+        /// through the board's text loader, and runs a frame so the new cards take input.</summary>
+        static void Lay(SolitaireComponent sol, params (int id, string cards)[] cards)
+        {
+            var lines = sol.game.stacks.Select((s, i) => s.GetType().Name + ": " + (cards.FirstOrDefault(c => c.id == i).cards ?? "EMPTY"));
+            sol.GetComponent<SolitaireStateManager>().LoadBoardStateFromText("###Notation readable\n" + string.Join("\n", lines));
+            EngineHost.RunFrame();
+        }
+
+        static CardComponent Card(SolitaireComponent sol, int stack, int index = -1) =>
+            ((GameObject)sol.game.stacks[stack][index < 0 ? sol.game.stacks[stack].Count - 1 : index].gameObject).GetComponent<CardComponent>();
+
+        static PointGoalGameResultModalManager LoggedInWithModal()
+        {
+            Persistent();
+            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "t", CreateAccount = true }, null, null);
+            EngineHost.RunFrame();
+            SaveData.fentetiaCoins = 0;
+            return Make<PointGoalGameResultModalManager>();
+        }
+
+        // Klondike ids: 0 talon, 1 waste, 2-5 foundations, 6-12 tableaus.
+        [Fact]
+        public void KlondikeWonByADoubleTapAndAutoCompleteIsReportedAndShown()
+        {
+            var modal = LoggedInWithModal();
+            var sol = Board<KlondikeSolitaireComponent>("Games/Klondike",
+                c => c.gameObject.AddComponent<KlondikePlayFabManager>().pointGoalModal = modal);
+            EngineHost.RunUntil(() => Time.time > 1);
+            Lay(sol, (1, "QH"), (2, Run('C', 13)), (3, Run('D', 13)), (4, Run('S', 13)), (5, Run('H', 11)), (9, "KH"));
+            Card(sol, 1).OnPointerDown();
+            Assert.Equal(1, sol.game.stacks[1].Count);
+            Card(sol, 1).OnPointerDown();
+            EngineHost.RunUntil(() => modal.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.Contains("won")), 5);
+
+            Assert.True(sol.game.IsWon());
+            Assert.Equal("1", sol.scoreText.text);
+            Assert.True(sol.gameResultPopup.activeSelf);
+            var player = PlayFabServer.Player("t");
+            Assert.Equal((1, 1), (player.Statistics["KlondikeTimesWon"], player.Statistics["KlondikeBestMoveCount"]));
+            Assert.Equal(500, SaveData.fentetiaCoins);
+            Assert.Empty(EngineHost.exceptions);
+        }
+    }
+}
