@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using SolitaireEngine;
@@ -16,8 +17,11 @@ namespace Program.Tests
         static T Board<T>(string file, System.Action<T> more = null) where T : SolitaireComponent => Make<T>(c =>
         {
             c.gameFile = file;
-            c.gameResultPopup.AddComponent<CanvasGroup>();
-            c.loseGamePopup.AddComponent<CanvasGroup>();
+            foreach (var popup in new[] { c.gameResultPopup, c.loseGamePopup, c.forfeitButton })
+            {
+                popup.AddComponent<CanvasGroup>();
+                popup.SetActive(false);
+            }
             c.gameObject.AddComponent<SolitaireStateManager>().solitairegame = c;
             more?.Invoke(c);
         });
@@ -62,6 +66,33 @@ namespace Program.Tests
             Assert.True(sol.gameResultPopup.activeSelf);
             var player = PlayFabServer.Player("t");
             Assert.Equal((1, 1), (player.Statistics["KlondikeTimesWon"], player.Statistics["KlondikeBestMoveCount"]));
+            Assert.Equal(500, SaveData.fentetiaCoins);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void KlondikeWithNoMovesLeftShowsTheLossOnceAndReportsTheForfeit()
+        {
+            var modal = LoggedInWithModal();
+            var sound = Make<SoundEffectsComponent>(s => s.name = "SoundEffects");
+            typeof(SoundEffectsComponent).GetField("clips", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sound, new[] { new AudioClip() });
+            var sol = Board<KlondikeSolitaireComponent>("Games/Klondike",
+                c => c.gameObject.AddComponent<KlondikePlayFabManager>().pointGoalModal = modal);
+            EngineHost.RunFrame();
+            Lay(sol, (0, "?2H"), (2, "AC"), (6, "KS"), (7, "KC"));
+            Card(sol, 0).OnPointerDown();
+            EngineHost.RunFrames(2);
+            var spent = sol.gameTimeSpan;
+            EngineHost.RunFrames(2);
+
+            Assert.Equal(("2H", spent), (sol.game.stacks[1].TopCard().GetNotation(), sol.gameTimeSpan));
+            Assert.True(sol.loseGamePopup.activeSelf && sol.forfeitButton.activeSelf);
+            ((GameObject)sol.game.stacks[0].gameObject).GetComponent<CardComponent>().OnPointerDown();
+            Assert.Equal(1, sol.game.stacks[0].Count);
+            Assert.Single(sound.GetComponentInChildren<AudioSource>().oneShots);
+            sol.ForfeitGame();
+            EngineHost.RunUntil(() => modal.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.Contains("game over")), 5);
+            Assert.Equal(1, PlayFabServer.Player("t").Statistics["KlondikeTimesForfeited"]);
             Assert.Equal(500, SaveData.fentetiaCoins);
             Assert.Empty(EngineHost.exceptions);
         }
