@@ -45,8 +45,9 @@ public class SolitaireComponent : MonoBehaviour
         solitaireName = (SolitaireGame)Enum.Parse(typeof(SolitaireGame), info.Get("game", "DEFAULT"));
         game = InstantiateGameClass(gameFile, info);
         game.Init(info);
-        // Taps move cards inside the game too (a select auto-plays), so any move redraws.
-        game.OnMoveAndBuild += (from, index, to) => boardChanged = true;
+        // Taps move cards inside the game too (a select auto-plays), so any move redraws and
+        // ends the selection: the next tap picks its own card.
+        game.OnMoveAndBuild += (from, index, to) => { boardChanged = true; CardComponent.SelectedInstance = null; };
         game.OnTalonDeal += () => boardChanged = true;
         SolitaireCardDesignSelector designs = GetComponent<SolitaireCardDesignSelector>();
         if (designs != null)

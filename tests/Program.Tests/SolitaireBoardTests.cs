@@ -4,6 +4,8 @@ using PlayFab;
 using PlayFab.ClientModels;
 using SolitaireEngine;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Program.Tests
@@ -38,6 +40,7 @@ namespace Program.Tests
         static CardComponent Card(SolitaireComponent sol, int stack, int index = -1) =>
             ((GameObject)sol.game.stacks[stack][index < 0 ? sol.game.stacks[stack].Count - 1 : index].gameObject).GetComponent<CardComponent>();
 
+        /// <summary>The persistent objects and a PlayFab player logged in; a result modal for the reports.</summary>
         static PointGoalGameResultModalManager LoggedInWithModal()
         {
             Persistent();
@@ -46,6 +49,9 @@ namespace Program.Tests
             SaveData.fentetiaCoins = 0;
             return Make<PointGoalGameResultModalManager>();
         }
+
+        static bool Shows(PointGoalGameResultModalManager modal, string text) =>
+            EngineHost.RunUntil(() => modal && modal.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.Contains(text)), 5);
 
         // Klondike ids: 0 talon, 1 waste, 2-5 foundations, 6-12 tableaus.
         [Fact]
@@ -59,7 +65,7 @@ namespace Program.Tests
             Card(sol, 1).OnPointerDown();
             Assert.Equal(1, sol.game.stacks[1].Count);
             Card(sol, 1).OnPointerDown();
-            EngineHost.RunUntil(() => modal.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.Contains("won")), 5);
+            Assert.True(Shows(modal, "won"));
 
             Assert.True(sol.game.IsWon());
             Assert.Equal("1", sol.scoreText.text);
@@ -91,9 +97,38 @@ namespace Program.Tests
             Assert.Equal(1, sol.game.stacks[0].Count);
             Assert.Single(sound.GetComponentInChildren<AudioSource>().oneShots);
             sol.ForfeitGame();
-            EngineHost.RunUntil(() => modal.GetComponentsInChildren<TMPro.TMP_Text>().Any(t => t.text.Contains("game over")), 5);
+            Assert.True(Shows(modal, "game over"));
             Assert.Equal(1, PlayFabServer.Player("t").Statistics["KlondikeTimesForfeited"]);
             Assert.Equal(500, SaveData.fentetiaCoins);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        // TriPeaks ids: 0-27 cells (0-2 the peaks, 18-27 the bottom row), 28 talon, 29 the play stack.
+        [Fact]
+        public void TriPeaksFromItsButtonScoresTheComboWithBothBonusesAndReportsTheLoss()
+        {
+            LoggedInWithModal();
+            UnityEngine.Random.InitState(1); // the bonus card falls off the peaks
+            TripeaksSolitaireComponent sol = null;
+            PointGoalGameResultModalManager modal = null;
+            SceneManager.sceneBuilders["TriPeaks"] = () => sol = Board<TripeaksSolitaireComponent>("Games/TriPeaks/TriPeaks",
+                c => c.gameObject.AddComponent<TripeaksPlayFabManager>().pointGoalModal = modal = Make<PointGoalGameResultModalManager>());
+            var button = Make<TriPeaksButton>(b => b.gameObject.AddComponent<Button>());
+            EngineHost.RunFrame();
+            button.GetComponent<Button>().onClick.Invoke();
+            EngineHost.RunFrames(2);
+            int bonus = sol.game.comboBonusCardLocations.Single();
+            Lay(sol, (29, "5H"), (bonus, "6C"), (0, "7D"), (27, "9S"), (28, "?KS"));
+            Card(sol, bonus).OnPointerDown();
+            Card(sol, 0).OnPointerDown();
+            EngineHost.RunFrame();
+            Assert.Equal((3 + 1 + 5 + 15, "5"), (sol.game.score, sol.comboText.text));
+
+            Card(sol, 28).OnPointerDown();
+            Assert.True(Shows(modal, "Score: 24"));
+            Assert.True(sol.game.IsLoss() && sol.gameResultPopup.activeSelf);
+            Assert.Equal("0", sol.comboText.text);
+            Assert.Equal(24, PlayFabServer.Player("t").Statistics["TripeaksHighScore"]);
             Assert.Empty(EngineHost.exceptions);
         }
     }
