@@ -131,5 +131,39 @@ namespace Program.Tests
             Assert.Equal(24, PlayFabServer.Player("t").Statistics["TripeaksHighScore"]);
             Assert.Empty(EngineHost.exceptions);
         }
+
+        [Fact]
+        public void SpiderSuitChoiceReloadsWithThatGameFileAndTheForfeitReportsIt()
+        {
+            LoggedInWithModal();
+            SpiderSolitaireSuitSelectModal suits = null;
+            PointGoalGameResultModalManager modal = null;
+            SceneManager.sceneBuilders["Spider"] = () =>
+            {
+                Board<SpiderSolitaireComponent>(null, c =>
+                {
+                    (c.Spider1SuitGameFile, c.Spider2SuitGameFile, c.Spider4SuitGameFile) = ("Games/Spider1Suit", "Games/Spider2Suit", "Games/Spider4Suit");
+                    c.gameObject.AddComponent<SpiderPlayFabManager>().pointGoalModal = modal = Make<PointGoalGameResultModalManager>();
+                });
+                suits = Make<SpiderSolitaireSuitSelectModal>(m => m.suitButtons = new[] { 0, 1, 2 }.Select(_ =>
+                    new SpiderSolitaireSuitSelectModal.SuitButton { radioButton = new GameObject().AddComponent<Image>() }).ToArray());
+            };
+            SceneManager.LoadScene("Spider");
+            EngineHost.RunFrames(2);
+            suits.OpenModalGameOptionMode();
+            suits.Select4Suit();
+            suits.Confirm();
+            EngineHost.RunFrames(2);
+
+            var sol = Object.FindObjectOfType<SpiderSolitaireComponent>();
+            Assert.Equal((2, "Games/Spider4Suit"), (PlayerPrefs.GetInt("PreferredSpiderSuit"), sol.gameFile));
+            Assert.Equal(4, sol.game.stacks.SelectMany(s => s.cards).Select(c => c.suit).Distinct().Count());
+            Lay(sol, (1, string.Join(",", Run('S', 13).Split(',').Reverse())), (9, "5H"));
+            sol.SpiderOpenNewGameOrForfeitModal();
+            sol.forfeitModal.onConfirm();
+            Assert.True(Shows(modal, "game over"));
+            Assert.Equal(1, PlayFabServer.Player("t").Statistics["SpiderTimesForfeited"]);
+            Assert.Empty(EngineHost.exceptions);
+        }
     }
 }
