@@ -6,6 +6,8 @@ public class TripeaksSolitaireComponent : SolitaireComponent
 {
     public void Awake()
     {
+        // Set before Start, as the tutorial reads it when it is enabled.
+        solitaireName = SolitaireGame.TRIPEAKS;
         OnSolitaireComponentStart += OnStart;
     }
 

@@ -165,5 +165,32 @@ namespace Program.Tests
             Assert.Equal(1, PlayFabServer.Player("t").Statistics["SpiderTimesForfeited"]);
             Assert.Empty(EngineHost.exceptions);
         }
+
+        [Fact]
+        public void TriPeaksTutorialGatesTheTalonStepsOnAsStacksEmptyAndANewGameEndsIt()
+        {
+            SolitaireComponent.solitaireName = SolitaireGame.DEFAULT; // as the app starts
+            var sol = Board<TripeaksSolitaireComponent>("Games/TriPeaks/TriPeaks", c => c.gameObject.AddComponent<TripeaksPlayFabManager>());
+            var tutorial = Make<TripeaksTutorial>(t =>
+            {
+                foreach (var wired in new Component[] { t.solitaire, t.stateManager, t.playFabManager }) Object.Destroy(wired.gameObject);
+                (t.solitaire, t.stateManager, t.playFabManager) = (sol, sol.GetComponent<SolitaireStateManager>(), sol.GetComponent<TripeaksPlayFabManager>());
+                t.tutorialTexts = Enumerable.Range(0, 7).Select(_ => new GameObject().AddComponent<Text>()).ToArray();
+            });
+            EngineHost.RunFrame();
+            tutorial.StartTutorial();
+            EngineHost.RunFrames(2);
+            Card(sol, 28).OnPointerDown();
+            Assert.Equal((2, "TD"), (sol.game.stacks[28].Count, sol.game.stacks[29].TopCard().GetNotation()));
+            Assert.True(tutorial.tutorialTexts[0].enabled && !tutorial.playFabManager.enabled);
+
+            Card(sol, 22).OnPointerDown();
+            EngineHost.RunFrames(2);
+            Assert.Equal((1, "9C"), (tutorial.curTutorialStep, sol.game.stacks[29].TopCard().GetNotation()));
+            Assert.True(tutorial.tutorialTexts[1].enabled && !tutorial.tutorialTexts[0].enabled);
+            sol.NewGame();
+            Assert.True(!tutorial.tutorialActive && tutorial.playFabManager.enabled);
+            Assert.Empty(EngineHost.exceptions);
+        }
     }
 }
