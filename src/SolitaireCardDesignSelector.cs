@@ -14,6 +14,8 @@ public class SolitaireCardDesignSelector : MonoBehaviour
 
     public void LoadCardDesigns(SolitaireComponent solitaireComponent, out Sprite[] sprites, out Cardset spriteIndices)
     {
+        // The card set the player chose (SolitaireCardsetSelector) picks the back design.
+        cardsetIndex = PlayerPrefs.GetInt("cardset", cardsetIndex);
         // Empty means the default sheet; the field is overwritten so later calls reuse the
         // resolved name.
         if (cardFace == "")

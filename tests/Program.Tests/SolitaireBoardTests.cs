@@ -192,5 +192,38 @@ namespace Program.Tests
             Assert.True(!tutorial.tutorialActive && tutorial.playFabManager.enabled);
             Assert.Empty(EngineHost.exceptions);
         }
+
+        [Fact]
+        public void ChangingTheLooksReloadsTheSceneWithTheCachedBoardInTheChosenCardSetAndBackground()
+        {
+            SolitaireStateCache.cache.Clear();
+            SolitaireCardsetSelector cardsets = null;
+            SolitaireBackgroundSelector backgrounds = null;
+            SceneManager.sceneBuilders["Klondike"] = () =>
+            {
+                var sol = Board<KlondikeSolitaireComponent>("Games/Klondike", c =>
+                {
+                    c.gameObject.AddComponent<SolitaireStateCache>().stateManager = c.GetComponent<SolitaireStateManager>();
+                    c.gameObject.AddComponent<SolitaireCardDesignSelector>();
+                });
+                cardsets = Make<SolitaireCardsetSelector>(s => { Object.Destroy(s.solitairegame.gameObject); s.solitairegame = sol; });
+                backgrounds = Make<SolitaireBackgroundSelector>();
+            };
+            SceneManager.LoadScene("Klondike");
+            EngineHost.RunFrames(2);
+            var first = Object.FindObjectOfType<KlondikeSolitaireComponent>();
+            first.ReshuffleAndDeal();
+            string board = first.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true);
+            backgrounds.dropDown.value = 3;
+            cardsets.dropDown.value = 2;
+            EngineHost.RunFrames(2);
+
+            var sol = Object.FindObjectOfType<KlondikeSolitaireComponent>();
+            Assert.NotSame(first, sol);
+            Assert.Equal(board, sol.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
+            Assert.Equal("cardReverse_2", ((GameObject)sol.game.stacks[12][0].gameObject).GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Equal("Images/TriPeaks/bg4", backgrounds.background.sprite.name);
+            Assert.Empty(EngineHost.exceptions);
+        }
     }
 }
