@@ -37,6 +37,7 @@ public class SolitaireComponent : MonoBehaviour
     Sprite[] sprites;
     Cardset cardset;
     bool timerPaused, gameOver, animating, boardChanged;
+    GameObject dragged;
     readonly Dictionary<GameObject, Vector3> targets = new Dictionary<GameObject, Vector3>();
 
     void Start()
@@ -254,6 +255,10 @@ public class SolitaireComponent : MonoBehaviour
             gameTimeSpan += TimeSpan.FromSeconds(Time.deltaTime);
         if (boardChanged)
             TriggerAutoPlay();
+        // A card let go where no stack is near glides back to its place.
+        if (dragged != null && DragDropCardsComponent.DraggedInstance == null)
+            animating = true;
+        dragged = DragDropCardsComponent.DraggedInstance;
         if (animating)
         {
             bool done = true;

@@ -4,6 +4,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using SolitaireEngine;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -223,6 +224,47 @@ namespace Program.Tests
             Assert.Equal(board, sol.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
             Assert.Equal("cardReverse_2", ((GameObject)sol.game.stacks[12][0].gameObject).GetComponent<SpriteRenderer>().sprite.name);
             Assert.Equal("Images/TriPeaks/bg4", backgrounds.background.sprite.name);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        /// <summary>Presses on a board point, drags to another and lets go, through the event system.</summary>
+        static void Drag(DragDropCardsComponent cards, Vector3 from, Vector3 to)
+        {
+            Vector3 Screen(Vector3 w)
+            {
+                var v = Camera.main.WorldToViewportPoint(w);
+                return new Vector3(v.x * UnityEngine.Screen.width, v.y * UnityEngine.Screen.height);
+            }
+            var data = new PointerEventData(EventSystem.current) { position = Screen(from) };
+            Input.mousePosition = Screen(from);
+            cards.OnPointerDown(data);
+            cards.OnBeginDrag(data);
+            Input.mousePosition = Screen(to);
+            cards.OnDrag(data);
+            EngineHost.RunFrame();
+            cards.OnEndDrag(data);
+            EngineHost.RunFrames(30);
+        }
+
+        [Fact]
+        public void ADraggedCardDropsOnALegalStackAndOtherwiseGoesBack()
+        {
+            Make<Camera>().transform.position = new Vector3(4, -2, -10);
+            Make<EventSystem>();
+            var cards = Make<DragDropCardsComponent>();
+            var sol = Board<KlondikeSolitaireComponent>("Games/Klondike");
+            EngineHost.RunUntil(() => Time.time > 1);
+            Lay(sol, (6, "KS"), (7, "QH"), (8, "QC"));
+            Vector3 king = new Vector3(0, -1.5f), queen = new Vector3(2.4f, -1.5f);
+
+            Drag(cards, new Vector3(1.2f, -1.5f), king + new Vector3(0.1f, -0.2f));
+            Assert.Equal(("KS QH", 0), (sol.game.stacks[6].Print(), sol.game.stacks[7].Count));
+            foreach (var drop in new[] { king + new Vector3(0, -0.4f), new Vector3(6, -4) })
+            {
+                Drag(cards, queen, drop);
+                Assert.Equal(("KS QH", "QC"), (sol.game.stacks[6].Print(), sol.game.stacks[8].Print()));
+                Assert.Equal(queen.x, Card(sol, 8).transform.position.x, 2);
+            }
             Assert.Empty(EngineHost.exceptions);
         }
     }
