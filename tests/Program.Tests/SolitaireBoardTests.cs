@@ -38,8 +38,8 @@ namespace Program.Tests
             EngineHost.RunFrame();
         }
 
-        static CardComponent Card(SolitaireComponent sol, int stack, int index = -1) =>
-            ((GameObject)sol.game.stacks[stack][index < 0 ? sol.game.stacks[stack].Count - 1 : index].gameObject).GetComponent<CardComponent>();
+        static CardComponent Card(SolitaireComponent sol, int stack) =>
+            ((GameObject)sol.game.stacks[stack].TopCard().gameObject).GetComponent<CardComponent>();
 
         /// <summary>The persistent objects and a PlayFab player logged in; a result modal for the reports.</summary>
         static PointGoalGameResultModalManager LoggedInWithModal()
@@ -159,7 +159,7 @@ namespace Program.Tests
             var sol = Object.FindObjectOfType<SpiderSolitaireComponent>();
             Assert.Equal((2, "Games/Spider4Suit"), (PlayerPrefs.GetInt("PreferredSpiderSuit"), sol.gameFile));
             Assert.Equal(4, sol.game.stacks.SelectMany(s => s.cards).Select(c => c.suit).Distinct().Count());
-            Lay(sol, (1, string.Join(",", Run('S', 13).Split(',').Reverse())), (9, "5H"));
+            Lay(sol, (1, Run('S', 13)), (9, "5H"));
             sol.SpiderOpenNewGameOrForfeitModal();
             sol.forfeitModal.onConfirm();
             Assert.True(Shows(modal, "game over"));
@@ -247,7 +247,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ADraggedCardDropsOnALegalStackAndOtherwiseGoesBack()
+        public void ADraggedCardDropsOnALegalStackAndOtherwiseGoesBackAndUndoCountsAsAMove()
         {
             Make<Camera>().transform.position = new Vector3(4, -2, -10);
             Make<EventSystem>();
@@ -259,6 +259,9 @@ namespace Program.Tests
 
             Drag(cards, new Vector3(1.2f, -1.5f), king + new Vector3(0.1f, -0.2f));
             Assert.Equal(("KS QH", 0), (sol.game.stacks[6].Print(), sol.game.stacks[7].Count));
+            sol.Undo();
+            Assert.Equal(("KS", "2"), (sol.game.stacks[6].Print(), sol.scoreText.text));
+            sol.Redo();
             foreach (var drop in new[] { king + new Vector3(0, -0.4f), new Vector3(6, -4) })
             {
                 Drag(cards, queen, drop);
