@@ -37,6 +37,7 @@ public class SolitaireComponent : MonoBehaviour
     Sprite[] sprites;
     Cardset cardset;
     bool timerPaused, gameOver, animating, boardChanged;
+    GameObject dragged;
     readonly Dictionary<GameObject, Vector3> targets = new Dictionary<GameObject, Vector3>();
 
     void Start()
@@ -45,8 +46,9 @@ public class SolitaireComponent : MonoBehaviour
         solitaireName = (SolitaireGame)Enum.Parse(typeof(SolitaireGame), info.Get("game", "DEFAULT"));
         game = InstantiateGameClass(gameFile, info);
         game.Init(info);
-        // Taps move cards inside the game too (a select auto-plays), so any move redraws.
-        game.OnMoveAndBuild += (from, index, to) => boardChanged = true;
+        // Taps move cards inside the game too (a select auto-plays), so any move redraws and
+        // ends the selection: the next tap picks its own card.
+        game.OnMoveAndBuild += (from, index, to) => { boardChanged = true; CardComponent.SelectedInstance = null; };
         game.OnTalonDeal += () => boardChanged = true;
         SolitaireCardDesignSelector designs = GetComponent<SolitaireCardDesignSelector>();
         if (designs != null)
@@ -253,6 +255,10 @@ public class SolitaireComponent : MonoBehaviour
             gameTimeSpan += TimeSpan.FromSeconds(Time.deltaTime);
         if (boardChanged)
             TriggerAutoPlay();
+        // A card let go where no stack is near glides back to its place.
+        if (dragged != null && DragDropCardsComponent.DraggedInstance == null)
+            animating = true;
+        dragged = DragDropCardsComponent.DraggedInstance;
         if (animating)
         {
             bool done = true;
