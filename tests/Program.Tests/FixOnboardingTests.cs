@@ -82,6 +82,54 @@ namespace Program.Tests
             f.fixDialog.arrowOptions = new List<GameObject> { new GameObject("up"), new GameObject("down") };
         });
 
+        /// <summary>Like Make, but the test's settings come before the empty fields are filled, so a field
+        /// that points at another object of the scene gets no extra child.</summary>
+        static T Build<T>(Action<T> setup, bool wire = true) where T : Component
+        {
+            var go = new GameObject(typeof(T).Name);
+            go.SetActive(false);
+            var c = go.AddComponent<T>();
+            setup(c);
+            if (wire) Wire(c, 2);
+            go.SetActive(true);
+            return c;
+        }
+
+        static Button WithIcon(Component c)
+        {
+            new GameObject("icon").AddComponent<Image>().transform.SetParent(c.transform);
+            return c.gameObject.AddComponent<Button>();
+        }
+
+        /// <summary>An onboarding manager with its steps (screen and world) and the rules the scene pairs it with.</summary>
+        CombinedOnboardingManager Onboarding<R>(int steps, Action<R, CombinedOnboardingManager> setup, bool general = false) where R : StepRules
+        {
+            var m = Make<CombinedOnboardingManager>(o =>
+            {
+                o.IsGeneralOnboarding = general;
+                o.ScreenSpaceOnboardingSteps = Enumerable.Range(0, steps).Select(i => new GameObject("step " + i).AddComponent<OnboardingStep>()).ToList();
+                o.WorldOnboardingSteps = Enumerable.Range(0, steps).Select(i => new GameObject("world " + i).AddComponent<OnboardingStep>()).ToList();
+            });
+            m.StepRuleClass = Build<R>(r => setup(r, m));
+            return m;
+        }
+
+        static int Step(CombinedOnboardingManager m) => m.ScreenSpaceOnboardingSteps.FindIndex(s => s.gameObject.activeSelf);
+
+        static T Page<T>(Action<T> setup = null) where T : CatalogPage =>
+            Make<T>(p => { p.rectTransform = p.gameObject.AddComponent<RectTransform>(); setup?.Invoke(p); });
+
+        /// <summary>The scene's catalog book with its page prefabs: contents, section and a four-item page.</summary>
+        static Catalog Book() => Make<Catalog>(c =>
+        {
+            (c.storeId, c.catalogThumbnailPath) = ("cottage_store", "Catalog");
+            c.defaultCatalogItemPrefab = Page<CatalogItemPage>(p => p.itemDisplays = Enumerable.Range(0, 4)
+                .Select(_ => Make<CatalogItemDisplay>(d => d.rectTransform = d.gameObject.AddComponent<RectTransform>(), p.transform)).ToArray());
+            c.pagePrefabManager.pagePrefabs = new[] { CatalogPagePrefabID.TableOfContentsStart, CatalogPagePrefabID.TableOfContentsContinue }
+                .Select(t => new PagePrefab { pageType = t, pagePrefab = Page<CatalogTableOfContentsPage>() })
+                .Append(new PagePrefab { pageType = CatalogPagePrefabID.Section, pagePrefab = Page<CatalogSectionPage>() }).ToList();
+        });
+
         Button FixModeButton() => Make<FixModeButton>(b =>
         {
             b.gameObject.AddComponent<Button>();
@@ -130,6 +178,52 @@ namespace Program.Tests
             var modal = GlobalPopUpWindows.instance.modalPopup;
             Assert.True(modal.window.gameObject.activeSelf && modal.message.text.Contains("budget"));
             Assert.False(SaveData.ownedDecorations.ContainsKey("ext_roof"));
+        }
+
+        [Fact]
+        public void FixingTheLastItemCompletesTheCottageAndStartsGraduation()
+        {
+            FixManager fixer = null; FixDialogButton door = null; Button mode = null, catalogButton = null, decorate = null;
+            FixCompleteDependentObject swap = null; DecorationManager decorating = null; Catalog catalog = null; CombinedOnboardingManager graduation = null;
+            LoadScene("HomeExterior", () =>
+            {
+                door = FixButton("ext_door_1");
+                fixer = Fixing(door);
+                mode = FixModeButton();
+                catalogButton = WithIcon(Make<CatalogButton>());
+                decorate = WithIcon(Make<DecorateModeButton>());
+                swap = Make<FixCompleteDependentObject>(f => { f.activeOnFixComplete = new List<GameObject> { new GameObject("tidy") }; f.activeOnFixIncomplete = new List<GameObject> { new GameObject("messy") }; });
+                decorating = Build<DecorationManager>(d => d.decorationButtons = new List<DecorationButton>(), wire: false);
+                catalog = Book();
+                graduation = Onboarding<GraduationStepRules>(8, (g, m) => { g.graduationOnboardingManager = m; g.CatalogCanvas = catalog; g.DecorateButton = decorate; g.CatalogSectionId = "ext_roof"; });
+            }, p =>
+            {
+                p.ReadOnlyData["CottageOnboardingStepNumber"] = "14";
+                p.ReadOnlyData["PlayerFixStatus"] = "{\"CottageInterior\":true}";
+            });
+            EngineHost.RunFrame();
+            Assert.False(catalogButton.gameObject.activeSelf || decorate.gameObject.activeSelf || swap.activeOnFixComplete[0].activeSelf);
+            mode.onClick.Invoke();
+            door.onClick();
+            fixer.fixDialog.onBuyButtonClicked();
+            Assert.True(EngineHost.RunUntil(() => !mode));
+
+            Assert.True(SaveData.fixStatus.Cottage && SaveData.fixStatus.CottageExterior);
+            Assert.Contains("\"Cottage\":true", Server.ReadOnlyData["PlayerFixStatus"]);
+            Assert.Contains(Server.Inventory, i => i.ItemId == "ext_roof_2");
+            var equipped = JSONUtils.FromJSON(Server.ReadOnlyData["EquippedDecorations"]);
+            Assert.Equal(("ext_door_1", "ext_roof_2", "int_window_2"), (equipped["ext_door"], equipped["ext_roof"], equipped["int_window"]));
+            Assert.True(catalogButton.gameObject.activeSelf && decorate.gameObject.activeSelf);
+            Assert.True(swap.activeOnFixComplete[0].activeSelf && !swap.activeOnFixIncomplete[0].activeSelf);
+
+            Assert.Equal(0, Step(graduation));
+            for (int i = 0; i < 3; i++) graduation.NextStep();
+            Assert.True(catalog.catalogUI.catalogBookGameObject.activeSelf);
+            for (int i = 0; i < 3; i++) graduation.NextStep();
+            Assert.False(catalog.catalogUI.catalogBookGameObject.activeSelf);
+            Assert.True(decorating.decorationMode);
+            Assert.True(EngineHost.RunUntil(() => SaveData.userInventory.Any(i => i.ItemId == "int_window_2")));
+            Assert.Empty(EngineHost.exceptions);
         }
     }
 }
