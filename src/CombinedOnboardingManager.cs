@@ -122,8 +122,8 @@ public class CombinedOnboardingManager : MonoBehaviour
         ScreenSpaceOnboardingCanvas.gameObject.SetActive(true);
         WorldOnboardingCanvas.gameObject.SetActive(true);
 
-        ScreenSpaceOnboardingSteps[specificStep].gameObject.SetActive(true);
-        WorldOnboardingSteps[specificStep].gameObject.SetActive(true);
+        // A step rule seeks back from the step just opened, so that step is hidden here.
+        GoToStep(specificStep);
 
         currentStep = specificStep;
         // special rule if the user visits or revisits the onboarding

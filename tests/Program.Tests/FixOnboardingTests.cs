@@ -107,14 +107,25 @@ namespace Program.Tests
             var m = Make<CombinedOnboardingManager>(o =>
             {
                 o.IsGeneralOnboarding = general;
-                o.ScreenSpaceOnboardingSteps = Enumerable.Range(0, steps).Select(i => new GameObject("step " + i).AddComponent<OnboardingStep>()).ToList();
-                o.WorldOnboardingSteps = Enumerable.Range(0, steps).Select(i => new GameObject("world " + i).AddComponent<OnboardingStep>()).ToList();
+                o.ScreenSpaceOnboardingSteps = Enumerable.Range(0, steps).Select(i => Hidden<OnboardingStep>("step " + i)).ToList();
+                o.WorldOnboardingSteps = Enumerable.Range(0, steps).Select(i => Hidden<OnboardingStep>("world " + i)).ToList();
             });
             m.StepRuleClass = Build<R>(r => setup(r, m));
             return m;
         }
 
-        static int Step(CombinedOnboardingManager m) => m.ScreenSpaceOnboardingSteps.FindIndex(s => s.gameObject.activeSelf);
+        static T Hidden<T>(string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.SetActive(false);
+            return go.AddComponent<T>();
+        }
+
+        /// <summary>The steps on show: the screen-space ones, each checked against its world twin.</summary>
+        static int[] Shown(CombinedOnboardingManager m) => Enumerable.Range(0, m.ScreenSpaceOnboardingSteps.Count)
+            .Where(i => m.ScreenSpaceOnboardingSteps[i].gameObject.activeSelf && m.WorldOnboardingSteps[i].gameObject.activeSelf).ToArray();
+
+        static int Step(CombinedOnboardingManager m) => Assert.Single(Shown(m));
 
         static T Page<T>(Action<T> setup = null) where T : CatalogPage =>
             Make<T>(p => { p.rectTransform = p.gameObject.AddComponent<RectTransform>(); setup?.Invoke(p); });
@@ -223,6 +234,44 @@ namespace Program.Tests
             Assert.False(catalog.catalogUI.catalogBookGameObject.activeSelf);
             Assert.True(decorating.decorationMode);
             Assert.True(EngineHost.RunUntil(() => SaveData.userInventory.Any(i => i.ItemId == "int_window_2")));
+            Assert.Empty(EngineHost.exceptions);
+        }
+    
+
+        [Fact]
+        public void ExteriorOnboardingResumesAutoFixesTheDoorRewardsTheFirstRunAndCompletes()
+        {
+            FixManager fixer = null; CombinedOnboardingManager tour = null; ExteriorStepRules rules = null;
+            LoadScene("HomeExterior", () =>
+            {
+                var door = FixButton("ext_door_1");
+                fixer = Fixing(door);
+                tour = Onboarding<ExteriorStepRules>(14, (r, m) =>
+                {
+                    (r.exteriorOnboardingManager, r.DoorFixButton, r.FirstRunFlag) = (m, door, "HomeExteriorFirstRun");
+                    r.FirstRunPanelCurrencyUI = new GameObject("reward").AddComponent<TMPro.TextMeshProUGUI>();
+                }, general: true);
+                rules = (ExteriorStepRules)tour.StepRuleClass;
+            }, p => p.ReadOnlyData["CottageOnboardingStepNumber"] = "2");
+            EngineHost.RunFrame();
+            Assert.Equal(0, Step(tour));                       // a fix step can't resume: back to the first hotspot
+            Assert.False(rules.doorSceneNav.gameObject.activeSelf);
+            tour.NextStep(); tour.PrevStep();
+            Assert.Equal(0, Step(tour));
+            for (int i = 0; i < 4; i++) tour.NextStep();
+            Assert.True(fixer.fixDialog.gameObject.activeSelf);
+            fixer.fixDialog.onBuyButtonClicked();
+            Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData.GetValueOrDefault("CottageOnboardingStepNumber") == "5"));
+            Assert.Equal(5, Step(tour));
+            Assert.True(rules.doorSceneNav.gameObject.activeSelf && rules.DoorGlow.gameObject.activeSelf);
+
+            for (int i = 5; i < 13; i++) tour.NextStep();
+            Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData.ContainsKey("CottageFirstRunFlags")));
+            Assert.Contains("HomeExteriorFirstRun", Server.ReadOnlyData["CottageFirstRunFlags"]);
+            Assert.Equal(450, SaveData.fentetiaCoins);
+            tour.NextStep();
+            Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData["CottageOnboardingStepNumber"] == "14"));
+            Assert.False(SaveData.tutorialActive || tour.OnboardingInProgress() || tour.ScreenSpaceOnboardingCanvas.gameObject.activeSelf);
             Assert.Empty(EngineHost.exceptions);
         }
     }
