@@ -6,6 +6,7 @@ using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.AddressableAssets;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -272,6 +273,48 @@ namespace Program.Tests
             tour.NextStep();
             Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData["CottageOnboardingStepNumber"] == "14"));
             Assert.False(SaveData.tutorialActive || tour.OnboardingInProgress() || tour.ScreenSpaceOnboardingCanvas.gameObject.activeSelf);
+            Assert.Empty(EngineHost.exceptions);
+        }
+    
+
+        /// <summary>A tap (press, then release a frame later) on a point of the world, through the main camera.</summary>
+        static void Tap(Vector3 world)
+        {
+            var v = Camera.main.WorldToViewportPoint(world);
+            Input.mousePosition = new Vector3(v.x * Screen.width, v.y * Screen.height, 0);
+            Input.SetMouseButton(0, true);
+            EngineHost.RunFrame();
+            Input.SetMouseButton(0, false);
+            EngineHost.RunFrame();
+        }
+
+        [Fact]
+        public void SceneNavigationGoesThroughTheLoaderUnlessAPopupLocksIt()
+        {
+            var (_, popups, _) = Persistent();
+            SceneManager.SetBuildScenes("HomeExterior", "HomeInterior_Art", "WritingDesk");
+            Make<EventSystem>();
+            Make<Camera>();
+            Make<SceneNavCollider>(n => { n.sceneToNavigateTo = "HomeInterior_Art"; n.gameObject.AddComponent<BoxCollider2D>(); n.transform.position = new Vector3(2, 1, 0); });
+            Button home = null, back = null;
+            SceneManager.sceneBuilders["HomeInterior_Art"] = () => { Make<Camera>(); home = WithIcon(Make<HomeButton>()); };
+            SceneManager.sceneBuilders["HomeExterior"] = () => back = WithIcon(Make<BackToInteriorButton>());
+            EngineHost.RunFrame();
+
+            popups.modalPopup.OpenSimpleWindow("Hello", "Ok");
+            Tap(new Vector3(2, 1, 0));
+            EngineHost.RunFrames(60);
+            Assert.Empty(SceneManager.loadedSceneNames);
+            popups.modalPopup.button.onClick.Invoke();
+            Tap(new Vector3(2, 1, 0));
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "HomeInterior_Art" && home));
+            EngineHost.RunFrame();
+            home.onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "HomeExterior" && back));
+            EngineHost.RunFrame();
+            back.onClick.Invoke();
+            EngineHost.RunFrame();
+            Assert.Equal(new[] { "HomeInterior_Art", "HomeExterior", "HomeInterior_Art" }, SceneManager.loadedSceneNames);
             Assert.Empty(EngineHost.exceptions);
         }
     }

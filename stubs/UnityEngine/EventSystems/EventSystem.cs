@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.EventSystems: the current EventSystem, pointer data, and a raycast
-// that finds the UI graphics and 2D colliders under a screen position.
+// that finds the UI graphics under a screen position, and the 2D colliders under it when the main
+// camera holds a Physics2DRaycaster.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -32,6 +33,9 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { }
     public interface IEndDragHandler : IEventSystemHandler { }
 
+    /// <summary>On a camera, lets the event system's raycasts see the 2D colliders.</summary>
+    public class Physics2DRaycaster : UIBehaviour { }
+
     public class EventSystem : UIBehaviour
     {
         static EventSystem _current;
@@ -44,8 +48,8 @@ namespace UnityEngine.EventSystems
 
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) => currentSelectedGameObject = selected;
 
-        /// <summary>UI graphics that take raycasts and contain the position (screen space), then the
-        /// 2D colliders under it seen through the main camera, nearest first.</summary>
+        /// <summary>UI graphics that take raycasts and contain the position (screen space), then, if the
+        /// main camera has a Physics2DRaycaster, the 2D colliders under it, nearest first.</summary>
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             Vector2 p = eventData.position;
@@ -57,7 +61,7 @@ namespace UnityEngine.EventSystems
                 if (p.x >= c.x - w && p.x <= c.x + w && p.y >= c.y - h && p.y <= c.y + h)
                     raycastResults.Add(new RaycastResult { gameObject = g.gameObject });
             }
-            if (Camera.main == null) return;
+            if (Camera.main == null || Camera.main.GetComponent<Physics2DRaycaster>() == null) return;
             Vector2 world = Camera.main.ScreenToWorldPoint(new Vector3(p.x, p.y, 0));
             foreach (var hit in Physics2D.RaycastAll(world, Vector2.zero).OrderBy(h => h.collider.transform.position.z))
                 raycastResults.Add(new RaycastResult { gameObject = hit.collider.gameObject });
