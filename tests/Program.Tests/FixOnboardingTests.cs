@@ -317,5 +317,44 @@ namespace Program.Tests
             Assert.Equal(new[] { "HomeInterior_Art", "HomeExterior", "HomeInterior_Art" }, SceneManager.loadedSceneNames);
             Assert.Empty(EngineHost.exceptions);
         }
+    
+
+        [Fact]
+        public void CameraScrollsToTargetsFollowsDragsAndKeysAndKeepsToItsBounds()
+        {
+            Make<EventSystem>();
+            var view = Make<ScrollingSceneCamera>(c =>
+            {
+                c.gameObject.AddComponent<Camera>();
+                (c.worldBoundsX, c.worldMaximumBoundsX) = (new Vector2(-10, 10), new Vector2(-12, 12));   // camera x within ±1.11, at most ±3.11
+                c.worldBoundsY = c.worldMaximumBoundsY = new Vector2(5, -5);
+            });
+            view.ScrollTo(new Vector3(-1, 0, 0), 0.35f, ScrollingSceneCamera.ScrollType.EaseOut);
+            EngineHost.RunFrames(3);
+            Assert.True(view.ScrollingToAnimationActive && view.transform.position.x is < 0 and > -1);
+            Assert.True(EngineHost.RunUntil(() => !view.ScrollingToAnimationActive));
+            Assert.Equal(-1f, view.transform.position.x);
+
+            Input.mousePosition = new Vector3(960, 540, 0);
+            Input.SetMouseButton(0, true);
+            EngineHost.RunFrame();
+            Input.mousePosition = new Vector3(1056, 540, 0);                // a twentieth of the screen to the right
+            EngineHost.RunFrame();
+            Assert.Equal(-1f - 16f / 9f * 10f / 20f, view.transform.position.x, 3);
+            Input.mousePosition = new Vector3(1920, 540, 0);
+            EngineHost.RunFrame();
+            Assert.Equal(-3.11f, view.transform.position.x, 2);             // held at the hard bound
+            Input.SetMouseButton(0, false);
+            EngineHost.RunFrames(60);
+            Assert.Equal(-1.11f, view.transform.position.x, 2);             // eased back to the soft bound
+
+            Input.SetKey(KeyCode.RightArrow, true);
+            EngineHost.RunFrames(60);
+            Assert.Equal(1.61f, view.transform.position.x, 2);              // pushed into the bleed against the pull back
+            Input.SetKey(KeyCode.RightArrow, false);
+            EngineHost.RunFrames(60);
+            Assert.Equal(1.11f, view.transform.position.x, 2);
+            Assert.Equal(0f, view.transform.position.y);
+        }
     }
 }
