@@ -33,6 +33,7 @@ namespace Program.Tests
             SceneManager.SetBuildScenes(scene);
             SceneManager.sceneBuilders[scene] = () =>
             {
+                Make<EventSystem>();
                 cam = Make<ScrollingSceneCamera>(c =>
                 {
                     c.gameObject.AddComponent<Camera>();
@@ -355,6 +356,89 @@ namespace Program.Tests
             EngineHost.RunFrames(60);
             Assert.Equal(1.11f, view.transform.position.x, 2);
             Assert.Equal(0f, view.transform.position.y);
+        }
+    
+
+        /// <summary>An easter egg as the interior holds it: a collider at a point, on a layer, with its tag.</summary>
+        static T Egg<T>(float x, float y, string tag, int layer, Action<T> setup = null) where T : Component => Make<T>(e =>
+        {
+            e.gameObject.AddComponent<BoxCollider2D>();
+            (e.transform.position, e.gameObject.tag, e.gameObject.layer) = (new Vector3(x, y, 0), tag, layer);
+            setup?.Invoke(e);
+        });
+
+        [Fact]
+        public void EasterEggsPlayOnTapOnTheTopLayerUnlessNavigationIsLocked()
+        {
+            var (_, popups, _) = Persistent();
+            SaveData.ownedDecorations = new Dictionary<string, List<string>>();
+            Make<EventSystem>(); Make<Camera>(); Make<EasterEggInteraction>();
+            var fire = Egg<int_Fireplace>(-3, 0, "InteriorToggleEE", 1);
+            var lamp = Egg<int_LampOnOff>(3, 0, "InteriorToggleEE", 5);
+            Egg<BoxCollider2D>(3, 0, "Untagged", 0);                     // the wall behind the lamp
+            var cat = Egg<EE_ClickToPlay>(0, 2, "InteriorClickToPlayEE", 1);
+            var clock = Egg<int_EasterEggPlaySWF>(0, -2, "InteriorClickToPlayEE", 1, c => c.gameObject.AddComponent<SwfClip>());
+            clock.gameObject.AddComponent<SwfClipController>();
+            EngineHost.RunFrame();
+
+            Tap(new Vector3(3, 0, 0));
+            Tap(new Vector3(0, 2, 0));
+            Tap(new Vector3(0, -2, 0));
+            Tap(new Vector3(-3, 0, 0));
+            Assert.True(lamp.lightOn && lamp.lightObject.activeSelf);
+            Assert.Equal(new[] { "PlayEE" }, cat.myAnimator.triggers);
+            Assert.True(cat.myAnimator.GetBool("IsPlaying"));
+            Assert.True(clock.GetComponent<SwfClipController>().isPlaying);
+            Assert.True(fire.isActive);                                   // the fireplace only works once mended
+
+            SaveData.ownedDecorations["int_fireplace"] = new List<string> { "int_fireplace_1" };
+            Tap(new Vector3(-3, 0, 0));
+            Tap(new Vector3(0, 2, 0));
+            Assert.False(fire.isActive);
+            Assert.True(EngineHost.RunUntil(() => fire.flames.color.a == 0f && fire.glow.color.a == 0f));
+            Assert.Single(cat.myAnimator.triggers);                       // no replay while it plays
+
+            popups.modalPopup.OpenSimpleWindow("Hello", "Ok");
+            Tap(new Vector3(3, 0, 0));
+            Assert.True(lamp.lightOn);
+            popups.modalPopup.button.onClick.Invoke();
+            Tap(new Vector3(3, 0, 0));
+            Assert.False(lamp.lightOn || lamp.lightObject.activeSelf);
+            Assert.Empty(EngineHost.exceptions);
+        }
+    
+
+        [Fact]
+        public void GardenOnboardingKeepsItsOwnStepWaitsForCoinsThenFixesTheFrontage()
+        {
+            FixManager fixer = null; CombinedOnboardingManager tour = null; GardenStepRules rules = null;
+            LoadScene("SummerGarden", () =>
+            {
+                var (table, frontage) = (FixButton("gdn_table_1"), FixButton("gdn_fgcenter_1"));
+                fixer = Fixing(table, frontage);
+                tour = Onboarding<GardenStepRules>(10, (r, m) =>
+                    (r.gardenOnboardingManager, r.TableFixButton, r.GardenFrontageFixButton, r.FirstRunFlag) = (m, table, frontage, "GardenFirstRun"));
+                rules = (GardenStepRules)tour.StepRuleClass;
+            }, p => { p.ReadOnlyData["GardenOnboardingStepNumber"] = "4"; p.ReadOnlyData["CottageOnboardingStepNumber"] = "14"; p.VirtualCurrency["CC"] = 100; });
+            EngineHost.RunFrame();
+            Assert.Equal(4, Step(tour));
+            Assert.StartsWith("This is starting", rules.GardenCurrencyDynamicStepText.text);
+            tour.NextStep();
+            Assert.True(rules.NotEnoughFundsModal.activeSelf && rules.PuzzleGlow.gameObject.activeSelf);
+            Assert.Equal((4, 14), (SaveData.gardenOnboardingStepNumber, SaveData.onboardingStepNumber));
+
+            Server.VirtualCurrency["CC"] = SaveData.fentetiaCoins = 500;
+            tour.PrevStep(); tour.NextStep();
+            Assert.True(fixer.fixDialog.gameObject.activeSelf);
+            fixer.fixDialog.onBuyButtonClicked();
+            Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData["GardenOnboardingStepNumber"] == "6"));
+            Assert.Equal(6, Step(tour));
+            for (int i = 6; i < 10; i++) tour.NextStep();
+            Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData["GardenOnboardingStepNumber"] == "10"));
+            Assert.Contains("GardenFirstRun", Server.ReadOnlyData["CottageFirstRunFlags"]);
+            Assert.Equal("14", Server.ReadOnlyData["CottageOnboardingStepNumber"]);
+            Assert.False(SaveData.gardentutorialActive || tour.OnboardingInProgress());
+            Assert.Empty(EngineHost.exceptions);
         }
     }
 }
