@@ -249,7 +249,7 @@ namespace Program.Tests
         [Fact]
         public void ADraggedCardDropsOnALegalStackAndOtherwiseGoesBackAndUndoCountsAsAMove()
         {
-            Make<Camera>().transform.position = new Vector3(4, -2, -10);
+            Make<Camera>(c => c.gameObject.AddComponent<Physics2DRaycaster>()).transform.position = new Vector3(4, -2, -10);
             Make<EventSystem>();
             var cards = Make<DragDropCardsComponent>();
             var sol = Board<KlondikeSolitaireComponent>("Games/Klondike");
