@@ -138,7 +138,8 @@ namespace UnityEngine
         public static void RunFrame()
         {
             SceneManager.ApplyPendingLoad();
-            while (posted.TryDequeue(out var action))
+            // Only what was posted before this frame runs now; what it posts waits for the next frame.
+            for (int n = posted.Count; n > 0 && posted.TryDequeue(out var action); n--)
             {
                 try { action(); } catch (Exception ex) { Debug.LogException(ex); }
             }
