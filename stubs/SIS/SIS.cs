@@ -52,6 +52,13 @@ namespace SIS
             EngineHost.Post(() => purchaseFailedEvent?.Invoke(productId));
         }
 
+        /// <summary>What a restore button calls: the store restores what it already reports purchased
+        /// and answers on the next frame that the restore finished.</summary>
+        public static void RestoreTransactions()
+        {
+            EngineHost.Post(() => restoreTransactionsFinishedEvent?.Invoke(true));
+        }
+
         /// <summary>TEST ONLY: the store reports the product purchased. Nothing in the game calls it.</summary>
         public static void SimulatePurchase(string productId)
         {

@@ -18,12 +18,12 @@ namespace Program.Tests
 {
     public class PortalTests : EngineTest
     {
-        const string GardenProduct = "com.alverio.cottage.garden.general.products.3526010";
         const string Key = "garden_entitlement_key";
+        const string Throttle = "GreetingCardBonusCheckTimeoutTimestamp";
 
         Portal portal;
-        IAP iap;
         PurchaseExpansionMobileModal mobile;
+        RestoreTransactionsModal restore;
 
         static void Set(object o, string field, object value) =>
             o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
@@ -31,16 +31,15 @@ namespace Program.Tests
             (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
 
         /// <summary>A logged-in player, the store prefab and the portal scene: IAP with the mobile
-        /// purchase modal (inactive until shown), the portal and its expansion buttons.</summary>
-        void PortalScene(string lastEntered = null)
+        /// purchase and restore modals (inactive until shown), the portal and its expansion buttons.</summary>
+        void PortalScene(string lastEntered = null, System.Action<Portal> setup = null)
         {
             Persistent();
             if (lastEntered != null) PlayerPrefs.SetString("LastEnteredExpansion", lastEntered);
             PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "player", CreateAccount = true }, null, null);
             EngineHost.RunFrame();
             SaveData.userInventory = new List<ItemInstance>();
-            var store = Make<IAPManager>(m => m.products.Add(new IAPProduct { ID = GardenProduct, localizedPriceString = "$4.99" }));
-            store.Initialize();
+            var iap = Make<IAP>();
             mobile = Make<PurchaseExpansionMobileModal>(m =>
             {
                 Set(m, "expansion", Expansion.Garden);
@@ -51,19 +50,23 @@ namespace Program.Tests
                 var pick = shop.gameObject.AddComponent<BuyExpansionIAPButton>();
                 Set(pick, "shopItem", shop);
                 Set(pick, "generalProductID", GardenProduct);
-                Set(pick, "eurProductID", "garden.eur");
             });
             mobile.gameObject.SetActive(false);
-            iap = Make<IAP>(i => i.mobileFlowParent = mobile.gameObject);
+            restore = Make<RestoreTransactionsModal>();
+            restore.gameObject.SetActive(false);
+            (iap.mobileFlowParent, iap.restoreTransactionsModal) = (mobile.gameObject, restore.gameObject);
+            Make<IAPManager>(m => m.products.Add(new IAPProduct { ID = GardenProduct, localizedPriceString = "$4.99" })).Initialize();
             portal = Make<Portal>(p =>
             {
                 p.cottageAssetLabelReference = new AssetLabelReference { labelString = "cottage" };
                 p.gardenAssetLabelReference = new AssetLabelReference { labelString = "garden" };
                 p.gameObject.AddComponent<PortalExpansionSwitchSettings>().animationDuration = 0.5f;
+                setup?.Invoke(p);
             });
             Make<ExpansionButtons>(null, portal.transform);
         }
 
+        static string GardenProduct => IAP.Instance.GetExpansionItemId(Expansion.Garden);
         Button Thumb(string name) => Get<Button>(portal.GetComponentInChildren<ExpansionButtons>(), name);
         bool Loaded(string scene) => EngineHost.RunUntil(() => SceneManager.loadedSceneNames.Contains(scene));
         bool HasKey => PlayFabServer.Player("player").Inventory.Any(i => i.ItemId == Key);
@@ -112,6 +115,99 @@ namespace Program.Tests
             Assert.False(portal.BuyExpansionButton.gameObject.activeSelf);
             portal.EnterSceneButton.onClick.Invoke();
             Assert.True(Loaded("SummerGarden"));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void DesktopModalOpensTheWebShopAndChecksTheInventory()
+        {
+            PortalScene();
+            var desktop = Make<PurchaseExpansionDesktopModal>(m => Set(m, "expansion", Expansion.Garden));
+            EngineHost.RunFrame();
+            bool Showing(string state) => Get<GameObject>(desktop, state).activeSelf;
+            Assert.True(Showing("purchaseStateParent"));
+            desktop.OnPurchaseExpansionButtonClicked();
+            Assert.EndsWith("/summergarden", Application.openedURLs.Single());
+            desktop.OnCheckPurchaseClicked();
+            Assert.True(EngineHost.RunUntil(() => Showing("purchaseFailedStateParent")));
+            desktop.OnRetryClicked();
+            Assert.True(Showing("purchaseStateParent") && !Showing("purchaseFailedStateParent"));
+            desktop.OnActivatePurchaseClicked();
+            Assert.True(EngineHost.RunUntil(() => Showing("delayedPurchaseStateParent")));
+            desktop.OnCustomerServiceButtonClicked();
+            Assert.EndsWith("/faq", Application.openedURLs.Last());
+            Assert.DoesNotContain("SummerGarden", SceneManager.loadedSceneNames);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void RestoringPurchasesGrantsTheKeyOnlyForWhatTheStoreReports()
+        {
+            PortalScene();
+            EngineHost.RunFrames(2);
+            var label = Get<GameObject>(portal.GetComponentInChildren<ExpansionButtons>(), "gardenPurchasedLabel");
+            label.SetActive(false);
+            IAPManager.RestoreTransactions();
+            EngineHost.RunFrames(80);
+            Assert.True(restore.gameObject.activeSelf);
+            Assert.False(HasKey || label.activeSelf);
+
+            IAPManager.SimulatePurchase(GardenProduct);
+            EngineHost.RunFrames(80);
+            Assert.False(HasKey || label.activeSelf);
+            IAPManager.RestoreTransactions();
+            EngineHost.RunFrames(80);
+            Assert.True(HasKey && label.activeSelf);
+            Assert.Equal(1f, Get<CanvasGroup>(restore, "cg").alpha);
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task GreetingCardBonusAsksTheCardServiceThenTheCloudScriptAndThrottles()
+        {
+            var cards = StartCardService();
+            var user = cards.AddUser("ann@example.com", "Secret123", "Ann", "Lee");
+            var reply = await new System.Net.Http.HttpClient().PostAsync(cards.BaseUrl + "/oauth?client_id=c",
+                new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = user.Email, ["password"] = user.Password }));
+            PlayerPrefs.SetString("OauthToken", Newtonsoft.Json.Linq.JObject.Parse(await reply.Content.ReadAsStringAsync())["access_token"].ToString());
+            PlayerPrefs.SetString("CustomID", user.CustomId);
+            PlayFabSettings.TitleId = LoginConfig.StageTitleID;
+            PortalScene();
+            var data = PlayFabServer.Player("player").ReadOnlyData;
+            Assert.True(EngineHost.RunUntil(() => PlayerPrefs.HasKey(Throttle)));
+            Assert.Equal(user.Id.ToString(), data["JanusUserID"]);
+            Assert.Equal(user.Id.ToString(), PlayerPrefs.GetString("JANUSUserID"));
+
+            data.Clear();
+            portal.StartCoroutine(PortalECardCheck.GreetingCardBonusCheck());
+            EngineHost.RunFrames(10);
+            Assert.Empty(data);
+            PlayerPrefs.SetString(Throttle, System.DateTime.Now.AddMinutes(-1).ToString());
+            portal.StartCoroutine(PortalECardCheck.GreetingCardBonusCheck());
+            Assert.True(EngineHost.RunUntil(() => data.ContainsKey("JanusUserID")));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
+        public void AnonymousHandheldPlayerGetsTheSignUpButtonAndPortalButtonReturns()
+        {
+            SystemInfo.deviceType = DeviceType.Handheld;
+            PlayerPrefs.SetInt("SignedInWithDeviceID", 1);
+            PortalScene(null, p =>
+            {
+                p.SignUpButton.gameObject.SetActive(false);
+                p.SignUpPanel.SetActive(false);
+                p.SignUpButton.onClick.AddListener(p.SignUp);
+            });
+            EngineHost.RunFrame();
+            Assert.True(portal.SignUpButton.gameObject.activeSelf);
+            portal.SignUpButton.onClick.Invoke();
+            Assert.True(portal.SignUpPanel.activeSelf);
+
+            var back = Make<Button>(b => b.gameObject.AddComponent<PortalButton>());
+            EngineHost.RunFrame();
+            back.onClick.Invoke();
+            Assert.True(Loaded("Portal"));
             Assert.Empty(EngineHost.exceptions);
         }
     }
