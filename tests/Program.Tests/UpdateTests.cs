@@ -96,6 +96,7 @@ namespace Program.Tests
             s.patcherFullExe = "Patcher/Patcher.x86";
             u.windowsUpdateOperatorSettings = s;
             u.nextSceneAfterUpdate = "LoginScene";
+            u.downloadTimeOutTime = 60f; // frames run faster than real time here
         });
 
         bool LoggedIn() => SceneManager.loadedSceneNames.Contains("LoginScene");
