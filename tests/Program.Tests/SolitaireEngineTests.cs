@@ -161,6 +161,7 @@ namespace Program.Tests
             SolitaireComponent.solitaireName = SolitaireGame.TRIPEAKS;
             var game = Game<TripeaksSolGame>("Games/TriPeaks/TriPeaks");
             Lay(game, (18, "6C"), (19, "8D"), (28, "KS"), (29, "5H"));
+            game.comboBonusCardLocations.Clear(); // no random bonus card on this board
             Assert.Same(game.stacks[18], Assert.Single(game.solver.FindMoves()).fromStack);
             Assert.True(game.AutoPlayToFoundation(game.stacks[18]));
             Assert.Equal((1, 1), (game.score, game.combo));
