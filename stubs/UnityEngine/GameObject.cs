@@ -95,6 +95,13 @@ namespace UnityEngine
                 if (GetComponent(req.m_Type0) == null && !req.m_Type0.IsAbstract) AddComponent(req.m_Type0);
             var c = (Component)Activator.CreateInstance(type);
             c._gameObject = this;
+            // As Unity's serializer does, serialized fields of event or [Serializable] class type are never null.
+            for (var t = type; t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+                foreach (var f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+                    if (f.GetValue(c) == null && Cloner.Serialized(f) && !f.FieldType.IsAbstract && f.FieldType.GetConstructor(Type.EmptyTypes) != null
+                        && !typeof(System.Collections.IDictionary).IsAssignableFrom(f.FieldType)
+                        && (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) || f.FieldType.IsDefined(typeof(SerializableAttribute), false)))
+                        f.SetValue(c, Activator.CreateInstance(f.FieldType));
             components.Add(c);
             return c;
         }
