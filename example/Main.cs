@@ -11,8 +11,8 @@ static class Host
         SceneManager.SetBuildScenes("Preload", "SplashScreen", "UpdateScene", "LoginScene", "Portal", "HomeExterior", "HomeInterior_Art", "SummerGarden", "WritingDesk", "DebugScene", "TriPeaks");
         SceneManager.sceneBuilders["SplashScreen"] = () => new GameObject("SplashScreen").AddComponent<SplashScreen>();
         EngineHost.RunInitializeOnLoadMethods(typeof(PreloadManager).Assembly);
-        SceneManager.LoadScene("Preload");
         SceneManager.sceneBuilders["Preload"] = () => new GameObject("Preload").AddComponent<PreloadManager>();
+        SceneManager.LoadScene("Preload");
         float seconds = args.Length > 0 ? float.Parse(args[0]) : 5f;
         while (Time.time < seconds) EngineHost.RunFrame();
     }
