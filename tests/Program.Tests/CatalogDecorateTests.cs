@@ -33,9 +33,8 @@ namespace Program.Tests
         void Enter(string scene, Action build, Action<PlayFabPlayer> setup, bool sceneDependentLoad = false)
         {
             loader = Persistent().loader;
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "p", CreateAccount = true }, null, null);
+            player = LoggedIn("p");
             EngineHost.RunFrame();
-            player = PlayFabServer.Player("p");
             player.ReadOnlyData["PlayerFixStatus"] = "{\"Cottage\":true}";
             setup(player);
             SceneManager.sceneBuilders[scene] = build;

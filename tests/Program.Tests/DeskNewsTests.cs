@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Reflection;
 using System.Text.Json;
 using CardService;
 using Cottage.UI;
@@ -20,9 +19,9 @@ namespace Program.Tests
         static PlayFabPlayer SignIn(string customId = "reader")
         {
             SaveData.fentetiaCoins = 0;
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = customId, CreateAccount = true }, null, null);
+            var player = LoggedIn(customId);
             EngineHost.RunFrame();
-            return PlayFabServer.Player(customId);
+            return player;
         }
 
         // A member: the card-service token kept where the login keeps it, and the same player in PlayFab.
@@ -114,7 +113,7 @@ namespace Program.Tests
         {
             var content = new GameObject("newsListContent").transform;
             content.SetParent(m.transform.Find("newsList"));
-            typeof(NotificationCenterModal).GetField("newsListContent", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m, content);
+            Set(m, "newsListContent", content);
         });
 
         [Fact]

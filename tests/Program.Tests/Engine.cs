@@ -5,6 +5,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using CardService;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -81,11 +83,7 @@ namespace Program.Tests
         /// card-service URLs at it (stage and production alike).</summary>
         protected CardServiceServer StartCardService()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            cards = new CardServiceServer(port);
+            cards = new CardServiceServer(FreePort());
             cards.Start();
             LoginConfig.stageLoginRequest = LoginConfig.productionLoginRequest = cards.BaseUrl + "/oauth?client_id=";
             LoginConfig.stageRegisterRequest = LoginConfig.productionRegisterRequest = cards.BaseUrl + "/register?client_id=";
@@ -94,6 +92,34 @@ namespace Program.Tests
             return cards;
         }
         CardServiceServer cards;
+
+        /// <summary>A port of 127.0.0.1 that nothing listens on.</summary>
+        protected static int FreePort()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            return port;
+        }
+
+        /// <summary>A player of the PlayFab stand-in, made by the login a first start does; its
+        /// (empty) callbacks come at the next frame.</summary>
+        protected static PlayFabPlayer LoggedIn(string customId)
+        {
+            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = customId, CreateAccount = true }, null, null);
+            return PlayFabServer.Player(customId);
+        }
+
+        /// <summary>Sets or reads an inspector field, private or inherited ones too, as the scene does.</summary>
+        protected static void Set(object o, string field, object value) => FieldOf(o, field).SetValue(o, value);
+        protected static T Get<T>(object o, string field) => (T)FieldOf(o, field).GetValue(o);
+
+        static FieldInfo FieldOf(object o, string name)
+        {
+            for (var t = o.GetType(); ; t = t.BaseType)
+                if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+        }
 
         static GameObject Child(Component c, string name)
         {

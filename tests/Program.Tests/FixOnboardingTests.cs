@@ -27,7 +27,7 @@ namespace Program.Tests
             SaveData.ClearSaveData();
             SaveData.gardentutorialActive = true;
             Persistent();
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = Me, CreateAccount = true }, null, null);
+            LoggedIn(Me);
             EngineHost.RunFrame();
             state?.Invoke(Server);
             SceneManager.SetBuildScenes(scene);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using PlayFab;
@@ -53,8 +52,7 @@ namespace Program.Tests
 
         static string PlayFabPlayerFor(string customId)
         {
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = customId, CreateAccount = true }, null, null);
-            return PlayFabServer.Player(customId).PlayFabId;
+            return LoggedIn(customId).PlayFabId;
         }
 
         bool Loaded(int times = 1) => EngineHost.RunUntil(() => seen.Count(s => s == "onLoadingComplete") == times);
@@ -318,7 +316,7 @@ namespace Program.Tests
             bool returned = false;
             var back = new UnityEvent();
             back.AddListener(() => returned = true);
-            var menu = Make<DisplayNameMenu>(m => typeof(DisplayNameMenu).GetField("onReturnToAccountMenuAfterDelay", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m, back));
+            var menu = Make<DisplayNameMenu>(m => Set(m, "onReturnToAccountMenuAfterDelay", back));
             TMP_Text Field(string name) => menu.transform.Find(name).GetComponent<TMP_Text>();
             Assert.Equal(("Hazel", "Wren"), (Field("firstFieldText").text, Field("secondFieldText").text));
             menu.RefreshFirstField();

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;
@@ -31,7 +30,7 @@ namespace Program.Tests
                 m.audioMixer = new AudioMixer();
                 m.audioMixer.SetFloat("MusicPlayerScriptedVolumeControl", 1f); // exposed in the mixer asset
                 foreach (var (field, label) in new[] { ("cottageMusicAddressableLabel", "cottage_music"), ("cottageAmbientAddressableLabel", "cottage_ambient") })
-                    typeof(MusicPlayer).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(m, new AssetLabelReference { labelString = label });
+                    Set(m, field, new AssetLabelReference { labelString = label });
                 m.musicPlayerUI = Make<MusicPlayerUIElement>(ui =>
                 {
                     ui.selectors = Kids(ui, 3); ui.tabs = Kids(ui, 3);
@@ -122,9 +121,9 @@ namespace Program.Tests
             var effects = Make<SoundEffectsComponent>(s =>
             {
                 s.gameObject.name = "SoundEffects";
-                typeof(SoundEffectsComponent).GetField("clips", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(s, new[] { loss });
+                Set(s, "clips", new[] { loss });
             });
-            var source = (AudioSource)typeof(SoundEffectsComponent).GetField("source", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(effects);
+            var source = Get<AudioSource>(effects, "source");
             EngineHost.RunFrame();
             SoundEffectsComponent.PlayEffect(SoundEffect.Loss);
             Assert.Equal(new[] { loss }, source.oneShots);
@@ -198,9 +197,9 @@ namespace Program.Tests
         {
             SceneManager.SetBuildScenes("LoginScene", "DebugScene", "HomeExterior");
             SceneManager.sceneBuilders["DebugScene"] = () => opened(Make<DebugManager>(d => d.confirmModal.AddComponent<Text>()));
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "tester", CreateAccount = true }, null, null);
+            var player = LoggedIn("tester");
             EngineHost.RunFrame();
-            return PlayFabServer.Player("tester");
+            return player;
         }
 
         [Fact]

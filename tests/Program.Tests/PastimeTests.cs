@@ -18,13 +18,9 @@ namespace Program.Tests
             SaveData.ClearSaveData();
             typeof(UserProgress).GetField("current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Persistent();
-            bool done = false;
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "p1", CreateAccount = true }, r => done = true, e => { });
-            EngineHost.RunUntil(() => done);
+            LoggedIn("p1");
+            EngineHost.RunFrame();
         }
-
-        static T Field<T>(object o, string name) => (T)o.GetType().BaseType.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(o)
-            ?? (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
         static GameState Play(string id, int score)
         {
@@ -45,7 +41,7 @@ namespace Program.Tests
             Assert.Equal(40, PlayFabServer.Player("p1").Statistics["TenByTenHighScore"]);
             Assert.Contains("Your total is now at <b>500</b>", selector.gameOverMessage.text);
             Assert.Equal(500, SaveData.fentetiaCoins);
-            Assert.Equal("Score: 40  |  High Score: 40", Field<TMPro.TMP_Text>(selector.pointGoalModal, "scoreHighScoreText").text);
+            Assert.Equal("Score: 40  |  High Score: 40", Get<TMPro.TMP_Text>(selector.pointGoalModal, "scoreHighScoreText").text);
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -58,9 +54,9 @@ namespace Program.Tests
             var gameOver = Make<GameOverScoreText>(g => g.gameObject.AddComponent<TMPro.TextMeshProUGUI>());
             EngineHost.RunFrame();
             state.Score = 12;
-            Assert.Equal(("12", "30"), (Field<TMPro.TMP_Text>(score, "label").text, Field<TMPro.TMP_Text>(top, "label").text));
+            Assert.Equal(("12", "30"), (Get<TMPro.TMP_Text>(score, "label").text, Get<TMPro.TMP_Text>(top, "label").text));
             Play("other", 7);
-            Assert.Equal("7", Field<TMPro.TMP_Text>(score, "label").text);
+            Assert.Equal("7", Get<TMPro.TMP_Text>(score, "label").text);
             Assert.Equal("you earned 7 points!", gameOver.modalScoreText.text);
         }
 
@@ -91,9 +87,9 @@ namespace Program.Tests
         {
             var label = Make<PriceLabel>();
             label.SetPrice("theme2", new Price { value = 25, type = PriceType.Ads });
-            Assert.Equal("25", Field<Text>(label, "priceText").text);
-            Assert.True(Field<GameObject>(label, "adsIcon").activeSelf);
-            Assert.False(Field<GameObject>(label, "coinIcon").activeSelf);
+            Assert.Equal("25", Get<Text>(label, "priceText").text);
+            Assert.True(Get<GameObject>(label, "adsIcon").activeSelf);
+            Assert.False(Get<GameObject>(label, "coinIcon").activeSelf);
         }
 
         [Fact]
@@ -180,7 +176,7 @@ namespace Program.Tests
             var saved = WordGamePlayFabManager.ConvertJSONStringtoPlayfabData(PlayFabServer.Player("p1").ReadOnlyData["WordGameSaveData"]);
             Assert.Equal(new[] { "easy_0", "medium_3" }, saved.completedLevels);
             Assert.Equal(new DateTime(2026, 12, 15), saved.nextDailyPuzzleAt);
-            Assert.Equal("level 4", Field<TMPro.TMP_Text>(manager.pointGoalModal, "headerText").text);
+            Assert.Equal("level 4", Get<TMPro.TMP_Text>(manager.pointGoalModal, "headerText").text);
         }
 
         [Fact]
@@ -204,10 +200,10 @@ namespace Program.Tests
         {
             SaveData.fentetiaCoins = 500;
             var status = Make<PointGoalStatusModalManager>();
-            Assert.True(Field<GameObject>(status, "loadingCurtain").activeSelf);
-            Assert.True(EngineHost.RunUntil(() => !Field<GameObject>(status, "loadingCurtain").activeSelf));
-            Assert.Equal("500", Field<TMPro.TMP_Text>(status, "pointsText").text);
-            Assert.Equal("Play games to get started.", Field<TMPro.TMP_Text>(status, "BonusTimeText").text);
+            Assert.True(Get<GameObject>(status, "loadingCurtain").activeSelf);
+            Assert.True(EngineHost.RunUntil(() => !Get<GameObject>(status, "loadingCurtain").activeSelf));
+            Assert.Equal("500", Get<TMPro.TMP_Text>(status, "pointsText").text);
+            Assert.Equal("Play games to get started.", Get<TMPro.TMP_Text>(status, "BonusTimeText").text);
         }
 
         [Fact]

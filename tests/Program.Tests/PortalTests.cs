@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Cottage;
 using Cottage.IAP;
 using Cottage.UI;
@@ -25,18 +24,13 @@ namespace Program.Tests
         PurchaseExpansionMobileModal mobile;
         RestoreTransactionsModal restore;
 
-        static void Set(object o, string field, object value) =>
-            o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-        static T Get<T>(object o, string field) =>
-            (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-
         /// <summary>A logged-in player, the store prefab and the portal scene: IAP with the mobile
         /// purchase and restore modals (inactive until shown), the portal and its expansion buttons.</summary>
         void PortalScene(string lastEntered = null, System.Action<Portal> setup = null)
         {
             Persistent();
             if (lastEntered != null) PlayerPrefs.SetString("LastEnteredExpansion", lastEntered);
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "player", CreateAccount = true }, null, null);
+            LoggedIn("player");
             EngineHost.RunFrame();
             SaveData.userInventory = new List<ItemInstance>();
             var iap = Make<IAP>();

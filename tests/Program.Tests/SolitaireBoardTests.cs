@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using PlayFab;
 using PlayFab.ClientModels;
 using SolitaireEngine;
@@ -45,7 +44,7 @@ namespace Program.Tests
         static PointGoalGameResultModalManager LoggedInWithModal()
         {
             Persistent();
-            PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "t", CreateAccount = true }, null, null);
+            LoggedIn("t");
             EngineHost.RunFrame();
             SaveData.fentetiaCoins = 0;
             return Make<PointGoalGameResultModalManager>();
@@ -82,7 +81,7 @@ namespace Program.Tests
         {
             var modal = LoggedInWithModal();
             var sound = Make<SoundEffectsComponent>(s => s.name = "SoundEffects");
-            typeof(SoundEffectsComponent).GetField("clips", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(sound, new[] { new AudioClip() });
+            Set(sound, "clips", new[] { new AudioClip() });
             var sol = Board<KlondikeSolitaireComponent>("Games/Klondike",
                 c => c.gameObject.AddComponent<KlondikePlayFabManager>().pointGoalModal = modal);
             EngineHost.RunFrame();

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
@@ -31,10 +30,7 @@ namespace Program.Tests
             while (!File.Exists(Path.Combine(dir.FullName, "stubs/Patcher/Patcher.x86"))) dir = dir.Parent;
             File.Copy(Path.Combine(dir.FullName, "stubs/Patcher/Patcher.x86"), patcher);
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
+            url = $"http://127.0.0.1:{FreePort()}/";
             server.Prefixes.Add(url);
             server.Start();
             new Thread(() =>
