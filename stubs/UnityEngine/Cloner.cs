@@ -67,11 +67,11 @@ namespace UnityEngine
         {
             for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(object); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialized(f) || f.GetCustomAttribute<CopiedByEngine>() != null)
-                        f.SetValue(to, CopyValue(f.GetValue(from), f.FieldType, map));
+                    if (Serialized(f))
+                        f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
-        static object CopyValue(object value, Type type, Dictionary<Object, Object> map)
+        static object CopyValue(object value, Dictionary<Object, Object> map)
         {
             switch (value)
             {
@@ -80,32 +80,27 @@ namespace UnityEngine
                 case string _: return value;
             }
             var vt = value.GetType();
-            if (vt.IsPrimitive || vt.IsEnum) return value;
+            if (vt.IsValueType) return value;
             if (vt.IsArray)
             {
                 var arr = (Array)value;
                 var copy = Array.CreateInstance(vt.GetElementType(), arr.Length);
-                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), vt.GetElementType(), map), i);
+                for (int i = 0; i < arr.Length; i++) copy.SetValue(CopyValue(arr.GetValue(i), map), i);
                 return copy;
             }
             if (vt.IsGenericType && vt.GetGenericTypeDefinition() == typeof(List<>))
             {
                 var list = (IList)Activator.CreateInstance(vt);
-                foreach (var item in (IList)value) list.Add(CopyValue(item, vt.GetGenericArguments()[0], map));
+                foreach (var item in (IList)value) list.Add(CopyValue(item, map));
                 return list;
             }
-            if (vt.IsValueType || vt.GetCustomAttribute<SerializableAttribute>() != null || typeof(Events.UnityEventBase).IsAssignableFrom(vt))
+            if (vt.GetCustomAttribute<SerializableAttribute>() != null || typeof(Events.UnityEventBase).IsAssignableFrom(vt))
             {
-                object copy = vt.IsValueType ? value : Activator.CreateInstance(vt);
-                if (vt.IsValueType) return value;
+                object copy = Activator.CreateInstance(vt);
                 CopyFields(value, copy, map);
                 return copy;
             }
             return value;
         }
     }
-
-    /// <summary>Marks a stand-in's field that Unity serializes under another name, so Instantiate copies it.</summary>
-    [AttributeUsage(AttributeTargets.Field)]
-    internal sealed class CopiedByEngine : Attribute { }
 }
