@@ -48,8 +48,7 @@ namespace UnityEngine
             foreach (var mb in components.OfType<MonoBehaviour>().ToList())
             {
                 if (destroyed || !activeInHierarchy) return;
-                if (!mb.awoken) { mb.awoken = true; Messages.Call(mb, "Awake"); }
-                if (mb.enabled && !mb.destroyed && activeInHierarchy) Messages.Call(mb, "OnEnable");
+                Wake(mb);
             }
             foreach (var child in transform.children.ToList())
                 if (child.gameObject.activeSelf) child.gameObject.Activate();
@@ -69,13 +68,15 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             var c = AddComponentInternal(type);
-            if (c is MonoBehaviour mb && activeInHierarchy)
-            {
-                mb.awoken = true;
-                Messages.Call(mb, "Awake");
-                if (mb.enabled && !mb.destroyed && activeInHierarchy) Messages.Call(mb, "OnEnable");
-            }
+            if (c is MonoBehaviour mb && activeInHierarchy) Wake(mb);
             return c;
+        }
+
+        /// <summary>Awake on the first activation, then OnEnable while the behaviour is enabled.</summary>
+        void Wake(MonoBehaviour mb)
+        {
+            if (!mb.awoken) { mb.awoken = true; Messages.Call(mb, "Awake"); }
+            if (mb.enabled && !mb.destroyed && activeInHierarchy) Messages.Call(mb, "OnEnable");
         }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));

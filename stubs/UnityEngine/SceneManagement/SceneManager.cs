@@ -71,11 +71,8 @@ namespace UnityEngine.SceneManagement
         {
             var scene = new Scene { name = name, buildIndex = buildScenes.IndexOf(name) };
             if (mode == LoadSceneMode.Single)
-            {
                 foreach (var go in GameObject.live.ToList())
                     if (go.transform.parent == null && go.scene != DontDestroyOnLoadScene) Object.Destroy(go);
-                active = scene;
-            }
             Debug.Log("Scene loaded: " + name);
             loadedSceneNames.Add(name);
             var before = active;
