@@ -144,12 +144,7 @@ namespace UnityEngine
             if (destroyed) return;
             foreach (var child in transform.children.ToList()) child.gameObject.DestroyNow();
             bool active = activeInHierarchy;
-            foreach (var mb in components.OfType<MonoBehaviour>().ToList())
-            {
-                if (active && mb.awoken && mb.enabled) Messages.Call(mb, "OnDisable");
-                if (mb.awoken) Messages.Call(mb, "OnDestroy");
-                mb.StopAllCoroutines();
-            }
+            foreach (var mb in components.OfType<MonoBehaviour>().ToList()) mb.TearDown(active);
             foreach (var c in components) c.destroyed = true;
             transform.parent?.children.Remove(transform);
             destroyed = true;

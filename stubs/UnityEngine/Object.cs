@@ -75,15 +75,10 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
 
-        internal virtual void DestroyComponent()
+        internal void DestroyComponent()
         {
             if (this is Transform) { Destroy(_gameObject); return; }
-            if (this is MonoBehaviour mb)
-            {
-                if (mb.enabled && mb.awoken && _gameObject.activeInHierarchy) Messages.Call(mb, "OnDisable");
-                if (mb.awoken) Messages.Call(mb, "OnDestroy");
-                mb.StopAllCoroutines();
-            }
+            if (this is MonoBehaviour mb) mb.TearDown(_gameObject.activeInHierarchy);
             _gameObject.components.Remove(this);
             destroyed = true;
         }
@@ -140,6 +135,14 @@ namespace UnityEngine
             Messages.Call(this, methodName);
         }
         public static void print(object message) => Debug.Log(message);
+
+        /// <summary>OnDisable if it was live, OnDestroy once awoken, and its coroutines stop.</summary>
+        internal void TearDown(bool active)
+        {
+            if (active && awoken && enabled) Messages.Call(this, "OnDisable");
+            if (awoken) Messages.Call(this, "OnDestroy");
+            StopAllCoroutines();
+        }
     }
 
     /// <summary>Finds and calls the engine's message methods (Awake, Start, Update...) by name.</summary>
