@@ -9,9 +9,11 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
+        AudioClip current;
         public float pitch = 1f;
         bool playing;
+        /// <summary>As in Unity, giving the source a clip stops it.</summary>
+        public AudioClip clip { get => current; set { current = value; playing = false; } }
         /// <summary>Every clip given to PlayOneShot, in order.</summary>
         public readonly List<AudioClip> oneShots = new List<AudioClip>();
 

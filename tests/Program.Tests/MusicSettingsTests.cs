@@ -69,9 +69,12 @@ namespace Program.Tests
             EngineHost.RunFrame();
             Assert.Equal("music/track03", player.musicSource.clip.name);
             Assert.Equal(ui.selectedSprite, ui.musicTrackListContent.GetChild(2).GetComponent<MusicPlayerUITrackButton>().background.sprite);
+            ui.nextButton.onClick.Invoke();
+            EngineHost.RunFrame();
+            Assert.Equal("music/track01", player.musicSource.clip.name);
             player.musicSource.Stop(); // the track ends: the next one follows
             EngineHost.RunFrames(2);
-            Assert.Equal("music/track01", player.musicSource.clip.name);
+            Assert.Equal("music/track02", player.musicSource.clip.name);
             ui.playButton.onClick.Invoke();
             Assert.True(player.isPaused && !player.musicSource.isPlaying);
             Assert.Equal(ui.playButtonSprite, ui.playButton.GetComponent<Image>().sprite);
