@@ -72,6 +72,7 @@ public class SaveData
         puzzleCompletions = null;
         sceneFirstRunFlags?.Clear();
         fixStatus.Clear();
+        UserProgress.Clear();
     }
 
     public static bool getCurrentExpansionFixStatus()

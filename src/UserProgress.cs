@@ -26,6 +26,14 @@ public class UserProgress
         }
     }
 
+    /// <summary>
+    /// Drops the progress held in memory, as a logout deletes the prefs it was read from.
+    /// </summary>
+    public static void Clear()
+    {
+        current = null;
+    }
+
     public event Action ProgressUpdate;
 
     [SerializeField]

@@ -168,6 +168,7 @@ namespace Program.Tests
             Assert.False(menu.gameObject.activeSelf || settings.overlay.activeSelf);
 
             PlayerPrefs.SetInt("Windowed_size_width", 1280); PlayerPrefs.SetInt("Windowed_size_height", 720); PlayerPrefs.SetString("CustomID", "rosa");
+            UserProgress.Current.SetGameState("1010", new GameState { Score = 26 });
             menu.logout();
             Assert.True(settings.logoutModal.gameObject.activeSelf && PlayerPrefs.HasKey("CustomID"));
             settings.logoutModal.onConfirm();
@@ -175,6 +176,7 @@ namespace Program.Tests
             Assert.Equal("LoginScene", SceneManager.GetActiveScene().name);
             Assert.Equal((false, 1280, 720, ""), (PlayerPrefs.HasKey("CustomID"), PlayerPrefs.GetInt("Windowed_size_width"), PlayerPrefs.GetInt("Windowed_size_height"), SaveData.playFabID));
             Assert.False(menu.accountNavButton.activeSelf || menu.logoutButtons[0].interactable || music.musicSource.isPlaying);
+            Assert.Null(UserProgress.Current.GetGameState<GameState>("1010"));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using BizzyBeeGames.WordGame;
 using PlayFab;
 using PlayFab.ClientModels;
@@ -16,7 +15,6 @@ namespace Program.Tests
         public PastimeTests()
         {
             SaveData.ClearSaveData();
-            typeof(UserProgress).GetField("current", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Persistent();
             LoggedIn("p1");
             EngineHost.RunFrame();
