@@ -22,10 +22,11 @@ namespace Program.Tests
 
         Portal portal;
         PurchaseExpansionMobileModal mobile;
+        PurchaseExpansionDesktopModal desktop;
         RestoreTransactionsModal restore;
 
-        /// <summary>A logged-in player, the store prefab and the portal scene: IAP with the mobile
-        /// purchase and restore modals (inactive until shown), the portal and its expansion buttons.</summary>
+        /// <summary>A logged-in player, the store prefab and the portal scene: IAP with the mobile and
+        /// desktop purchase and restore modals (inactive until shown), the portal and its expansion buttons.</summary>
         void PortalScene(string lastEntered = null, System.Action<Portal> setup = null)
         {
             Persistent();
@@ -46,9 +47,11 @@ namespace Program.Tests
                 Set(pick, "generalProductID", GardenProduct);
             });
             mobile.gameObject.SetActive(false);
+            desktop = Make<PurchaseExpansionDesktopModal>(m => Set(m, "expansion", Expansion.Garden));
+            desktop.gameObject.SetActive(false);
             restore = Make<RestoreTransactionsModal>();
             restore.gameObject.SetActive(false);
-            (iap.mobileFlowParent, iap.restoreTransactionsModal) = (mobile.gameObject, restore.gameObject);
+            (iap.mobileFlowParent, iap.desktopFlowParent, iap.restoreTransactionsModal) = (mobile.gameObject, desktop.gameObject, restore.gameObject);
             Make<IAPManager>(m => m.products.Add(new IAPProduct { ID = GardenProduct, localizedPriceString = "$4.99" })).Initialize();
             portal = Make<Portal>(p =>
             {
@@ -64,6 +67,16 @@ namespace Program.Tests
         Button Thumb(string name) => Get<Button>(portal.GetComponentInChildren<ExpansionButtons>(), name);
         bool Loaded(string scene) => EngineHost.RunUntil(() => SceneManager.loadedSceneNames.Contains(scene));
         bool HasKey => PlayFabServer.Player("player").Inventory.Any(i => i.ItemId == Key);
+
+        /// <summary>Picks the garden in the portal and presses Buy.</summary>
+        void Buy()
+        {
+            EngineHost.RunFrames(2);
+            Thumb("garden").onClick.Invoke();
+            Assert.True(EngineHost.RunUntil(() => portal.BuyExpansionButton.gameObject.activeSelf));
+            portal.BuyExpansionButton.onClick.Invoke();
+            EngineHost.RunFrame();
+        }
 
         [Fact]
         public void PortalOpensOnLastEnteredExpansionAndEntersTheCottage()
@@ -81,15 +94,13 @@ namespace Program.Tests
             Assert.Empty(EngineHost.exceptions);
         }
 
+#if !UNITY_STANDALONE
         [Fact]
         public void MobilePurchaseFailsUnpaidAndAfterTheStoreReportsItTheKeyOpensTheGarden()
         {
             PortalScene();
-            EngineHost.RunFrames(2);
-            Thumb("garden").onClick.Invoke();
-            Assert.True(EngineHost.RunUntil(() => portal.BuyExpansionButton.gameObject.activeSelf));
-            portal.BuyExpansionButton.onClick.Invoke();
-            EngineHost.RunFrame();
+            Buy();
+            Assert.False(desktop.gameObject.activeSelf);
             var shop = Get<ShopItem2D>(mobile, "iapButton");
             Assert.Equal(GardenProduct, shop.productID);
             Assert.Equal("Continue to buy for $4.99", shop.buyButton.GetComponentInChildren<TMP_Text>(true).text);
@@ -112,14 +123,15 @@ namespace Program.Tests
             Assert.Empty(EngineHost.exceptions);
         }
 
+#else
         [Fact]
-        public void DesktopModalOpensTheWebShopAndChecksTheInventory()
+        public void DesktopBuyOpensTheWebShopModalThatChecksTheInventory()
         {
             PortalScene();
-            var desktop = Make<PurchaseExpansionDesktopModal>(m => Set(m, "expansion", Expansion.Garden));
-            EngineHost.RunFrame();
+            Buy();
             bool Showing(string state) => Get<GameObject>(desktop, state).activeSelf;
-            Assert.True(Showing("purchaseStateParent"));
+            Assert.False(mobile.gameObject.activeSelf);
+            Assert.True(desktop.gameObject.activeSelf && Showing("purchaseStateParent"));
             desktop.OnPurchaseExpansionButtonClicked();
             Assert.EndsWith("/summergarden", Application.openedURLs.Single());
             desktop.OnCheckPurchaseClicked();
@@ -133,6 +145,8 @@ namespace Program.Tests
             Assert.DoesNotContain("SummerGarden", SceneManager.loadedSceneNames);
             Assert.Empty(EngineHost.exceptions);
         }
+
+#endif
 
         [Fact]
         public void RestoringPurchasesGrantsTheKeyOnlyForWhatTheStoreReports()
