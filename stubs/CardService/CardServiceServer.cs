@@ -1,5 +1,6 @@
 // Stands in for the card service (sign-in, register, anonymous status, user details, image upload,
-// outbox): an HttpListener on 127.0.0.1 with its users kept in memory.
+// outbox): an HttpListener on 127.0.0.1 with its users kept in memory. A member's PlayFab player is made, or tied to the
+// player of a session ticket, in the PlayFab stand-in of the same process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -8,6 +9,7 @@ using System.Net;
 using System.Text;
 using System.Text.Json;
 using System.Web;
+using PlayFab;
 
 namespace CardService
 {
@@ -32,11 +34,12 @@ namespace CardService
             listener.Prefixes.Add(BaseUrl + "/");
         }
 
-        public CardUser AddUser(string email, string password, string firstName, string lastName)
+        public CardUser AddUser(string email, string password, string firstName, string lastName, string sessionTicket = null)
         {
             var user = new CardUser { Id = 386 + Users.Count, Email = email, Password = password, FirstName = firstName, LastName = lastName,
                 CustomId = Guid.NewGuid().ToString("N"), OutboxKey = Guid.NewGuid().ToString("N") };
             lock (Users) Users.Add(user);
+            PlayFabServer.LinkCustomId(user.CustomId, sessionTicket);
             return user;
         }
 
@@ -78,7 +81,7 @@ namespace CardService
                 case "POST /oauth":
                     var user = Users.FirstOrDefault(u => u.Email == F("username") && u.Password == F("password"));
                     if (user == null) { status = 403; return Error("HTTPForbidden", "Invalid email or password"); }
-                    if (F("pst") != null && user.PlayFabId == null) user.PlayFabId = F("pst").Split('-')[0];
+                    if (F("pst") != null && user.PlayFabId == null) { user.PlayFabId = F("pst").Split('-')[0]; PlayFabServer.LinkCustomId(user.CustomId, F("pst")); }
                     var token = Guid.NewGuid().ToString("N");
                     tokens[token] = user;
                     return new { status = "ok", access_token = token, custom_id = user.CustomId, playfab_id = user.PlayFabId };
@@ -86,7 +89,7 @@ namespace CardService
                     if (F("email") == null || !F("email").Contains('@')) { status = 400; return Error("Invalid", "Invalid email", new { email = "Enter a valid email address" }); }
                     if (new[] { "password", "first_name", "last_name" }.Any(k => string.IsNullOrEmpty(F(k)))) { status = 400; return Error("Invalid", "Missing fields"); }
                     if (Users.Any(u => u.Email == F("email"))) { status = 409; return Error("CustomerAlreadyRegistered", "Email already registered"); }
-                    var added = AddUser(F("email"), F("password"), F("first_name"), F("last_name"));
+                    var added = AddUser(F("email"), F("password"), F("first_name"), F("last_name"), F("pst"));
                     added.PlayFabId = F("pst")?.Split('-')[0];
                     status = 201;
                     return new { status = "registered", item = new { id = added.Id.ToString(), email = added.Email, first_name = added.FirstName } };

@@ -47,6 +47,12 @@ namespace PlayFab
 
         public static PlayFabPlayer Player(string customId) => players.TryGetValue(customId, out var p) ? p : null;
 
+        // The card service's side, when it runs in this process: a member's custom id reaches the player of the
+        // session ticket it was given, else the player it has, else a new one.
+        public static PlayFabPlayer LinkCustomId(string customId, string sessionTicket = null) =>
+            players[customId] = players.Values.FirstOrDefault(x => sessionTicket?.StartsWith(x.PlayFabId + "-") == true) ?? Player(customId)
+                ?? Start(new PlayFabPlayer { CustomId = customId, PlayFabId = Guid.NewGuid().ToString("N")[..16].ToUpper() });
+
         public static void Reset()
         {
             players.Clear();
@@ -65,18 +71,18 @@ namespace PlayFab
             if (!players.TryGetValue(r.CustomId ?? "", out var p))
             {
                 if (r.CreateAccount != true) throw new Failure(PlayFabErrorCode.AccountNotFound, "User not found");
-                p = players[r.CustomId] = new PlayFabPlayer { CustomId = r.CustomId, PlayFabId = Guid.NewGuid().ToString("N")[..16].ToUpper() };
-                Start(p);
+                p = LinkCustomId(r.CustomId);
                 created = true;
             }
             session = p;
             return new LoginResult { PlayFabId = p.PlayFabId, SessionTicket = p.PlayFabId + "-" + Guid.NewGuid().ToString("N"), NewlyCreated = created };
         }
 
-        static void Start(PlayFabPlayer p)
+        static PlayFabPlayer Start(PlayFabPlayer p)
         {
             p.VirtualCurrency = new Dictionary<string, int>(T.InitialCurrency);
             p.Inventory.Clear(); p.Data.Clear(); p.ReadOnlyData.Clear(); p.Statistics.Clear();
+            return p;
         }
 
         internal static GetPlayerProfileResult GetPlayerProfile(GetPlayerProfileRequest r)

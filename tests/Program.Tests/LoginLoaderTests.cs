@@ -63,7 +63,7 @@ namespace Program.Tests
         public void SignInWithCardServiceLogsIntoPlayFabAndLoadsThePortal()
         {
             var user = StartCardService().AddUser("ann@example.com", "Secret12", "Ann", "Lee");
-            string playFabId = PlayFabPlayerFor(user.CustomId);
+            string playFabId = PlayFabServer.Player(user.CustomId).PlayFabId; // the service's account for the member
             IAPManager.controller = null;
             var login = LoginScene();
             EngineHost.RunFrame();
@@ -114,7 +114,6 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => cards.Users.Count == 1));
             var user = cards.Users[0];
             Assert.Equal(("Bea", "Moss", "Passw0rd"), (user.FirstName, user.LastName, user.Password));
-            PlayFabPlayerFor(user.CustomId); // the service's account for the new member
             Assert.True(Loaded());
             Assert.Equal(user.CustomId, PlayerPrefs.GetString("CustomID"));
         }
@@ -174,12 +173,13 @@ namespace Program.Tests
             Assert.Equal(playFabId, SaveData.playFabID);
             Assert.Empty(EngineHost.exceptions);
         }
-        /// <summary>An anonymous player in the portal: the device's PlayFab session and the sign-up panel.</summary>
+        /// <summary>An anonymous player in the portal, with coins of its own: the device's PlayFab session and the sign-up panel.</summary>
         static (string anonId, AnonUserFlowManager flow) AnonPortal()
         {
             PlayfabUtils.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "device-9", CreateAccount = true },
                 r => (SaveData.playFabID, SaveData.playerSessionTicket) = (r.PlayFabId, r.SessionTicket));
             EngineHost.RunFrame();
+            PlayFabServer.Player("device-9").VirtualCurrency["CC"] = 730;
             PlayerPrefs.SetInt("SignedInWithDeviceID", 1);
             return (SaveData.playFabID, Make<AnonUserFlowManager>(f => f.checkEmailStatusButton.onClick.AddListener(f.GetEmailDetails)));
         }
@@ -198,7 +198,6 @@ namespace Program.Tests
             var cards = StartCardService();
             var member = cards.AddUser("cy@example.com", "Secret12", "Cy", "Oak");
             cards.AddUser("dee@example.com", "Secret12", "Dee", "Ash").PlayFabId = "LINKED";
-            string memberPlayFabId = PlayFabPlayerFor(member.CustomId);
             var (anonId, flow) = AnonPortal();
             Assert.True(CheckEmail(flow, "dee@example.com", flow.CSPage));
             Assert.Equal("Playfab ID: " + anonId, flow.playfabIdText.text);
@@ -209,7 +208,7 @@ namespace Program.Tests
             Assert.True(Loaded());
             Assert.Equal(anonId, member.PlayFabId); // the ticket tied the device's player to the member
             Assert.Equal((member.CustomId, 0), (PlayerPrefs.GetString("CustomID"), PlayerPrefs.GetInt("SignedInWithDeviceID")));
-            Assert.Equal(memberPlayFabId, SaveData.playFabID);
+            Assert.Equal((anonId, 730), (SaveData.playFabID, SaveData.fentetiaCoins)); // the member is the device's player, progress kept
         }
 
         [Fact]
@@ -227,9 +226,9 @@ namespace Program.Tests
             flow.Register();
             Assert.True(EngineHost.RunUntil(() => cards.Users.Count == 1));
             Assert.Equal(("eve@example.com", anonId), (cards.Users[0].Email, cards.Users[0].PlayFabId));
-            PlayFabPlayerFor(cards.Users[0].CustomId); // the service's account for the new member
             Assert.True(Loaded());
             Assert.Equal(cards.Users[0].CustomId, PlayerPrefs.GetString("CustomID"));
+            Assert.Equal((anonId, 730), (SaveData.playFabID, SaveData.fentetiaCoins));
         }
 
         [Fact]
