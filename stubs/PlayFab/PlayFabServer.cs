@@ -1,5 +1,5 @@
 // Stands in for the PlayFab title the game talks to: one title loaded from title.json, players kept in
-// memory by CustomId, and the cloud script functions the game calls.
+// memory by CustomId, and the cloud script functions the game calls (paying the title data's reward amounts).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -202,7 +202,7 @@ namespace PlayFab
                     var isNew = !items.Any(i => (string)i["key"] == (string)a["flag"]);
                     if (isNew) items.Add(new JObject { ["key"] = a["flag"], ["value"] = "true" });
                     p.ReadOnlyData["CottageFirstRunFlags"] = flags.ToString(Formatting.None);
-                    return Answer(p, new JObject { ["newFlagAccepted"] = isNew });
+                    return Answer(p, new JObject { ["newFlagAccepted"] = isNew }, isNew ? Reward(name) : 0);
                 case "advanceOnboarding":
                     p.ReadOnlyData["CottageOnboardingStepNumber"] = (string)a["currentStep"];
                     return new JObject { ["currentStep"] = a["currentStep"] };
@@ -220,13 +220,13 @@ namespace PlayFab
                         Stat(p, "KlondikeBestMoveCount", (int)a["moveCount"], Math.Min);
                     }
                     else Count(p, "KlondikeTimesForfeited");
-                    return Answer(p, null, ("timesWon", "KlondikeTimesWon"), ("timesForfeited", "KlondikeTimesForfeited"),
+                    return Answer(p, null, Reward(name), ("timesWon", "KlondikeTimesWon"), ("timesForfeited", "KlondikeTimesForfeited"),
                         ("bestTimeInSeconds", "KlondikeBestTime"), ("bestMoveCount", "KlondikeBestMoveCount"));
                 case "wonTripeaksGame":
                 case "loseTripeaksGame":
                     if (name[0] == 'w') Count(p, "TripeaksTimesWon");
                     Stat(p, "TripeaksHighScore", (int)a["score"], Math.Max);
-                    return Answer(p, null, ("timesWon", "TripeaksTimesWon"), ("highScore", "TripeaksHighScore"));
+                    return Answer(p, null, Reward(name), ("timesWon", "TripeaksTimesWon"), ("highScore", "TripeaksHighScore"));
                 case "completedSpiderGame":
                     if ((bool)a["isGameWon"])
                     {
@@ -234,20 +234,20 @@ namespace PlayFab
                         Stat(p, "SpiderBestTime", (int)a["gameTimeInSeconds"], Math.Min);
                     }
                     else Count(p, "SpiderTimesForfeited");
-                    return Answer(p, null, ("timesWon", "SpiderTimesWon"), ("timesForfeited", "SpiderTimesForfeited"), ("bestTimeInSeconds", "SpiderBestTime"));
+                    return Answer(p, null, (bool)a["isGameWon"] ? Reward(name) : 0, ("timesWon", "SpiderTimesWon"), ("timesForfeited", "SpiderTimesForfeited"), ("bestTimeInSeconds", "SpiderBestTime"));
                 case "completedTenByTenGame":
                     Stat(p, "TenByTenHighScore", (int)a["score"], Math.Max);
-                    return Answer(p, null, ("highScore", "TenByTenHighScore"));
+                    return Answer(p, null, Reward(name), ("highScore", "TenByTenHighScore"));
                 case "completedPuzzle":
                     p.ReadOnlyData["PuzzleCompletions"] = (string)a["puzzleCompletionStats"];
-                    return Answer(p, null);
+                    return Answer(p, null, Reward(name));
                 case "completedWordGamePuzzle":
                     p.ReadOnlyData["WordGameSaveData"] = (string)a["playerData"];
-                    return Answer(p, null);
+                    return Answer(p, null, Reward(name));
                 case "getPointGoalStatus":
-                    return Answer(p, null);
+                    return Answer(p, null, 0);
                 case "writingDeskReward":
-                    return Answer(p, new JObject { ["wdReward"] = 0 });
+                    return Answer(p, new JObject { ["wdReward"] = Reward(name) }, Reward(name));
                 case "updateEcardRewards":
                     p.ReadOnlyData["JanusUserID"] = (string)a["janusUserID"];
                     return new JObject { ["updateSuccessful"] = true };
@@ -257,7 +257,7 @@ namespace PlayFab
                     var claimed = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("ClaimedNotices", "[]"));
                     claimed.Add(a["rewardUuid"]);
                     p.ReadOnlyData["ClaimedNotices"] = claimed.ToString(Formatting.None);
-                    return Answer(p, new JObject { ["rewardUuid"] = a["rewardUuid"] });
+                    return Answer(p, new JObject { ["rewardUuid"] = a["rewardUuid"] }, 0);
                 case "grantPlayerCurrency":
                     var currency = (string)a["CurrencyName"];
                     p.VirtualCurrency[currency] = p.VirtualCurrency.GetValueOrDefault(currency) + (int)a["Amount"];
@@ -290,12 +290,16 @@ namespace PlayFab
         static void Stat(PlayFabPlayer p, string key, int value, Func<int, int, int> keep) =>
             p.Statistics[key] = p.Statistics.TryGetValue(key, out var old) ? keep(old, value) : value;
 
-        // A game result: no coins are awarded here; the balance and the named statistics are reported.
-        static JObject Answer(PlayFabPlayer p, JObject extra, params (string field, string stat)[] stats)
+        // The title data's amount for a paying function (rewardAmounts, by function name); 0 for any other.
+        static int Reward(string function) => (int?)JObject.Parse(T.TitleData["rewardAmounts"])[function] ?? 0;
+
+        // A result: the amount awarded is paid into CC; it and the new balance and the named statistics are reported.
+        static JObject Answer(PlayFabPlayer p, JObject extra, int awarded, params (string field, string stat)[] stats)
         {
             var o = extra ?? new JObject();
-            o["moneyAwarded"] = 0;
-            o["currentVC"] = p.VirtualCurrency.GetValueOrDefault("CC");
+            p.VirtualCurrency["CC"] = p.VirtualCurrency.GetValueOrDefault("CC") + awarded;
+            o["moneyAwarded"] = awarded;
+            o["currentVC"] = p.VirtualCurrency["CC"];
             foreach (var (field, stat) in stats) o[field] = p.Statistics.GetValueOrDefault(stat);
             return o;
         }

@@ -64,8 +64,9 @@ namespace Program.Tests
             JanusUser.authToken = token;
             Fill(email);
             email.sendEmailCombined();
-            Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 740, 10));
+            Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 740 + 25, 10)); // the title's writing-desk reward
             Assert.Empty(EngineHost.exceptions);
+            Assert.Equal("25", email.RewardsScript.WDCurrencyUI.text);
             Assert.Equal("Your greeting has been sent!", email.output.text);
             Assert.True(email.OKButton.activeSelf && email.RewardsScript.RewardUI.activeSelf);
             var sent = ann.Outbox.Single();

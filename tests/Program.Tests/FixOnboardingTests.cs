@@ -268,9 +268,9 @@ namespace Program.Tests
             Assert.True(rules.doorSceneNav.gameObject.activeSelf && rules.DoorGlow.gameObject.activeSelf);
 
             for (int i = 5; i < 13; i++) tour.NextStep();
-            Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData.ContainsKey("CottageFirstRunFlags")));
+            Assert.True(EngineHost.RunUntil(() => rules.FirstRunPanelCurrencyUI.text == "40")); // the title's first-run reward
             Assert.Contains("HomeExteriorFirstRun", Server.ReadOnlyData["CottageFirstRunFlags"]);
-            Assert.Equal(450, SaveData.fentetiaCoins);
+            Assert.Equal(450 + 40, SaveData.fentetiaCoins);
             tour.NextStep();
             Assert.True(EngineHost.RunUntil(() => Server.ReadOnlyData["CottageOnboardingStepNumber"] == "14"));
             Assert.False(SaveData.tutorialActive || tour.OnboardingInProgress() || tour.ScreenSpaceOnboardingCanvas.gameObject.activeSelf);

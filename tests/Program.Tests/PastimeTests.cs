@@ -39,8 +39,8 @@ namespace Program.Tests
             controller.GameOverCloudScript();
             Assert.True(EngineHost.RunUntil(() => selector.gameOverMessage.text != ""));
             Assert.Equal(40, PlayFabServer.Player("p1").Statistics["TenByTenHighScore"]);
-            Assert.Contains("Your total is now at <b>500</b>", selector.gameOverMessage.text);
-            Assert.Equal(500, SaveData.fentetiaCoins);
+            Assert.Equal("You gained <b>20</b> based on your score!\nYour total is now at <b>520</b>.", selector.gameOverMessage.text);
+            Assert.Equal(520, SaveData.fentetiaCoins);
             Assert.Equal("Score: 40  |  High Score: 40", Get<TMPro.TMP_Text>(selector.pointGoalModal, "scoreHighScoreText").text);
             Assert.Empty(EngineHost.exceptions);
         }

@@ -72,7 +72,7 @@ namespace Program.Tests
             Assert.True(sol.gameResultPopup.activeSelf);
             var player = PlayFabServer.Player("t");
             Assert.Equal((1, 1), (player.Statistics["KlondikeTimesWon"], player.Statistics["KlondikeBestMoveCount"]));
-            Assert.Equal(500, SaveData.fentetiaCoins);
+            Assert.Equal(("30", 500 + 30), (Get<TMPro.TMP_Text>(modal, "pointsText").text, SaveData.fentetiaCoins)); // the title's amount for a win
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -163,6 +163,7 @@ namespace Program.Tests
             sol.forfeitModal.onConfirm();
             Assert.True(Shows(modal, "game over"));
             Assert.Equal(1, PlayFabServer.Player("t").Statistics["SpiderTimesForfeited"]);
+            Assert.Equal(500, SaveData.fentetiaCoins); // a lost game pays nothing
             Assert.Empty(EngineHost.exceptions);
         }
 
