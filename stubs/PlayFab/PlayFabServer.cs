@@ -293,13 +293,16 @@ namespace PlayFab
         // The title data's amount for a paying function (rewardAmounts, by function name); 0 for any other.
         static int Reward(string function) => (int?)JObject.Parse(T.TitleData["rewardAmounts"])[function] ?? 0;
 
-        // A result: the amount awarded is paid into CC; it and the new balance and the named statistics are reported.
+        // A result: the amount awarded is paid into CC; it, the new balance, the player's point-goal state (read-only
+        // data "PointGoal": playerEarnedPoints, pointGoalPointCap, timerMinutesRemaining, bonusAmount) and the named
+        // statistics are reported.
         static JObject Answer(PlayFabPlayer p, JObject extra, int awarded, params (string field, string stat)[] stats)
         {
             var o = extra ?? new JObject();
             p.VirtualCurrency["CC"] = p.VirtualCurrency.GetValueOrDefault("CC") + awarded;
             o["moneyAwarded"] = awarded;
             o["currentVC"] = p.VirtualCurrency["CC"];
+            o.Merge(JObject.Parse(p.ReadOnlyData.GetValueOrDefault("PointGoal", "{}")));
             foreach (var (field, stat) in stats) o[field] = p.Statistics.GetValueOrDefault(stat);
             return o;
         }

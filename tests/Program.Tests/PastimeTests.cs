@@ -34,6 +34,7 @@ namespace Program.Tests
         public void TenByTenGameOverSendsTheScoreAndShowsTheReply()
         {
             Play("1010", 40);
+            PlayFabServer.Player("p1").ReadOnlyData["PointGoal"] = "{\"playerEarnedPoints\":100,\"pointGoalPointCap\":100,\"bonusAmount\":50}";
             var selector = Make<GameSelector>();
             var controller = Make<GameController1010PlayFabController>(c => c.gameObject.AddComponent<GameController1010>());
             controller.GameOverCloudScript();
@@ -42,6 +43,7 @@ namespace Program.Tests
             Assert.Equal("You gained <b>20</b> based on your score!\nYour total is now at <b>520</b>.", selector.gameOverMessage.text);
             Assert.Equal(520, SaveData.fentetiaCoins);
             Assert.Equal("Score: 40  |  High Score: 40", Get<TMPro.TMP_Text>(selector.pointGoalModal, "scoreHighScoreText").text);
+            Assert.Equal("50 for reaching your goal!", Get<TMPro.TMP_Text>(selector.pointGoalModal, "GoalMetText2Text").text);
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -199,11 +201,13 @@ namespace Program.Tests
         public void PointGoalStatusAsksTheServerAndShowsTheGoal()
         {
             SaveData.fentetiaCoins = 500;
+            PlayFabServer.Player("p1").ReadOnlyData["PointGoal"] = "{\"playerEarnedPoints\":40,\"pointGoalPointCap\":100,\"timerMinutesRemaining\":150}";
             var status = Make<PointGoalStatusModalManager>();
             Assert.True(Get<GameObject>(status, "loadingCurtain").activeSelf);
             Assert.True(EngineHost.RunUntil(() => !Get<GameObject>(status, "loadingCurtain").activeSelf));
             Assert.Equal("500", Get<TMPro.TMP_Text>(status, "pointsText").text);
-            Assert.Equal("Play games to get started.", Get<TMPro.TMP_Text>(status, "BonusTimeText").text);
+            Assert.Equal(("40", "100"), (Get<TMPro.TMP_Text>(status, "earnedTodayText").text, Get<TMPro.TMP_Text>(status, "dailyGoalText").text));
+            Assert.Equal("You have 2 hours left to meet your goal.", Get<TMPro.TMP_Text>(status, "BonusTimeText").text);
         }
 
         [Fact]
