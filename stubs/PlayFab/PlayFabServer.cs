@@ -182,7 +182,8 @@ namespace PlayFab
             var p = Me;
             var args = r.FunctionParameter == null ? new JObject() : JObject.FromObject(r.FunctionParameter);
             var result = new ExecuteCloudScriptResult { FunctionName = r.FunctionName, Logs = new List<LogStatement>() };
-            result.FunctionResult = Cloud(p, r.FunctionName, args);
+            try { result.FunctionResult = Cloud(p, r.FunctionName, args); }
+            catch (Failure f) { result.Error = new ScriptExecutionError { Error = "JavascriptException", Message = f.Message }; return result; }
             if (result.FunctionResult == null)
                 result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", Message = "No function named " + r.FunctionName + " was found to execute" };
             return result;
@@ -254,10 +255,12 @@ namespace PlayFab
                 case "getNotifications":
                     return new JObject { ["notifications"] = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("Notifications", "[]")) };
                 case "claimNoticeReward":
-                    var claimed = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("ClaimedNotices", "[]"));
-                    claimed.Add(a["rewardUuid"]);
-                    p.ReadOnlyData["ClaimedNotices"] = claimed.ToString(Formatting.None);
-                    return Answer(p, new JObject { ["rewardUuid"] = a["rewardUuid"] }, 0);
+                    var notices = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("Notifications", "[]"));
+                    var notice = notices.FirstOrDefault(n => (string)n["rewardUuid"] == (string)a["rewardUuid"])
+                        ?? throw new Failure(PlayFabErrorCode.ItemNotFound, "No unclaimed notice " + a["rewardUuid"]);
+                    notice.Remove();
+                    p.ReadOnlyData["Notifications"] = notices.ToString(Formatting.None);
+                    return Answer(p, new JObject { ["rewardUuid"] = a["rewardUuid"] }, (int)notice["amount"]);
                 case "grantPlayerCurrency":
                     var currency = (string)a["CurrencyName"];
                     p.VirtualCurrency[currency] = p.VirtualCurrency.GetValueOrDefault(currency) + (int)a["Amount"];

@@ -146,13 +146,15 @@ namespace Program.Tests
         {
             Persistent();
             var player = SignIn();
-            player.ReadOnlyData["Notifications"] = "[{\"rewardUuid\":\"r-1\"},{\"rewardUuid\":\"r-2\"}]";
+            player.ReadOnlyData["Notifications"] = "[{\"rewardUuid\":\"r-1\",\"amount\":25},{\"rewardUuid\":\"r-2\",\"amount\":15}]";
             player.VirtualCurrency["CC"] = 620;
-            OpenNotificationCenter();
-            Assert.True(EngineHost.RunUntil(() => player.ReadOnlyData.ContainsKey("ClaimedNotices"), 5));
-            EngineHost.RunFrames(2);
-            Assert.Equal("[\"r-1\",\"r-2\"]", player.ReadOnlyData["ClaimedNotices"]);
-            Assert.Equal(620, SaveData.fentetiaCoins);
+            var center = OpenNotificationCenter();
+            Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 620 + 25 + 15, 5));
+            Assert.Equal("[]", player.ReadOnlyData["Notifications"]);
+            center.gameObject.SetActive(false);
+            center.gameObject.SetActive(true); // opened again: nothing is left to claim
+            EngineHost.RunFrames(3);
+            Assert.Equal((660, 660), (SaveData.fentetiaCoins, player.VirtualCurrency["CC"]));
             Assert.Empty(EngineHost.exceptions);
         }
     }
