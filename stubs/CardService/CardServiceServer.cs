@@ -112,6 +112,8 @@ namespace CardService
             var owner = path.StartsWith("/outbox/") ? Users.FirstOrDefault(u => u.OutboxKey == path.Substring(8)) : null;
             if (req.HttpMethod == "POST" && owner != null)
             {
+                var recipients = JsonDocument.Parse(form.GetValueOrDefault("recipients", "[]")).RootElement.EnumerateArray().SelectMany(r => r.EnumerateObject());
+                if (recipients.Any(r => !r.Value.GetString().Contains('@'))) { status = 400; return Error("Invalid", "A recipient has no address"); }
                 owner.Outbox.Add(form);
                 status = 201;
                 return new { status = "sent" };

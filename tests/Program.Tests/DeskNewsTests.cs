@@ -63,6 +63,13 @@ namespace Program.Tests
 
             JanusUser.authToken = token;
             Fill(email);
+            email.recipientEmailInput.text = "";
+            email.sendEmailCombined();
+            Assert.True(EngineHost.RunUntil(() => email.OKButton.activeSelf, 10));
+            Assert.Equal("We experienced some technical difficulties. Please try again", email.output.text);
+            Assert.True(ann.Outbox.Count == 0 && !email.RewardsScript.RewardUI.activeSelf); // no address: refused, not rewarded
+
+            email.recipientEmailInput.text = "bob@example.com";
             email.sendEmailCombined();
             Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 740 + 25, 10)); // the title's writing-desk reward
             Assert.Empty(EngineHost.exceptions);
