@@ -1,5 +1,5 @@
 // Stands in for the PlayFab title the game talks to: one title loaded from title.json, players kept in
-// memory by CustomId, and the cloud script functions the game calls.
+// memory by CustomId, and the cloud script functions the game calls (paying the title data's reward amounts).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -47,6 +47,12 @@ namespace PlayFab
 
         public static PlayFabPlayer Player(string customId) => players.TryGetValue(customId, out var p) ? p : null;
 
+        // The card service's side, when it runs in this process: a member's custom id reaches the player of the
+        // session ticket it was given, else the player it has, else a new one.
+        public static PlayFabPlayer LinkCustomId(string customId, string sessionTicket = null) =>
+            players[customId] = players.Values.FirstOrDefault(x => sessionTicket?.StartsWith(x.PlayFabId + "-") == true) ?? Player(customId)
+                ?? Start(new PlayFabPlayer { CustomId = customId, PlayFabId = Guid.NewGuid().ToString("N")[..16].ToUpper() });
+
         public static void Reset()
         {
             players.Clear();
@@ -65,18 +71,18 @@ namespace PlayFab
             if (!players.TryGetValue(r.CustomId ?? "", out var p))
             {
                 if (r.CreateAccount != true) throw new Failure(PlayFabErrorCode.AccountNotFound, "User not found");
-                p = players[r.CustomId] = new PlayFabPlayer { CustomId = r.CustomId, PlayFabId = Guid.NewGuid().ToString("N")[..16].ToUpper() };
-                Start(p);
+                p = LinkCustomId(r.CustomId);
                 created = true;
             }
             session = p;
             return new LoginResult { PlayFabId = p.PlayFabId, SessionTicket = p.PlayFabId + "-" + Guid.NewGuid().ToString("N"), NewlyCreated = created };
         }
 
-        static void Start(PlayFabPlayer p)
+        static PlayFabPlayer Start(PlayFabPlayer p)
         {
             p.VirtualCurrency = new Dictionary<string, int>(T.InitialCurrency);
             p.Inventory.Clear(); p.Data.Clear(); p.ReadOnlyData.Clear(); p.Statistics.Clear();
+            return p;
         }
 
         internal static GetPlayerProfileResult GetPlayerProfile(GetPlayerProfileRequest r)
@@ -176,7 +182,8 @@ namespace PlayFab
             var p = Me;
             var args = r.FunctionParameter == null ? new JObject() : JObject.FromObject(r.FunctionParameter);
             var result = new ExecuteCloudScriptResult { FunctionName = r.FunctionName, Logs = new List<LogStatement>() };
-            result.FunctionResult = Cloud(p, r.FunctionName, args);
+            try { result.FunctionResult = Cloud(p, r.FunctionName, args); }
+            catch (Failure f) { result.Error = new ScriptExecutionError { Error = "JavascriptException", Message = f.Message }; return result; }
             if (result.FunctionResult == null)
                 result.Error = new ScriptExecutionError { Error = "CloudScriptNotFound", Message = "No function named " + r.FunctionName + " was found to execute" };
             return result;
@@ -196,7 +203,7 @@ namespace PlayFab
                     var isNew = !items.Any(i => (string)i["key"] == (string)a["flag"]);
                     if (isNew) items.Add(new JObject { ["key"] = a["flag"], ["value"] = "true" });
                     p.ReadOnlyData["CottageFirstRunFlags"] = flags.ToString(Formatting.None);
-                    return Answer(p, new JObject { ["newFlagAccepted"] = isNew });
+                    return Answer(p, new JObject { ["newFlagAccepted"] = isNew }, isNew ? Reward(name) : 0);
                 case "advanceOnboarding":
                     p.ReadOnlyData["CottageOnboardingStepNumber"] = (string)a["currentStep"];
                     return new JObject { ["currentStep"] = a["currentStep"] };
@@ -214,13 +221,13 @@ namespace PlayFab
                         Stat(p, "KlondikeBestMoveCount", (int)a["moveCount"], Math.Min);
                     }
                     else Count(p, "KlondikeTimesForfeited");
-                    return Answer(p, null, ("timesWon", "KlondikeTimesWon"), ("timesForfeited", "KlondikeTimesForfeited"),
+                    return Answer(p, null, Reward(name), ("timesWon", "KlondikeTimesWon"), ("timesForfeited", "KlondikeTimesForfeited"),
                         ("bestTimeInSeconds", "KlondikeBestTime"), ("bestMoveCount", "KlondikeBestMoveCount"));
                 case "wonTripeaksGame":
                 case "loseTripeaksGame":
                     if (name[0] == 'w') Count(p, "TripeaksTimesWon");
                     Stat(p, "TripeaksHighScore", (int)a["score"], Math.Max);
-                    return Answer(p, null, ("timesWon", "TripeaksTimesWon"), ("highScore", "TripeaksHighScore"));
+                    return Answer(p, null, Reward(name), ("timesWon", "TripeaksTimesWon"), ("highScore", "TripeaksHighScore"));
                 case "completedSpiderGame":
                     if ((bool)a["isGameWon"])
                     {
@@ -228,30 +235,32 @@ namespace PlayFab
                         Stat(p, "SpiderBestTime", (int)a["gameTimeInSeconds"], Math.Min);
                     }
                     else Count(p, "SpiderTimesForfeited");
-                    return Answer(p, null, ("timesWon", "SpiderTimesWon"), ("timesForfeited", "SpiderTimesForfeited"), ("bestTimeInSeconds", "SpiderBestTime"));
+                    return Answer(p, null, (bool)a["isGameWon"] ? Reward(name) : 0, ("timesWon", "SpiderTimesWon"), ("timesForfeited", "SpiderTimesForfeited"), ("bestTimeInSeconds", "SpiderBestTime"));
                 case "completedTenByTenGame":
                     Stat(p, "TenByTenHighScore", (int)a["score"], Math.Max);
-                    return Answer(p, null, ("highScore", "TenByTenHighScore"));
+                    return Answer(p, null, Reward(name), ("highScore", "TenByTenHighScore"));
                 case "completedPuzzle":
                     p.ReadOnlyData["PuzzleCompletions"] = (string)a["puzzleCompletionStats"];
-                    return Answer(p, null);
+                    return Answer(p, null, Reward(name));
                 case "completedWordGamePuzzle":
                     p.ReadOnlyData["WordGameSaveData"] = (string)a["playerData"];
-                    return Answer(p, null);
+                    return Answer(p, null, Reward(name));
                 case "getPointGoalStatus":
-                    return Answer(p, null);
+                    return Answer(p, null, 0);
                 case "writingDeskReward":
-                    return Answer(p, new JObject { ["wdReward"] = 0 });
+                    return Answer(p, new JObject { ["wdReward"] = Reward(name) }, Reward(name));
                 case "updateEcardRewards":
                     p.ReadOnlyData["JanusUserID"] = (string)a["janusUserID"];
                     return new JObject { ["updateSuccessful"] = true };
                 case "getNotifications":
                     return new JObject { ["notifications"] = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("Notifications", "[]")) };
                 case "claimNoticeReward":
-                    var claimed = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("ClaimedNotices", "[]"));
-                    claimed.Add(a["rewardUuid"]);
-                    p.ReadOnlyData["ClaimedNotices"] = claimed.ToString(Formatting.None);
-                    return Answer(p, new JObject { ["rewardUuid"] = a["rewardUuid"] });
+                    var notices = JArray.Parse(p.ReadOnlyData.GetValueOrDefault("Notifications", "[]"));
+                    var notice = notices.FirstOrDefault(n => (string)n["rewardUuid"] == (string)a["rewardUuid"])
+                        ?? throw new Failure(PlayFabErrorCode.ItemNotFound, "No unclaimed notice " + a["rewardUuid"]);
+                    notice.Remove();
+                    p.ReadOnlyData["Notifications"] = notices.ToString(Formatting.None);
+                    return Answer(p, new JObject { ["rewardUuid"] = a["rewardUuid"] }, (int)notice["amount"]);
                 case "grantPlayerCurrency":
                     var currency = (string)a["CurrencyName"];
                     p.VirtualCurrency[currency] = p.VirtualCurrency.GetValueOrDefault(currency) + (int)a["Amount"];
@@ -284,12 +293,19 @@ namespace PlayFab
         static void Stat(PlayFabPlayer p, string key, int value, Func<int, int, int> keep) =>
             p.Statistics[key] = p.Statistics.TryGetValue(key, out var old) ? keep(old, value) : value;
 
-        // A game result: no coins are awarded here; the balance and the named statistics are reported.
-        static JObject Answer(PlayFabPlayer p, JObject extra, params (string field, string stat)[] stats)
+        // The title data's amount for a paying function (rewardAmounts, by function name); 0 for any other.
+        static int Reward(string function) => (int?)JObject.Parse(T.TitleData["rewardAmounts"])[function] ?? 0;
+
+        // A result: the amount awarded is paid into CC; it, the new balance, the player's point-goal state (read-only
+        // data "PointGoal": playerEarnedPoints, pointGoalPointCap, timerMinutesRemaining, bonusAmount) and the named
+        // statistics are reported.
+        static JObject Answer(PlayFabPlayer p, JObject extra, int awarded, params (string field, string stat)[] stats)
         {
             var o = extra ?? new JObject();
-            o["moneyAwarded"] = 0;
-            o["currentVC"] = p.VirtualCurrency.GetValueOrDefault("CC");
+            p.VirtualCurrency["CC"] = p.VirtualCurrency.GetValueOrDefault("CC") + awarded;
+            o["moneyAwarded"] = awarded;
+            o["currentVC"] = p.VirtualCurrency["CC"];
+            o.Merge(JObject.Parse(p.ReadOnlyData.GetValueOrDefault("PointGoal", "{}")));
             foreach (var (field, stat) in stats) o[field] = p.Statistics.GetValueOrDefault(stat);
             return o;
         }

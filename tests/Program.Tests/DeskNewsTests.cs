@@ -63,9 +63,17 @@ namespace Program.Tests
 
             JanusUser.authToken = token;
             Fill(email);
+            email.recipientEmailInput.text = "";
             email.sendEmailCombined();
-            Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 740, 10));
+            Assert.True(EngineHost.RunUntil(() => email.OKButton.activeSelf, 10));
+            Assert.Equal("We experienced some technical difficulties. Please try again", email.output.text);
+            Assert.True(ann.Outbox.Count == 0 && !email.RewardsScript.RewardUI.activeSelf); // no address: refused, not rewarded
+
+            email.recipientEmailInput.text = "bob@example.com";
+            email.sendEmailCombined();
+            Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 740 + 25, 10)); // the title's writing-desk reward
             Assert.Empty(EngineHost.exceptions);
+            Assert.Equal("25", email.RewardsScript.WDCurrencyUI.text);
             Assert.Equal("Your greeting has been sent!", email.output.text);
             Assert.True(email.OKButton.activeSelf && email.RewardsScript.RewardUI.activeSelf);
             var sent = ann.Outbox.Single();
@@ -145,13 +153,15 @@ namespace Program.Tests
         {
             Persistent();
             var player = SignIn();
-            player.ReadOnlyData["Notifications"] = "[{\"rewardUuid\":\"r-1\"},{\"rewardUuid\":\"r-2\"}]";
+            player.ReadOnlyData["Notifications"] = "[{\"rewardUuid\":\"r-1\",\"amount\":25},{\"rewardUuid\":\"r-2\",\"amount\":15}]";
             player.VirtualCurrency["CC"] = 620;
-            OpenNotificationCenter();
-            Assert.True(EngineHost.RunUntil(() => player.ReadOnlyData.ContainsKey("ClaimedNotices"), 5));
-            EngineHost.RunFrames(2);
-            Assert.Equal("[\"r-1\",\"r-2\"]", player.ReadOnlyData["ClaimedNotices"]);
-            Assert.Equal(620, SaveData.fentetiaCoins);
+            var center = OpenNotificationCenter();
+            Assert.True(EngineHost.RunUntil(() => SaveData.fentetiaCoins == 620 + 25 + 15, 5));
+            Assert.Equal("[]", player.ReadOnlyData["Notifications"]);
+            center.gameObject.SetActive(false);
+            center.gameObject.SetActive(true); // opened again: nothing is left to claim
+            EngineHost.RunFrames(3);
+            Assert.Equal((660, 660), (SaveData.fentetiaCoins, player.VirtualCurrency["CC"]));
             Assert.Empty(EngineHost.exceptions);
         }
     }
