@@ -1,6 +1,7 @@
 // Stands in for the PlayFab title the game talks to: one title loaded from title.json, players kept in
 // memory by CustomId, and the cloud script functions the game calls (paying the title data's reward amounts).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -42,7 +43,7 @@ namespace PlayFab
         }
 
         static Title title;
-        static readonly Dictionary<string, PlayFabPlayer> players = new Dictionary<string, PlayFabPlayer>();
+        static readonly ConcurrentDictionary<string, PlayFabPlayer> players = new ConcurrentDictionary<string, PlayFabPlayer>();
         static PlayFabPlayer session;
 
         public static PlayFabPlayer Player(string customId) => players.TryGetValue(customId, out var p) ? p : null;
