@@ -145,7 +145,7 @@ namespace SolitaireEngine
 
         public bool CanBuild(SolStack to, Stack cards, SolStack from)
         {
-            return to.CanBuild(cards);
+            return cards.Count > 0 && to.CanBuild(cards);
         }
 
         public virtual bool CanBuildWithFreecells(SolStack to, Stack cards, SolStack from)
@@ -216,11 +216,12 @@ namespace SolitaireEngine
         }
 
         /// <summary>
-        /// Asks the variant whether the game is lost once no talon can deal any more.
+        /// Asks the variant whether the game is lost once no talon can deal any more; a locked talon
+        /// (the tutorial's) still can.
         /// </summary>
         void CheckGameOver()
         {
-            if (OnCheckGameOverCondition != null && !IsWon() && !FindStacks<Talon>().Exists(t => t.CanDeal()))
+            if (OnCheckGameOverCondition != null && !IsWon() && !FindStacks<Talon>().Exists(t => t.CanDeal() || !t.talonDealEnabled))
                 OnCheckGameOverCondition();
         }
 

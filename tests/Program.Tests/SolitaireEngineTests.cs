@@ -156,17 +156,19 @@ namespace Program.Tests
 
 
         [Fact]
-        public void TriPeaksSolverFindsThePlayAndTheLastDealWithoutOneIsALoss()
+        public void TriPeaksSolverFindsThePlayAndTheLastDealWithoutOneIsALossButALockedTalonIsNotDealtOut()
         {
             SolitaireComponent.solitaireName = SolitaireGame.TRIPEAKS;
             var game = Game<TripeaksSolGame>("Games/TriPeaks/TriPeaks");
             Lay(game, (18, "6C"), (19, "8D"), (28, "KS"), (29, "5H"));
             game.comboBonusCardLocations.Clear(); // no random bonus card on this board
             Assert.Same(game.stacks[18], Assert.Single(game.solver.FindMoves()).fromStack);
+            game.FindStack<Talon>().talonDealEnabled = false; // as the tutorial locks it
             Assert.True(game.AutoPlayToFoundation(game.stacks[18]));
             Assert.Equal((1, 1), (game.score, game.combo));
             Assert.Empty(game.solver.FindMoves());
             Assert.False(game.IsLoss());
+            game.FindStack<Talon>().talonDealEnabled = true;
             game.ReshuffleAndDeal();
             Assert.True(game.IsLoss());
         }
