@@ -56,11 +56,11 @@ public class SolitaireComponent : MonoBehaviour
         // Each stack's own object is its placeholder: a card component with index -1.
         foreach (SolStack stack in game.stacks)
             stack.gameObject = MakeCardObject(stack, new Card(), -1);
+        OnSolitaireComponentStart?.Invoke();
         NewGame(0);
         SolitaireStateCache cache = GetComponent<SolitaireStateCache>();
         if (cache != null)
             cache.LoadGameStateFromCache();
-        OnSolitaireComponentStart?.Invoke();
     }
 
     /// <summary>
@@ -92,6 +92,9 @@ public class SolitaireComponent : MonoBehaviour
     public void NewGame(int seed = 0)
     {
         game.NewGame(seed);
+        StatsComponent stats = GetComponent<StatsComponent>();
+        if (stats != null)
+            stats.IncrementGamesPlayed(gameFile);
         gameTimeSpan = TimeSpan.Zero;
         undosUsed = 0;
         gameOver = false;
@@ -149,11 +152,22 @@ public class SolitaireComponent : MonoBehaviour
 
     /// <summary>
     /// After a player's move: cards glide to their places, stats refresh, and the end of the game
-    /// is checked. The variant's automatic moves follow from Update.
+    /// is checked. An open ace on top of a stack is queued to an empty foundation that takes it;
+    /// the variant's automatic moves follow from Update.
     /// </summary>
     public void TriggerAutoPlay()
     {
         boardChanged = false;
+        if (!game.HasQueuedMoves())
+            foreach (SolStack s in game.stacks)
+            {
+                Foundation f = game.FindStacks<Foundation>().Find(to => to.Count == 0 && game.CanBuild(to, s.CardsAt(s.Count - 1), s));
+                if (!(s is Foundation) && s.TopCard().open && s.TopCard().rank == Rank.Ace && f != null)
+                {
+                    game.EnqueueMoveAndBuild(s, s.Count - 1, f);
+                    break;
+                }
+            }
         UpdateSprites(true);
         OnUpdateGameStats?.Invoke();
         CheckGameEnd();
@@ -184,6 +198,9 @@ public class SolitaireComponent : MonoBehaviour
         {
             gameOver = true;
             PauseTimer();
+            StatsComponent stats = GetComponent<StatsComponent>();
+            if (stats != null)
+                stats.IncrementGamesWon(gameFile);
             if (gameResultPopup != null)
             {
                 gameResultPopup.SetActive(true);

@@ -55,24 +55,52 @@ namespace Program.Tests
 
         // Klondike ids: 0 talon, 1 waste, 2-5 foundations, 6-12 tableaus.
         [Fact]
-        public void KlondikeWonByADoubleTapAndAutoCompleteIsReportedAndShown()
+        public void KlondikeDealIsWonByTapsWithTheAcesGoingUpByThemselvesAndIsCountedReportedAndShown()
         {
             var modal = LoggedInWithModal();
-            var sol = Board<KlondikeSolitaireComponent>("Games/Klondike",
-                c => c.gameObject.AddComponent<KlondikePlayFabManager>().pointGoalModal = modal);
-            EngineHost.RunUntil(() => Time.time > 1);
-            Lay(sol, (1, "QH"), (2, Run('C', 13)), (3, Run('D', 13)), (4, Run('S', 13)), (5, Run('H', 11)), (9, "KH"));
-            Card(sol, 1).OnPointerDown();
-            Assert.Equal(1, sol.game.stacks[1].Count);
-            Card(sol, 1).OnPointerDown();
+            var cards = Pointer();
+            var sol = Board<KlondikeSolitaireComponent>("Games/Klondike", c =>
+            {
+                c.gameObject.AddComponent<KlondikePlayFabManager>().pointGoalModal = modal;
+                c.gameObject.AddComponent<StatsComponent>();
+            });
+            EngineHost.RunFrame();
+            Assert.Equal("0", sol.scoreText.text);
+            sol.NewGame(5); // AD and AH lie open on the tableau, AS and AC in the talon
+            for (int round = 0; round < 50 && !sol.game.IsWon(); round++)
+            {
+                int moves = sol.game.Moves;
+                foreach (var s in sol.game.stacks.Where(s => s is Tableau || s is Waste))
+                    for (int top = 0; top < 2 && s.CountOpenCards > 0; top++)
+                        DoubleTap(cards, s[top == 1 || s is Waste ? s.Count - 1 : s.Count - s.CountOpenCards]);
+                if (sol.game.Moves == moves)
+                    Tap(cards, Vector3.zero);
+            }
             Assert.True(Shows(modal, "won"));
 
-            Assert.True(sol.game.IsWon());
-            Assert.Equal("1", sol.scoreText.text);
-            Assert.True(sol.gameResultPopup.activeSelf);
+            Assert.True(sol.game.IsWon() && sol.gameResultPopup.activeSelf);
+            Assert.Equal(sol.game.Moves.ToString(), sol.scoreText.text);
             var player = PlayFabServer.Player("t");
-            Assert.Equal((1, 1), (player.Statistics["KlondikeTimesWon"], player.Statistics["KlondikeBestMoveCount"]));
+            Assert.Equal((1, sol.game.Moves), (player.Statistics["KlondikeTimesWon"], player.Statistics["KlondikeBestMoveCount"]));
             Assert.Equal(500, SaveData.fentetiaCoins);
+            var stats = sol.GetComponent<StatsComponent>();
+            Assert.Equal((2, 1), (stats.GetGamesPlayed("Games/Klondike"), stats.GetGamesWon("Games/Klondike")));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        // FreeCell ids: 0-3 free cells, 4-7 foundations, 8-15 tableaus.
+        [Fact]
+        public void FreeCellRefusesABuildWithoutAMoveAndADoubleTapSendsACardToAFreeCellAndTheAceUnderItUp()
+        {
+            var cards = Pointer();
+            var sol = Board<SolitaireComponent>("Games/FreeCell");
+            EngineHost.RunFrame();
+            Lay(sol, (8, "AH,JS"), (9, "KC"));
+            Drag(cards, new Vector3(0, -1.8f), new Vector3(1.2f, -1.8f));
+            Assert.Equal(("AH JS", 0, false), (sol.game.stacks[8].Print(), sol.game.Moves, sol.game.Undo()));
+
+            DoubleTap(cards, sol.game.stacks[8].TopCard());
+            Assert.Equal(("JS", "AH", 0), (sol.game.stacks[0].Print(), sol.game.stacks[4].Print(), sol.game.stacks[8].Count));
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -226,14 +254,39 @@ namespace Program.Tests
             Assert.Empty(EngineHost.exceptions);
         }
 
+        /// <summary>The scene's pointer input: a camera over the board that sees the 2D colliders, the
+        /// event system and the card router.</summary>
+        static DragDropCardsComponent Pointer()
+        {
+            Make<Camera>(c => c.gameObject.AddComponent<Physics2DRaycaster>()).transform.position = new Vector3(4, -2, -10);
+            Make<EventSystem>();
+            return Make<DragDropCardsComponent>();
+        }
+
+        static Vector3 Screen(Vector3 w)
+        {
+            var v = Camera.main.WorldToViewportPoint(w);
+            return new Vector3(v.x * UnityEngine.Screen.width, v.y * UnityEngine.Screen.height);
+        }
+
+        /// <summary>Presses on a board point through the event system and lets the board play out.</summary>
+        static void Tap(DragDropCardsComponent cards, Vector3 at, int frames = 40)
+        {
+            cards.OnPointerDown(new PointerEventData(EventSystem.current) { position = Screen(at) });
+            EngineHost.RunFrames(frames);
+        }
+
+        /// <summary>Taps a card twice, on its uncovered top edge.</summary>
+        static void DoubleTap(DragDropCardsComponent cards, Card card)
+        {
+            Vector3 at = ((GameObject)card.gameObject).transform.position + new Vector3(0, 0.4f);
+            Tap(cards, at, 1);
+            Tap(cards, at);
+        }
+
         /// <summary>Presses on a board point, drags to another and lets go, through the event system.</summary>
         static void Drag(DragDropCardsComponent cards, Vector3 from, Vector3 to)
         {
-            Vector3 Screen(Vector3 w)
-            {
-                var v = Camera.main.WorldToViewportPoint(w);
-                return new Vector3(v.x * UnityEngine.Screen.width, v.y * UnityEngine.Screen.height);
-            }
             var data = new PointerEventData(EventSystem.current) { position = Screen(from) };
             Input.mousePosition = Screen(from);
             cards.OnPointerDown(data);
@@ -248,9 +301,7 @@ namespace Program.Tests
         [Fact]
         public void ADraggedCardDropsOnALegalStackAndOtherwiseGoesBackAndUndoCountsAsAMove()
         {
-            Make<Camera>(c => c.gameObject.AddComponent<Physics2DRaycaster>()).transform.position = new Vector3(4, -2, -10);
-            Make<EventSystem>();
-            var cards = Make<DragDropCardsComponent>();
+            var cards = Pointer();
             var sol = Board<KlondikeSolitaireComponent>("Games/Klondike");
             EngineHost.RunUntil(() => Time.time > 1);
             Lay(sol, (6, "KS"), (7, "QH"), (8, "QC"));
