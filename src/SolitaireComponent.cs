@@ -50,6 +50,9 @@ public class SolitaireComponent : MonoBehaviour
         // ends the selection: the next tap picks its own card.
         game.OnMoveAndBuild += (from, index, to) => { boardChanged = true; CardComponent.SelectedInstance = null; };
         game.OnTalonDeal += () => boardChanged = true;
+        // A TriPeaks tap is a play: a refused one ends the selection as a made one does.
+        if (solitaireName == SolitaireGame.TRIPEAKS)
+            game.OnAutoPlayToFoundation += stack => CardComponent.SelectedInstance = null;
         SolitaireCardDesignSelector designs = GetComponent<SolitaireCardDesignSelector>();
         if (designs != null)
             designs.LoadCardDesigns(this, out sprites, out cardset);

@@ -147,6 +147,7 @@ namespace Program.Tests
             EngineHost.RunFrames(2);
             int bonus = sol.game.comboBonusCardLocations.Single();
             Lay(sol, (29, "5H"), (bonus, "6C"), (0, "7D"), (27, "9S"), (28, "?KS"));
+            Card(sol, 27).OnPointerDown(); // not playable: the next tap is a play of its own
             Card(sol, bonus).OnPointerDown();
             Card(sol, 0).OnPointerDown();
             EngineHost.RunFrame();
@@ -195,9 +196,10 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TriPeaksTutorialGatesTheTalonStepsOnAsStacksEmptyAndANewGameEndsIt()
+        public void TriPeaksTutorialGatesTheTalonStepsOnAsStacksEmptyToAWinByTapsAndANewGameEndsIt()
         {
             SolitaireComponent.solitaireName = SolitaireGame.DEFAULT; // as the app starts
+            var cards = Pointer();
             var sol = Board<TripeaksSolitaireComponent>("Games/TriPeaks/TriPeaks", c => c.gameObject.AddComponent<TripeaksPlayFabManager>());
             var tutorial = Make<TripeaksTutorial>(t =>
             {
@@ -208,14 +210,16 @@ namespace Program.Tests
             EngineHost.RunFrame();
             tutorial.StartTutorial();
             EngineHost.RunFrames(2);
-            Card(sol, 28).OnPointerDown();
-            Assert.Equal((2, "TD"), (sol.game.stacks[28].Count, sol.game.stacks[29].TopCard().GetNotation()));
+            Tap(cards, Card(sol, 28).transform.position);
+            Assert.Equal((2, "JD"), (sol.game.stacks[28].Count, sol.game.stacks[29].TopCard().GetNotation()));
             Assert.True(tutorial.tutorialTexts[0].enabled && !tutorial.playFabManager.enabled);
 
-            Card(sol, 22).OnPointerDown();
-            EngineHost.RunFrames(2);
-            Assert.Equal((1, "9C"), (tutorial.curTutorialStep, sol.game.stacks[29].TopCard().GetNotation()));
+            Tap(cards, Card(sol, 22).transform.position);
+            Assert.Equal((1, "TC"), (tutorial.curTutorialStep, sol.game.stacks[29].TopCard().GetNotation()));
             Assert.True(tutorial.tutorialTexts[1].enabled && !tutorial.tutorialTexts[0].enabled);
+            foreach (int stack in new[] { 24, 25, 15, 23, 14, 13, 7, 6, 2 })
+                Tap(cards, Card(sol, stack).transform.position);
+            Assert.True(tutorial.tutorialTexts[6].enabled && sol.game.IsWon() && sol.gameResultPopup.activeSelf);
             sol.NewGame();
             Assert.True(!tutorial.tutorialActive && tutorial.playFabManager.enabled);
             Assert.Empty(EngineHost.exceptions);
