@@ -61,9 +61,13 @@ public class SolitaireComponent : MonoBehaviour
             stack.gameObject = MakeCardObject(stack, new Card(), -1);
         OnSolitaireComponentStart?.Invoke();
         NewGame(0);
+        // The board saved for a reload is used once.
         SolitaireStateCache cache = GetComponent<SolitaireStateCache>();
         if (cache != null)
+        {
             cache.LoadGameStateFromCache();
+            cache.ClearGameStateFromCache(solitaireName);
+        }
     }
 
     /// <summary>

@@ -226,7 +226,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void ChangingTheLooksReloadsTheSceneWithTheCachedBoardInTheChosenCardSetAndBackground()
+        public void ChangingTheLooksReloadsTheSceneWithTheCachedBoardOnceInTheChosenCardSetAndBackground()
         {
             SolitaireStateCache.cache.Clear();
             SolitaireCardsetSelector cardsets = null;
@@ -255,6 +255,9 @@ namespace Program.Tests
             Assert.Equal(board, sol.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
             Assert.Equal("cardReverse_2", ((GameObject)sol.game.stacks[12][0].gameObject).GetComponent<SpriteRenderer>().sprite.name);
             Assert.Equal("Images/TriPeaks/bg4", backgrounds.background.sprite.name);
+            SceneManager.LoadScene("Klondike");
+            EngineHost.RunFrames(2);
+            Assert.NotEqual(board, Object.FindObjectOfType<KlondikeSolitaireComponent>().GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
             Assert.Empty(EngineHost.exceptions);
         }
 
