@@ -99,8 +99,9 @@ public class SolitaireComponent : MonoBehaviour
     public void NewGame(int seed = 0)
     {
         game.NewGame(seed);
+        // A deal that the board cached for a reload replaces is no game played.
         StatsComponent stats = GetComponent<StatsComponent>();
-        if (stats != null)
+        if (stats != null && !SolitaireStateCache.cache.ContainsKey(solitaireName))
             stats.IncrementGamesPlayed(gameFile);
         gameTimeSpan = TimeSpan.Zero;
         undosUsed = 0;

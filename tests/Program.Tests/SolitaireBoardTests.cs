@@ -238,6 +238,7 @@ namespace Program.Tests
                 {
                     c.gameObject.AddComponent<SolitaireStateCache>().stateManager = c.GetComponent<SolitaireStateManager>();
                     c.gameObject.AddComponent<SolitaireCardDesignSelector>();
+                    c.gameObject.AddComponent<StatsComponent>();
                 });
                 cardsets = Make<SolitaireCardsetSelector>(s => { Object.Destroy(s.solitairegame.gameObject); s.solitairegame = sol; });
                 backgrounds = Make<SolitaireBackgroundSelector>();
@@ -256,9 +257,12 @@ namespace Program.Tests
             Assert.Equal(board, sol.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
             Assert.Equal("cardReverse_2", ((GameObject)sol.game.stacks[12][0].gameObject).GetComponent<SpriteRenderer>().sprite.name);
             Assert.Equal("Images/TriPeaks/bg4", backgrounds.background.sprite.name);
+            Assert.Equal(1, sol.GetComponent<StatsComponent>().GetGamesPlayed("Games/Klondike")); // the same game goes on
             SceneManager.LoadScene("Klondike");
             EngineHost.RunFrames(2);
-            Assert.NotEqual(board, Object.FindObjectOfType<KlondikeSolitaireComponent>().GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
+            sol = Object.FindObjectOfType<KlondikeSolitaireComponent>();
+            Assert.NotEqual(board, sol.GetComponent<SolitaireStateManager>().SaveBoardStateToText(true));
+            Assert.Equal(2, sol.GetComponent<StatsComponent>().GetGamesPlayed("Games/Klondike"));
             Assert.Empty(EngineHost.exceptions);
         }
 
