@@ -166,16 +166,7 @@ public class SolitaireComponent : MonoBehaviour
     public void TriggerAutoPlay()
     {
         boardChanged = false;
-        if (!game.HasQueuedMoves())
-            foreach (SolStack s in game.stacks)
-            {
-                Foundation f = game.FindStacks<Foundation>().Find(to => to.Count == 0 && game.CanBuild(to, s.CardsAt(s.Count - 1), s));
-                if (!(s is Foundation) && s.TopCard().open && s.TopCard().rank == Rank.Ace && f != null)
-                {
-                    game.EnqueueMoveAndBuild(s, s.Count - 1, f);
-                    break;
-                }
-            }
+        game.AceToFoundationMove();
         UpdateSprites(true);
         OnUpdateGameStats?.Invoke();
         CheckGameEnd();

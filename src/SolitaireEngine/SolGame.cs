@@ -349,6 +349,23 @@ namespace SolitaireEngine
         public virtual void setClickVariables(float maxTime, bool canDoubleClick) { }
 
         /// <summary>
+        /// Queues an open ace on top of a stack to an empty foundation that takes it.
+        /// </summary>
+        public void AceToFoundationMove()
+        {
+            if (HasQueuedMoves())
+                return;
+            foreach (SolStack s in stacks)
+                if (!(s is Foundation) && s.Count > 0 && s.TopCard().open && s.TopCard().rank == Rank.Ace)
+                    foreach (Foundation f in FindStacks<Foundation>())
+                        if (f.Count == 0 && CanBuild(f, s.CardsAt(s.Count - 1), s))
+                        {
+                            EnqueueMoveAndBuild(s, s.Count - 1, f);
+                            return;
+                        }
+        }
+
+        /// <summary>
         /// Once talon and waste are empty and every card is open, queues one tableau card to a
         /// foundation.
         /// </summary>
