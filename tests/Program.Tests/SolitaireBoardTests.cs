@@ -197,7 +197,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void TriPeaksTutorialGatesTheTalonStepsOnAsStacksEmptyToAWinByTapsAndANewGameEndsIt()
+        public void TriPeaksTutorialOpensTheStockForTheAceDraggedOntoTheWasteAndStepsToAWinAndANewGameEndsIt()
         {
             SolitaireComponent.solitaireName = SolitaireGame.DEFAULT; // as the app starts
             var cards = Pointer();
@@ -211,15 +211,18 @@ namespace Program.Tests
             EngineHost.RunFrame();
             tutorial.StartTutorial();
             EngineHost.RunFrames(2);
-            Tap(cards, Card(sol, 28).transform.position);
-            Assert.Equal((2, "JD"), (sol.game.stacks[28].Count, sol.game.stacks[29].TopCard().GetNotation()));
             Assert.True(tutorial.tutorialTexts[0].enabled && !tutorial.playFabManager.enabled);
-
-            Tap(cards, Card(sol, 22).transform.position);
-            Assert.Equal((1, "TC"), (tutorial.curTutorialStep, sol.game.stacks[29].TopCard().GetNotation()));
-            Assert.True(tutorial.tutorialTexts[1].enabled && !tutorial.tutorialTexts[0].enabled);
-            foreach (int stack in new[] { 24, 25, 15, 23, 14, 13, 7, 6, 2 })
+            foreach (int stack in new[] { 22, 24, 25, 15, 23, 14, 13, 7 })
                 Tap(cards, Card(sol, stack).transform.position);
+            Tap(cards, Card(sol, 28).transform.position);
+            Assert.Equal((3, 2, "2D"), (tutorial.curTutorialStep, sol.game.stacks[28].Count, sol.game.stacks[29].TopCard().GetNotation()));
+
+            Drag(cards, Card(sol, 6).transform.position, Card(sol, 29).transform.position);
+            Assert.True(tutorial.tutorialTexts[4].enabled && sol.game.stacks[29].TopCard().rank == Rank.Ace);
+            Tap(cards, Card(sol, 28).transform.position);
+            Assert.Equal((1, "2H"), (sol.game.stacks[28].Count, sol.game.stacks[29].TopCard().GetNotation()));
+            Assert.True(tutorial.tutorialTexts[5].enabled && !tutorial.tutorialTexts[4].enabled);
+            Tap(cards, Card(sol, 2).transform.position);
             Assert.True(tutorial.tutorialTexts[6].enabled && sol.game.IsWon() && sol.gameResultPopup.activeSelf);
             sol.NewGame();
             Assert.True(!tutorial.tutorialActive && tutorial.playFabManager.enabled);
