@@ -242,10 +242,10 @@ namespace PlayFab
                     return Answer(p, null, Reward(name), ("highScore", "TenByTenHighScore"));
                 case "completedPuzzle":
                     p.ReadOnlyData["PuzzleCompletions"] = (string)a["puzzleCompletionStats"];
-                    return Answer(p, null, Reward(name));
+                    return Completed(p, name, (bool)a["isFirstCompletion"], 0);
                 case "completedWordGamePuzzle":
                     p.ReadOnlyData["WordGameSaveData"] = (string)a["playerData"];
-                    return Answer(p, null, Reward(name));
+                    return Completed(p, name, (bool)a["firstCompletion"], (bool)a["isDaily"] ? (int)a["maxHints"] - (int)a["hintsUsed"] : 0);
                 case "getPointGoalStatus":
                     return Answer(p, null, 0);
                 case "writingDeskReward":
@@ -289,12 +289,20 @@ namespace PlayFab
             return answer;
         }
 
+        // A completed level pays the function's amount, its first-completion bonus and its bonus for each unused hint.
+        static JObject Completed(PlayFabPlayer p, string name, bool first, int unusedHints)
+        {
+            int firstBonus = first ? Reward(name + "FirstCompletion") : 0, hintBonus = Math.Max(0, unusedHints) * Reward(name + "Hint");
+            return Answer(p, new JObject { ["firstCompletionBonus"] = firstBonus, ["hintBonus"] = hintBonus }, Reward(name) + firstBonus + hintBonus);
+        }
+
         static void Count(PlayFabPlayer p, string key) => Stat(p, key, 1, (x, y) => x + y);
 
         static void Stat(PlayFabPlayer p, string key, int value, Func<int, int, int> keep) =>
             p.Statistics[key] = p.Statistics.TryGetValue(key, out var old) ? keep(old, value) : value;
 
-        // The title data's amount for a paying function (rewardAmounts, by function name); 0 for any other.
+        // The title data's amount for a paying function (rewardAmounts, by function name; a bonus by the function's name
+        // followed by FirstCompletion or Hint); 0 for any other.
         static int Reward(string function) => (int?)JObject.Parse(T.TitleData["rewardAmounts"])[function] ?? 0;
 
         // A result: the amount awarded is paid into CC; it, the new balance, the player's point-goal state (read-only

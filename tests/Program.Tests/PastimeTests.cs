@@ -106,12 +106,14 @@ namespace Program.Tests
             Assert.True(SaveData.puzzleCompletions.puzzle[1].mode[0]);
             Assert.Contains("[false,false]},{\"mode\":[true,false]}", PlayFabServer.Player("p1").ReadOnlyData["PuzzleCompletions"]);
             Assert.True(results.pointGoalModal.star.activeSelf);
+            Assert.Equal(("1st time completion bonus: 50", 500 + 20 + 50), (Get<TMPro.TMP_Text>(results.pointGoalModal, "scoreHighScoreText").text, SaveData.fentetiaCoins));
 
             game.RestartPuzzle();
             game.PiecePlaced();
             game.PiecePlaced();
             EngineHost.RunFrames(3);
             Assert.False(results.pointGoalModal.star.activeSelf);
+            Assert.Equal(500 + 70 + 20, SaveData.fentetiaCoins);
         }
 
         [Fact]
@@ -160,7 +162,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void WordGameCompletionSavesProgressAndFillsTheModal()
+        public void WordGameCompletionSavesProgressAndShowsTheFirstCompletionAndHintBonuses()
         {
             SaveData.wordGameRemoteSaveData = WordGamePlayFabManager.ConvertJSONStringtoPlayfabData("{\"NextDailyPuzzleAt\":\"20261215\",\"completedLevels\":[\"easy_0\"]}");
             var words = Make<GameManager>();
@@ -170,13 +172,19 @@ namespace Program.Tests
             Assert.True(words.CompletedLevels["easy_0"]);
             words.ActiveCategory = "Medium";
             words.CompletedLevels["medium_3"] = true;
-            EventManager.instance.DispatchEvent("onWordGamePuzzleComplete", new WordGamePuzzleCompleteEventData { puzzleIndex = 3, category = "Medium" });
+            EventManager.instance.DispatchEvent("onWordGamePuzzleComplete", new WordGamePuzzleCompleteEventData { puzzleIndex = 3, category = "Medium", firstCompletion = true });
             Assert.True(EngineHost.RunUntil(() => PlayFabServer.Player("p1").ReadOnlyData.ContainsKey("WordGameSaveData")));
             EngineHost.RunFrame();
             var saved = WordGamePlayFabManager.ConvertJSONStringtoPlayfabData(PlayFabServer.Player("p1").ReadOnlyData["WordGameSaveData"]);
             Assert.Equal(new[] { "easy_0", "medium_3" }, saved.completedLevels);
             Assert.Equal(new DateTime(2026, 12, 15), saved.nextDailyPuzzleAt);
             Assert.Equal("level 4", Get<TMPro.TMP_Text>(manager.pointGoalModal, "headerText").text);
+            var bonus = Get<TMPro.TMP_Text>(manager.pointGoalModal, "scoreHighScoreText");
+            Assert.Equal(("1st time completion bonus: 30", 500 + 15 + 30), (bonus.text, SaveData.fentetiaCoins));
+
+            EventManager.instance.DispatchEvent("onWordGamePuzzleComplete", new WordGamePuzzleCompleteEventData { isDailyPuzzle = true, maxHints = 3, hintsUsed = 1 });
+            Assert.True(EngineHost.RunUntil(() => bonus.text == "Hint bonus: 10"));
+            Assert.Equal(500 + 45 + 15 + 10, SaveData.fentetiaCoins);
         }
 
         [Fact]
