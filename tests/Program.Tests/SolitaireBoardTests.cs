@@ -212,7 +212,9 @@ namespace Program.Tests
             tutorial.StartTutorial();
             EngineHost.RunFrames(2);
             Assert.True(tutorial.tutorialTexts[0].enabled && !tutorial.playFabManager.enabled);
-            foreach (int stack in new[] { 22, 24, 25, 15, 23, 14, 13, 7 })
+            Tap(cards, Card(sol, 22).transform.position);
+            Assert.True(tutorial.curTutorialStep == 1 && tutorial.tutorialTexts[1].enabled && !tutorial.tutorialTexts[0].enabled);
+            foreach (int stack in new[] { 24, 25, 15, 23, 14, 13, 7 })
                 Tap(cards, Card(sol, stack).transform.position);
             Tap(cards, Card(sol, 28).transform.position);
             Assert.Equal((3, 2, "2D"), (tutorial.curTutorialStep, sol.game.stacks[28].Count, sol.game.stacks[29].TopCard().GetNotation()));
