@@ -138,7 +138,7 @@ public static class PlayfabUtils
                         ErrorHandler(error, onErrorCallback,
                             () => RestoreExpansionEntitlementKey(expansion, onSuccessful, onSuccessCallback, onErrorCallback), errorResponse);
                     });
-            });
+            }, onErrorCallback, errorResponse);
     }
 
     public static void PurchaseStoreItem(StoreItem item, string storeId, Action<PurchaseItemResult> onSuccessCallback = null,

@@ -167,6 +167,16 @@ namespace Program.Tests
             EngineHost.RunFrames(80);
             Assert.True(HasKey && label.activeSelf);
             Assert.Equal(1f, Get<CanvasGroup>(restore, "cg").alpha);
+
+            // A restore whose inventory refresh fails (the session is gone) tells its caller, with no popup.
+            PlayFabClientAPI.ResetState();
+            var popup = GlobalPopUpWindows.instance.modalPopup.window.gameObject;
+            popup.SetActive(false); // the prefab holds it closed
+            PlayFabError failed = null;
+            PlayfabUtils.RestoreExpansionEntitlementKey(Expansion.Garden, null, null, e => failed = e, PlayfabUtils.PlayfabErrorResponseType.NoModal);
+            EngineHost.RunFrames(2);
+            Assert.Equal(PlayFabErrorCode.NotAuthenticated, failed?.Error);
+            Assert.False(popup.activeSelf);
             Assert.Empty(EngineHost.exceptions);
         }
 
