@@ -415,7 +415,7 @@ public partial class Catalog : MonoBehaviour
             {
                 // An entry that is not a valid CatalogPagePrefabID, or has no prefab, falls back
                 // to the default item page. A valid entry whose prefab is not exactly a
-                // CatalogItemPage is dropped silently.
+                // CatalogItemPage is dropped silently; a pattern left with no page uses the default.
                 foreach (var catalogItemPageIDString in layoutPatternValues)
                 {
                     try
@@ -435,7 +435,7 @@ public partial class Catalog : MonoBehaviour
                     }
                 }
             }
-            else
+            if (listOfCatalogItemPagePrefabs.Count == 0)
             {
                 listOfCatalogItemPagePrefabs.Add(defaultCatalogItemPrefab);
             }

@@ -132,6 +132,19 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void CatalogBookPutsAClassWhosePatternNamesNoItemPageOnTheDefaultPage()
+        {
+            Catalog catalog = null;
+            Enter("HomeExterior", () =>
+            {
+                catalog = MakeCatalog(); // the store's roof pattern names TwoItemPage, here a section page
+                catalog.pagePrefabManager.pagePrefabs.Find(p => p.pageType == CatalogPagePrefabID.TwoItemPage).pagePrefab = Page<CatalogSectionPage>();
+            }, p => { });
+            catalog.GoToSectionID("ext_roof");
+            Assert.Equal(new[] { "4:Thatched Roof,Slate Roof", "WINDOWS" }, Shown(catalog));
+        }
+
+        [Fact]
         public void BuyingInTheCatalogTakesCoinsShowsOwnedAndLeavesTheWishlistElseOpensInsufficientFunds()
         {
             Catalog catalog = null;
