@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using CardService;
+using Cottage.Data;
 using Cottage.UI;
 using PlayFab;
 using PlayFab.ClientModels;
@@ -129,6 +130,10 @@ namespace Program.Tests
         {
             Persistent();
             var player = SignIn();
+            NotificationCenterDataManager.readNews = null; // marked read before any read-news fetch has answered
+            NotificationCenterDataManager.AddIdToReadNews("news-1");
+            EngineHost.RunFrame();
+            Assert.Equal("{\"newsIDs\":[\"news-1\"]}", player.Data["Read News"]);
             var modal = OpenNotificationCenter();
             EngineHost.RunFrames(3);
             var content = modal.transform.Find("newsList").Find("newsListContent");
@@ -141,7 +146,7 @@ namespace Program.Tests
             var view = modal.transform.Find("newsView");
             Assert.True(view.gameObject.activeSelf && !modal.transform.Find("newsList").gameObject.activeSelf);
             Assert.Equal("Slate roofs are a quarter off this month.", view.Find("description").GetComponent<TMPro.TMP_Text>().text);
-            Assert.Equal("{\"newsIDs\":[\"news-2\"]}", player.Data["Read News"]);
+            Assert.Equal("{\"newsIDs\":[\"news-1\",\"news-2\"]}", player.Data["Read News"]);
 
             view.Find("backButton").GetComponent<Button>().onClick.Invoke();
             Assert.True(!view.gameObject.activeSelf && modal.transform.Find("newsList").gameObject.activeSelf);

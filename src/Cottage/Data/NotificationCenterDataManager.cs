@@ -10,9 +10,9 @@ namespace Cottage.Data
         
         public static void AddIdToReadNews(string id)
         {
-            // readNews starts null until GetRemoteReadNews has answered, so this null check only
-            // covers a loaded object whose list is missing.
-            if(readNews.newsIDs == null)
+            // readNews starts null until GetRemoteReadNews has answered, and a loaded object may
+            // miss its list; either way a new empty list is started.
+            if(readNews?.newsIDs == null)
             {
                 InstantiateReadNews(); 
             }
