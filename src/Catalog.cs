@@ -525,8 +525,8 @@ public partial class Catalog : MonoBehaviour
             .SetWishlistButtonSprite(GetItemDisplayWishlistButtonSprite(itemInCollection, itemInWishlist))
             .SetBuyButtonActive(!itemInCollection);
 
-        // Owned items lose their buy action. Their wishlist button shows the owned sprite and
-        // keeps whatever listener was set before.
+        // Owned items lose their buy and wishlist actions. Their wishlist button shows the owned
+        // sprite.
         if (!itemInCollection)
         {
             itemDisplay.SetBuyButtonAction(() => { BuyItem(storeItem, SaveData.userInventory, itemDisplay); })
@@ -552,7 +552,8 @@ public partial class Catalog : MonoBehaviour
         }
         else
         {
-            itemDisplay.SetBuyButtonAction(null);
+            itemDisplay.SetBuyButtonAction(null)
+            .SetWishlistButtonAction(null);
         }
 
         // This is a hacky solution to the issue with bundles and containers: we don't want to set up a wishlist
