@@ -115,11 +115,12 @@ namespace Cottage
 
         void DownloadSizeAcquired(AsyncOperationHandle<long> obj)
         {
-            // A failed size check still enables the button, but the code goes on to read Result
-            // and may also start a download.
+            // A failed size check enables the button and reads no Result.
             if (obj.Status != AsyncOperationStatus.Succeeded)
             {
                 ReadyToContinue();
+                Addressables.Release(obj);
+                return;
             }
 
             if (obj.Result > DownloadThreshold)
@@ -130,11 +131,12 @@ namespace Cottage
             {
                 ReadyToContinue();
             }
+            Addressables.Release(obj);
         }
 
         public void CommenceAddressableDownload()
         {
-            addressableBundleDownload = Addressables.DownloadDependenciesAsync(currentAssetLabelReference.RuntimeKey);
+            addressableBundleDownload = Addressables.DownloadDependenciesAsync(currentAssetLabelReference.RuntimeKey, true);
             addressableBundleDownload.Completed += DownloadComplete;
             downloadingBundle = true; //(Actual downloading instantiates after we check Manifest) so we protect against update loop trying to access garbage reference here.
         }
