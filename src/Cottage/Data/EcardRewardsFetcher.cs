@@ -36,9 +36,8 @@ namespace Cottage.Data
                 onSuccess?.Invoke(result);
             }, error =>
             { //Modal to retry after error.
-                // The retry passes no errorResponse, so later attempts use the NoModal default
-                // whatever was first asked for.
-                PlayfabUtils.ErrorHandler(error, onErrorCallback, () => ClaimReward(rewardUuid, onSuccess, onErrorCallback), errorResponse);
+                // The retry passes errorResponse on, so later attempts keep what was first asked for.
+                PlayfabUtils.ErrorHandler(error, onErrorCallback, () => ClaimReward(rewardUuid, onSuccess, onErrorCallback, errorResponse), errorResponse);
             }, PlayfabUtils.PlayfabErrorResponseType.OpenModal);
 
         }
