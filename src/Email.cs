@@ -90,7 +90,7 @@ public class Email : MonoBehaviour
             {"oauth_token", JanusUser.authToken}
         };
         // The token goes in the query string, and makeGet keeps the query out of the log.
-        UnityWebRequest www = JanusClient.makeGet("/user", qsParams);
+        using UnityWebRequest www = JanusClient.makeGet("/user", qsParams);
 
         // Send it off to Janus to get the user details
         yield return www.SendWebRequest();
@@ -130,7 +130,7 @@ public class Email : MonoBehaviour
         };
 
         // The PNG goes under the "file" key, so the request is multipart form data.
-        UnityWebRequest www = JanusClient.makePost("/upload/image", postParams, fileParams);
+        using UnityWebRequest www = JanusClient.makePost("/upload/image", postParams, fileParams);
 
         yield return www.SendWebRequest();
         
@@ -174,7 +174,7 @@ public class Email : MonoBehaviour
         };
        
         // Attach those params to the POST to the user's outbox url
-        UnityWebRequest www = JanusClient.makePost(JanusUser.outboxUrl, postParams);
+        using UnityWebRequest www = JanusClient.makePost(JanusUser.outboxUrl, postParams);
 
         yield return www.SendWebRequest();
         

@@ -79,7 +79,7 @@ public class PortalECardCheck : MonoBehaviour
                 yield break;
             }
             
-            UnityWebRequest janusRequest = UnityWebRequest.Get(
+            using UnityWebRequest janusRequest = UnityWebRequest.Get(
                 $"{_environmentDomain}/user?oauth_token={UnityWebRequest.EscapeURL(OAuthToken)}&client_id={UnityWebRequest.EscapeURL(clientID)}"
             );
             yield return janusRequest.SendWebRequest();

@@ -41,7 +41,7 @@ namespace UnityEngine.Networking
         public override bool isDone => finished;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly string url, method;
@@ -119,5 +119,7 @@ namespace UnityEngine.Networking
             });
             return op;
         }
+
+        public void Dispose() { }
     }
 }
