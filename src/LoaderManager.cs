@@ -203,7 +203,11 @@ public class LoaderManager : MonoBehaviour
     {
         loaderTransition.SetTrigger("End");
         yield return new WaitForSeconds(transitionTime);
-        loaderSettings = null;
+        // A Load started during the closing transition keeps its settings.
+        if (!isLoading)
+        {
+            loaderSettings = null;
+        }
     }
 
     private void goToNextSyncLoaderStep()

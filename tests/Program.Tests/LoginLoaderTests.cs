@@ -255,6 +255,15 @@ namespace Program.Tests
             Assert.Equal(SaveData.playerDisplayName, player.DisplayName);
             Assert.Equal("Portal", SceneManager.GetActiveScene().name);
             Assert.Empty(EngineHost.exceptions);
+
+            loader.Load(new LoaderSettings // while the loader closes
+            {
+                loaderPreset = LoaderPreset.COTTAGE, nextScenes = new[] { "HomeExterior" },
+                loaderFunctionsSync = { LoaderManager.getItemCatalog, LoaderManager.getUserInventory },
+            });
+            Assert.True(Loaded(2));
+            Assert.Equal("HomeExterior", SceneManager.GetActiveScene().name);
+            Assert.Empty(EngineHost.exceptions);
         }
 
         [Fact]
