@@ -558,6 +558,10 @@ public class LoaderManager : MonoBehaviour
     {
         // The first scene replaces the current ones and the rest load additively. All load with
         // activation held back until EndLoadLevel.
+        if (loaderSettings.nextScenes.Length == 0)
+        {
+            return;
+        }
         var op = Addressables.LoadSceneAsync(loaderSettings.nextScenes[0], LoadSceneMode.Single, false);
         op.Completed += OnSceneLoadComplete;
         sceneLoadOperations.Add(op);
