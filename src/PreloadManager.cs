@@ -14,10 +14,9 @@ public class PreloadManager : MonoBehaviour
 		if (!Screen.fullScreen)
 		{
 			List<Resolution> list = ResolutionSettings.pickAcceptableResList();
-			// Without saved sizes the second acceptable resolution is used, so the list must hold
-			// at least two entries.
-			int width = PlayerPrefs.GetInt("Windowed_size_width", list[1].width);
-			int height = PlayerPrefs.GetInt("Windowed_size_height", list[1].height);
+			// Without saved sizes the second acceptable resolution is used, or the only one.
+			int width = PlayerPrefs.GetInt("Windowed_size_width", list[Mathf.Min(1, list.Count - 1)].width);
+			int height = PlayerPrefs.GetInt("Windowed_size_height", list[Mathf.Min(1, list.Count - 1)].height);
 			Screen.SetResolution(width, height, false, 60);
 		}
 	}

@@ -93,10 +93,11 @@ public class ResolutionSettings : MonoBehaviour
 
     private void windowedResUpdate()
     {
-        // Index 1 is the default when no windowed size is saved, and line 100 falls back to it
-        // when the saved size is no longer listed.
-        int saved_width = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[1].width);
-        int saved_height = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[1].height);
+        // Index 1 (index 0 when only one size is listed) is the default when no windowed size is
+        // saved, and is picked after the loop when the saved size is no longer listed.
+        int fallback = Mathf.Min(1, supportedResolutions.Count - 1);
+        int saved_width = PlayerPrefs.GetInt("Windowed_size_width", supportedResolutions[fallback].width);
+        int saved_height = PlayerPrefs.GetInt("Windowed_size_height", supportedResolutions[fallback].height);
         for (int i = 0; i < supportedResolutions.Count; i++)
         {
             if (supportedResolutions[i].width == saved_width)
@@ -108,7 +109,7 @@ public class ResolutionSettings : MonoBehaviour
                 }
             }
         }
-        SelectNewResolution(1);
+        SelectNewResolution(fallback);
     }
 
     public void SelectNewResolution(int option)

@@ -195,6 +195,17 @@ namespace Program.Tests
             Assert.Equal(1280, PlayerPrefs.GetInt("Windowed_size_width"));
             settings.fullscreenDropdown.value = 1;
             Assert.Equal((1280, 720, false, 2), (Screen.width, Screen.height, Screen.fullScreen, settings.dropdown.value));
+
+            var modes = Screen.resolutions;
+            Screen.resolutions = new[] { new Resolution { width = 1920, height = 1080, refreshRate = 60 } }; // a monitor with one mode
+            try
+            {
+                Screen.SetResolution(1920, 1080, true);
+                var single = Make<ResolutionSettings>(r => r.fullscreenDropdown.AddOptions(new List<string> { "Fullscreen", "Windowed" }));
+                single.fullscreenDropdown.value = 1;
+                Assert.Equal((1920, 1080, false), (Screen.width, Screen.height, Screen.fullScreen));
+            }
+            finally { Screen.resolutions = modes; }
         }
 
         /// <summary>A signed-in player and the debug scene's manager (its modal holds the question text).</summary>

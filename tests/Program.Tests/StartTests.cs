@@ -43,6 +43,16 @@ namespace Program.Tests
             PlayerPrefs.SetInt("Windowed_size_height", 720);
             EngineHost.RunInitializeOnLoadMethods(typeof(PreloadManager).Assembly);
             Assert.Equal((1280, 720), (Screen.width, Screen.height));
+
+            var modes = Screen.resolutions;
+            Screen.resolutions = new[] { new Resolution { width = 1600, height = 900, refreshRate = 60 } }; // a monitor with one mode
+            try
+            {
+                PlayerPrefs.DeleteAll();
+                EngineHost.RunInitializeOnLoadMethods(typeof(PreloadManager).Assembly);
+                Assert.Equal((1600, 900), (Screen.width, Screen.height));
+            }
+            finally { Screen.resolutions = modes; }
         }
     }
 }
