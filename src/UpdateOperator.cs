@@ -295,7 +295,14 @@ public class UpdateOperator : MonoBehaviour
 
 	private void SetPlatformSpecificUpdateSettings()
 	{
-		windowsUpdateOperatorSettings.updateOperatorSettings(this);
+		if (Application.platform == RuntimePlatform.OSXPlayer)
+		{
+			macUpdateOperatorSettings.updateOperatorSettings(this);
+		}
+		else
+		{
+			windowsUpdateOperatorSettings.updateOperatorSettings(this);
+		}
 	}
 
 	public bool CheckInternetConnection()

@@ -92,6 +92,8 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
+    public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
+
     public static class Application
     {
         public static string version { get; set; } = "1.0.0";
@@ -99,6 +101,8 @@ namespace UnityEngine
         public static string temporaryCachePath { get; set; } = Path.Combine(Path.GetTempPath(), "program-cache");
         public static string dataPath { get; set; } = AppContext.BaseDirectory;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>The player's platform, Linux unless the host or a test sets it (not settable in Unity).</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isPlaying => true;
         /// <summary>Every URL the game asked to open, in order (the stand-in opens no browser).</summary>
         public static readonly List<string> openedURLs = new List<string>();

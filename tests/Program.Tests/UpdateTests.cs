@@ -128,6 +128,24 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void MacBuildUpdatesFromTheMacSettings()
+        {
+            Serve("0.9", ("Game.x86", "game"));
+            Application.platform = RuntimePlatform.OSXPlayer;
+            try
+            {
+                var update = StartUpdate("missing/fileList.txt");
+                update.macUpdateOperatorSettings = ScriptableObject.CreateInstance<UpdateOperatorSettings>();
+                update.macUpdateOperatorSettings.serverFileListURL = url + "fileList.txt";
+                update.macUpdateOperatorSettings.gameFullExe = "Game.app";
+                update.macUpdateOperatorSettings.patcherFullExe = "Patcher.app";
+                Assert.True(EngineHost.RunUntil(LoggedIn));
+                Assert.Equal("Update Complete!", update.updateStatusText.text);
+            }
+            finally { Application.platform = RuntimePlatform.LinuxPlayer; }
+        }
+
+        [Fact]
         public void DeadVersionAsksForAReinstall()
         {
             Serve(Application.version, ("Game.x86", "game"));
