@@ -1215,18 +1215,18 @@ public class UpdateOperator : MonoBehaviour
 	{
         try
         {
-            if (Process.GetProcesses().Any(p => p.ProcessName == patcherNoExe))
+            if (Process.GetProcesses().Any(p => p.ProcessName == patcherNameNoExe))
             {
                 try
                 {
                     // attempt to kill process but it may have already exited, be not responding,
                     // or one of many other issues.
-                    Process.GetProcessesByName(patcherNoExe).FirstOrDefault().Kill();
+                    Process.GetProcessesByName(patcherNameNoExe).FirstOrDefault().Kill();
                 }
                 catch { }
             }
 
-            Process.GetProcessesByName(patcherNoExe).FirstOrDefault().Kill();
+            Process.GetProcessesByName(patcherNameNoExe).FirstOrDefault().Kill();
 		}
         catch { }
     }

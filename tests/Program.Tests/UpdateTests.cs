@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -102,8 +103,12 @@ namespace Program.Tests
         {
             Write(game, "Patcher/patcher.cfg", "old");
             var list = Serve("0.9", ("Game.x86", "game"), ("Patcher/patcher.cfg", "new"));
+            var running = Path.Combine(Directory.CreateDirectory(Path.Combine(site, "bin")).FullName, "Patcher");
+            File.Copy("/bin/sleep", running);
+            using var patcher = Process.Start(running, "20"); // the patcher, still running
             var update = StartUpdate();
             Assert.True(EngineHost.RunUntil(LoggedIn));
+            Assert.True(patcher.WaitForExit(5000)); // ended before its files are written
             Assert.Equal("new", File.ReadAllText(Path.Combine(game, "Patcher/patcher.cfg")));
             Assert.Equal(Md5(list), File.ReadAllText(Path.Combine(game, "filelistChecksum")));
             Assert.Equal("Update Complete!", update.updateStatusText.text);
