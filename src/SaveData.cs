@@ -66,6 +66,7 @@ public class SaveData
         onboardingStepNumber = 0;
         gardenOnboardingStepNumber = 0;
         tutorialActive = true;
+        gardentutorialActive = true;
 
         // Scene First Run
         wordGameRemoteSaveData = null;
