@@ -38,7 +38,7 @@ public class MenuTabbingSelect : MonoBehaviour
         {
             // Return only fires when enterButton is assigned, is interactable, and
             // allowEnterButton is set.
-            if (enterButton.interactable && allowEnterButton)
+            if (enterButton && enterButton.interactable && allowEnterButton)
             {
                 enterButton.onClick.Invoke();
             }
