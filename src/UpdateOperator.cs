@@ -358,7 +358,7 @@ public class UpdateOperator : MonoBehaviour
                 ActivitySpinner.transform.rotation *= Quaternion.Euler(rotationAdjust);
             }
 
-            if (showDebugText)
+            if (showDebugText && debugText)
             {
             	debugText.text = debugTextValue;
             }
