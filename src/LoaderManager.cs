@@ -203,7 +203,11 @@ public class LoaderManager : MonoBehaviour
     {
         loaderTransition.SetTrigger("End");
         yield return new WaitForSeconds(transitionTime);
-        loaderSettings = null;
+        // A Load started during the closing transition keeps its settings.
+        if (!isLoading)
+        {
+            loaderSettings = null;
+        }
     }
 
     private void goToNextSyncLoaderStep()
@@ -554,6 +558,10 @@ public class LoaderManager : MonoBehaviour
     {
         // The first scene replaces the current ones and the rest load additively. All load with
         // activation held back until EndLoadLevel.
+        if (loaderSettings.nextScenes.Length == 0)
+        {
+            return;
+        }
         var op = Addressables.LoadSceneAsync(loaderSettings.nextScenes[0], LoadSceneMode.Single, false);
         op.Completed += OnSceneLoadComplete;
         sceneLoadOperations.Add(op);

@@ -295,7 +295,14 @@ public class UpdateOperator : MonoBehaviour
 
 	private void SetPlatformSpecificUpdateSettings()
 	{
-		windowsUpdateOperatorSettings.updateOperatorSettings(this);
+		if (Application.platform == RuntimePlatform.OSXPlayer)
+		{
+			macUpdateOperatorSettings.updateOperatorSettings(this);
+		}
+		else
+		{
+			windowsUpdateOperatorSettings.updateOperatorSettings(this);
+		}
 	}
 
 	public bool CheckInternetConnection()
@@ -351,7 +358,7 @@ public class UpdateOperator : MonoBehaviour
                 ActivitySpinner.transform.rotation *= Quaternion.Euler(rotationAdjust);
             }
 
-            if (showDebugText)
+            if (showDebugText && debugText)
             {
             	debugText.text = debugTextValue;
             }
@@ -1208,18 +1215,18 @@ public class UpdateOperator : MonoBehaviour
 	{
         try
         {
-            if (Process.GetProcesses().Any(p => p.ProcessName == patcherNoExe))
+            if (Process.GetProcesses().Any(p => p.ProcessName == patcherNameNoExe))
             {
                 try
                 {
                     // attempt to kill process but it may have already exited, be not responding,
                     // or one of many other issues.
-                    Process.GetProcessesByName(patcherNoExe).FirstOrDefault().Kill();
+                    Process.GetProcessesByName(patcherNameNoExe).FirstOrDefault().Kill();
                 }
                 catch { }
             }
 
-            Process.GetProcessesByName(patcherNoExe).FirstOrDefault().Kill();
+            Process.GetProcessesByName(patcherNameNoExe).FirstOrDefault().Kill();
 		}
         catch { }
     }
