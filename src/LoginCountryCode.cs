@@ -51,8 +51,8 @@ public static class LoginCountryCodeLookup
     }
 
     /// <summary>
-    /// Takes an index into countryCodeListings and returns "" when it is out of range. The caller
-    /// subtracts one for the "Select country" placeholder.
+    /// Takes an index into countryCodeListings and returns "" when it is out of range. The callers
+    /// pass the index of the chosen option's country name, -1 for the "Select country" placeholder.
     /// </summary>
     public static string GetCountryCode(int dropDownValue)
     {

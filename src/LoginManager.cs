@@ -170,7 +170,7 @@ public class LoginManager : MonoBehaviour
     {
         // The first three options are fixed: index 0 is the placeholder, then USA and UK are
         // pinned to the top. Dropdown indexes therefore do not line up with countryCodeListings,
-        // which is what Register's value - 1 relies on.
+        // so Register looks the chosen option up by its name.
         countryCodeDropdown.ClearOptions();
         countryCodeDropdown.AddOptions(new List<string> { "Select country" });
         countryCodeDropdown.AddOptions(new List<string> { "USA" });
@@ -439,8 +439,8 @@ public class LoginManager : MonoBehaviour
         password = registerPasswordInput.text;
         firstName = registerFirstNameInput.text;
         lastName = registerLastNameInput.text;
-        // Minus one skips the placeholder option.
-        countryCode = LoginCountryCodeLookup.GetCountryCode(countryCodeDropdown.value - 1);
+        // The placeholder option is found nowhere in the list, which gives no country.
+        countryCode = LoginCountryCodeLookup.GetCountryCode(LoginCountryCodeLookup.countryCodeListings.FindIndex(listing => listing.countryName == countryCodeDropdown.options[countryCodeDropdown.value].text));
         newsletter = newsletterToggle.isOn;
         policy = policyToggle.isOn;
 

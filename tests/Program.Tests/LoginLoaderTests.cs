@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using PlayFab;
@@ -98,12 +99,15 @@ namespace Program.Tests
             login.registerLastNameInput.text = "Moss";
             login.registerEmailInput.text = "bea@example.com";
             login.registerPasswordInput.text = "password";
+            // A country file in alphabetical order: USA and UK are pinned above the rest, so the dropdown's order is not the list's.
+            LoginCountryCodeLookup.countryCodeListings.Sort((a, b) => string.CompareOrdinal(a.countryName, b.countryName));
+            typeof(LoginManager).GetMethod("SetupCountryCodeDropdown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(login, null);
             login.countryCodeDropdown.value = 2;
-            Assert.Equal("UNITED KINGDOM", LoginCountryCodeLookup.GetCountryCode(login.countryCodeDropdown.value - 1)); // what Register sends
             login.ageToggle.isOn = login.policyToggle.isOn = true;
             login.CheckRegisterButton();
             Assert.True(login.registerButton.interactable);
             login.registerButton.onClick.Invoke();
+            Assert.Equal("UNITED KINGDOM", Get<string>(login, "countryCode")); // what Register sends
             EngineHost.RunFrames(2);
             Assert.True(login.RegisterPasswordError.activeSelf);
             Assert.StartsWith("Password must be at least 8 characters", Status(login.registerStatus));
