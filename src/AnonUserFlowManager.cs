@@ -323,7 +323,7 @@ public class AnonUserFlowManager : MonoBehaviour
     IEnumerator<UnityWebRequestAsyncOperation> EmailStatusAttempt()
     {
         // Check that we are still online
-        if (IsInternetConnectionLost()) yield break;
+        if (IsInternetConnectionLost()) { SignupFieldsToggle(true); yield break; }
         Debug.Log("In coroutine to check email status");
 
         // Gets us prepared for the POST request to the Details endpoint
@@ -373,7 +373,7 @@ public class AnonUserFlowManager : MonoBehaviour
     IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt(bool registered = false)
     {
         // Check that we are still online
-        if (IsInternetConnectionLost()) yield break;
+        if (IsInternetConnectionLost()) { LoginFieldsToggle(true); yield break; }
 
         Debug.Log("In coroutine to login");
 
@@ -429,7 +429,7 @@ public class AnonUserFlowManager : MonoBehaviour
     IEnumerator<UnityWebRequestAsyncOperation> RegisterAttempt()
     {
         // Check that we are still online
-        if (IsInternetConnectionLost()) yield break;
+        if (IsInternetConnectionLost()) { RegisterFieldsToggle(true); yield break; }
 
         List<IMultipartFormSection> register_formData = new List<IMultipartFormSection>();
         byte[] register_boundary;

@@ -398,7 +398,7 @@ public class LoginManager : MonoBehaviour
         activeStatusText.color = mainTextColor;
         activeStatusText.text = "Logging you in ... please wait a moment.";
 
-        // The fields stay disabled until the request ends; only the error path re-enables them.
+        // The fields stay disabled until the request ends; only a failure re-enables them.
         LoginFieldsToggle(false);
 
         StartCoroutine(LoginAttempt());
@@ -460,9 +460,10 @@ public class LoginManager : MonoBehaviour
     /// </summary>
     IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt()
     {
-        // With no connection this exits with the fields still disabled.
+        // With no connection this exits with the fields enabled again.
         if (IsInternetConnectionLost())
         {
+            LoginFieldsToggle(true);
             yield break;
         }
 
@@ -515,6 +516,7 @@ public class LoginManager : MonoBehaviour
     {
         if (IsInternetConnectionLost())
         {
+            RegisterFieldsToggle(true);
             yield break;
         }
 

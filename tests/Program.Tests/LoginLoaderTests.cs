@@ -72,6 +72,11 @@ namespace Program.Tests
             login.CheckLoginButton();
             Assert.False(login.loginButton.interactable);
             login.emailTextInput.text = user.Email;
+            login.passwordTextInput.text = "Secret12";
+            Application.internetReachability = NetworkReachability.NotReachable;
+            login.loginButton.onClick.Invoke();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Assert.True(popups.modalPopup.window.gameObject.activeSelf && login.loginButton.interactable && login.emailTextInput.interactable); // offline: the form is usable again
             login.passwordTextInput.text = "Wrong123";
             login.loginButton.onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => login.loginButton.interactable));
@@ -106,8 +111,12 @@ namespace Program.Tests
             login.ageToggle.isOn = login.policyToggle.isOn = true;
             login.CheckRegisterButton();
             Assert.True(login.registerButton.interactable);
+            Application.internetReachability = NetworkReachability.NotReachable;
             login.registerButton.onClick.Invoke();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Assert.True(popups.modalPopup.window.gameObject.activeSelf && login.registerButton.interactable && login.registerEmailInput.interactable); // offline: the form is usable again
             Assert.Equal("UNITED KINGDOM", Get<string>(login, "countryCode")); // what Register sends
+            login.registerButton.onClick.Invoke();
             EngineHost.RunFrames(2);
             Assert.True(login.RegisterPasswordError.activeSelf);
             Assert.StartsWith("Password must be at least 8 characters", Status(login.registerStatus));
@@ -208,6 +217,10 @@ namespace Program.Tests
             Assert.True(CheckEmail(flow, member.Email, flow.loginPage) && !flow.CSPage.activeSelf);
             Assert.Equal(member.Email, flow.emailTextInput.text);
             flow.passwordTextInput.text = "Secret12";
+            Application.internetReachability = NetworkReachability.NotReachable;
+            flow.Login();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Assert.True(popups.modalPopup.window.gameObject.activeSelf && flow.loginButton.interactable && flow.passwordTextInput.interactable); // offline: the form is usable again
             flow.Login();
             Assert.True(Loaded());
             Assert.Equal(anonId, member.PlayFabId); // the ticket tied the device's player to the member
