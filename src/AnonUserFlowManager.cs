@@ -528,9 +528,17 @@ public class AnonUserFlowManager : MonoBehaviour
 
     void JanusErrorHandler(string downloadText)
     {
-        LoginErrorWrapper responseWrapper = JsonUtility.FromJson<LoginErrorWrapper>(downloadText);
-        string errorType = responseWrapper.error.type;
-        string errorMessage = responseWrapper.error.message;
+        // A body that is empty or no error JSON (e.g. after a network error) gets the generic message
+        LoginErrorWrapper responseWrapper = null;
+        try
+        {
+            responseWrapper = JsonUtility.FromJson<LoginErrorWrapper>(downloadText);
+        }
+        catch (ArgumentException)
+        {
+        }
+        string errorType = responseWrapper?.error?.type;
+        string errorMessage = responseWrapper?.error?.message;
 
         switch (errorType)
         {

@@ -221,6 +221,12 @@ namespace Program.Tests
             flow.Login();
             Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
             Assert.True(popups.modalPopup.window.gameObject.activeSelf && flow.loginButton.interactable && flow.passwordTextInput.interactable); // offline: the form is usable again
+            string oauth = LoginConfig.productionLoginRequest;
+            LoginConfig.stageLoginRequest = LoginConfig.productionLoginRequest = "http://127.0.0.1:" + FreePort() + "/simple/oauth?client_id="; // the service can't be reached
+            flow.Login();
+            Assert.True(EngineHost.RunUntil(() => flow.loginButton.interactable));
+            LoginConfig.stageLoginRequest = LoginConfig.productionLoginRequest = oauth;
+            Assert.StartsWith("Sorry, an error occurred.", flow.loginStatusText.text);
             flow.Login();
             Assert.True(Loaded());
             Assert.Equal(anonId, member.PlayFabId); // the ticket tied the device's player to the member
