@@ -614,7 +614,9 @@ public class AnonUserFlowManager : MonoBehaviour
 
     private void OnPlayerPrefErrorLoading(PlayFabError result)
     {
-
+        if (registerPage.activeSelf) RegisterFieldsToggle(true); else LoginFieldsToggle(true);
+        activeStatusText.color = errorTextColor;
+        activeStatusText.text = "Sorry, an error occurred. Please try again and if the problem persists, please email help@support.example";
     }
 
     void GoToLoader()

@@ -227,6 +227,15 @@ namespace Program.Tests
             Assert.True(EngineHost.RunUntil(() => flow.loginButton.interactable));
             LoginConfig.stageLoginRequest = LoginConfig.productionLoginRequest = oauth;
             Assert.StartsWith("Sorry, an error occurred.", flow.loginStatusText.text);
+            var lost = cards.AddUser("fay@example.com", "Secret12", "Fay", "Yew");
+            (lost.CustomId, lost.PlayFabId) = ("gone", "LINKED"); // a member whose PlayFab player is gone
+            flow.emailTextInput.text = lost.Email;
+            flow.Login();
+            Assert.True(EngineHost.RunUntil(() => popups.modalTwoOptionPopup.window.gameObject.activeSelf));
+            popups.modalTwoOptionPopup.rightButton.onClick.Invoke(); // Cancel
+            Assert.True(flow.loginButton.interactable);
+            Assert.StartsWith("Sorry, an error occurred.", flow.loginStatusText.text);
+            flow.emailTextInput.text = member.Email;
             flow.Login();
             Assert.True(Loaded());
             Assert.Equal(anonId, member.PlayFabId); // the ticket tied the device's player to the member
