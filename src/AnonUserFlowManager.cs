@@ -373,7 +373,7 @@ public class AnonUserFlowManager : MonoBehaviour
     IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt(bool registered = false)
     {
         // Check that we are still online
-        if (IsInternetConnectionLost()) { LoginFieldsToggle(true); yield break; }
+        if (IsInternetConnectionLost()) { if (registered) RegisterFieldsToggle(true); else LoginFieldsToggle(true); yield break; }
 
         Debug.Log("In coroutine to login");
 
@@ -399,7 +399,7 @@ public class AnonUserFlowManager : MonoBehaviour
         if (loginRequest.isNetworkError || loginRequest.isHttpError)
         {
             Debug.Log("Request error");
-            LoginFieldsToggle(true);
+            if (registered) RegisterFieldsToggle(true); else LoginFieldsToggle(true);
 
             // 'downloadHandler.text' is the response and should have details about what if any errors occured from the call
             // This is to display errors on the Login and Register pages

@@ -458,12 +458,19 @@ public class LoginManager : MonoBehaviour
     /// Posts multipart credentials to the card service. On success it stores the returned custom id
     /// and token, then logs into PlayFab without creating an account.
     /// </summary>
-    IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt()
+    IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt(bool registered = false)
     {
-        // With no connection this exits with the fields enabled again.
+        // With no connection this exits with the fields of the form that started it enabled again.
         if (IsInternetConnectionLost())
         {
-            LoginFieldsToggle(true);
+            if (registered)
+            {
+                RegisterFieldsToggle(true);
+            }
+            else
+            {
+                LoginFieldsToggle(true);
+            }
             yield break;
         }
 
@@ -485,7 +492,14 @@ public class LoginManager : MonoBehaviour
         if (loginRequest.isNetworkError || loginRequest.isHttpError)
         {
             Debug.Log("Request error");
-            LoginFieldsToggle(true);
+            if (registered)
+            {
+                RegisterFieldsToggle(true);
+            }
+            else
+            {
+                LoginFieldsToggle(true);
+            }
             JanusErrorHandler(loginRequest.downloadHandler.text);
 
         }
@@ -591,7 +605,7 @@ public class LoginManager : MonoBehaviour
             activeStatusText.color = mainTextColor;
             activeStatusText.text = "Logging you in ... please wait a moment.";
             // After registering, the same email and password are used to log straight in.
-            StartCoroutine(LoginAttempt());
+            StartCoroutine(LoginAttempt(true));
         }
     }
     
