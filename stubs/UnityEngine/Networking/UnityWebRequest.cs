@@ -41,7 +41,7 @@ namespace UnityEngine.Networking
         public override bool isDone => finished;
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly string url, method;
@@ -59,6 +59,8 @@ namespace UnityEngine.Networking
             this.method = method;
             this.content = content;
         }
+
+        public void Dispose() => content?.Dispose();
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", null);
 
