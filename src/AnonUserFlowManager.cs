@@ -334,7 +334,7 @@ public class AnonUserFlowManager : MonoBehaviour
         byte[] details_boundary = UnityWebRequest.GenerateBoundary();
 
         // Assigns the request as a POST request and sends it
-        var detailsRequest = UnityWebRequest.Post(LoginConfig.AnonymousStatusRequest + LoginConfig.clientID, details_formData, details_boundary);
+        using var detailsRequest = UnityWebRequest.Post(LoginConfig.AnonymousStatusRequest + LoginConfig.clientID, details_formData, details_boundary);
 
         Debug.Log("Request posted");
         // Gets the respond back to the POST request
@@ -389,7 +389,7 @@ public class AnonUserFlowManager : MonoBehaviour
         byte[] login_boundary = UnityWebRequest.GenerateBoundary();
 
         // This is passed to the HTTP error and can help debugging
-        var loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, login_formData, login_boundary);
+        using var loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, login_formData, login_boundary);
 
         Debug.Log("Request posted");
         // Wait for the request to come back and process accordingly
@@ -485,7 +485,7 @@ public class AnonUserFlowManager : MonoBehaviour
 
         // Creates the post request
         register_boundary = UnityWebRequest.GenerateBoundary();
-        var registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, register_formData, register_boundary);
+        using var registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, register_formData, register_boundary);
         // Sends the post request and waits for a response back
         yield return registerRequest.SendWebRequest();
 

@@ -483,7 +483,7 @@ public class LoginManager : MonoBehaviour
 
         byte[] boundary = UnityWebRequest.GenerateBoundary();
 
-        UnityWebRequest loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, loginForm, boundary);
+        using UnityWebRequest loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, loginForm, boundary);
         Debug.Log("Request posted");
 
         yield return loginRequest.SendWebRequest();
@@ -592,7 +592,7 @@ public class LoginManager : MonoBehaviour
 
         byte[] boundary = UnityWebRequest.GenerateBoundary();
 
-        UnityWebRequest registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, registerForm, boundary);
+        using UnityWebRequest registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, registerForm, boundary);
         yield return registerRequest.SendWebRequest();
 
         if (registerRequest.isNetworkError || registerRequest.isHttpError)
