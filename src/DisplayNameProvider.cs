@@ -27,7 +27,7 @@ public static class DisplayNameProvider
 
         Rand randomizer = new Rand();
         // Next on an empty list would fail the index below, so each resource must hold at least
-        // one line.
+        // one name.
         int randFirstNameIndex = randomizer.Next(firstNames.Count);
 
         // Trim removes the '\r' left by splitting files with Windows line endings on '\n' only.
@@ -56,18 +56,23 @@ public static class DisplayNameProvider
         // First Name
         string[] lines = Resources.Load<TextAsset>("displayNameFirst").text.Split('\n');
         
-        // Every line is kept, blank ones included, so a trailing newline adds an empty name that
-        // can be picked.
+        // Blank lines, such as the one after a trailing newline, are skipped.
         foreach (string line in lines)
         {
-            firstNames.Add(line);
+            if (!String.IsNullOrWhiteSpace(line))
+            {
+                firstNames.Add(line);
+            }
         }
         
         string[] lastNameLines = Resources.Load<TextAsset>("displayNameLast").text.Split('\n');
 
         foreach (string line in lastNameLines)
         {
-            lastNames.Add(line);
+            if (!String.IsNullOrWhiteSpace(line))
+            {
+                lastNames.Add(line);
+            }
         }
         
         // Set only after both lists are filled; if a resource is missing, the load throws and is
