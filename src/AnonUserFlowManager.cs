@@ -306,7 +306,7 @@ public class AnonUserFlowManager : MonoBehaviour
         password = registerPasswordInput.text;
         firstName = registerFirstNameInput.text;
         lastName = registerLastNameInput.text;
-        countryCode = LoginCountryCodeLookup.GetCountryCode(countryCodeDropdown.value - 1);
+        countryCode = LoginCountryCodeLookup.GetCountryCode(LoginCountryCodeLookup.countryCodeListings.FindIndex(listing => listing.countryName == countryCodeDropdown.options[countryCodeDropdown.value].text));
         newsletter = newsletterToggle.isOn;
         policy = policyToggle.isOn;
 
@@ -323,7 +323,7 @@ public class AnonUserFlowManager : MonoBehaviour
     IEnumerator<UnityWebRequestAsyncOperation> EmailStatusAttempt()
     {
         // Check that we are still online
-        if (IsInternetConnectionLost()) yield break;
+        if (IsInternetConnectionLost()) { SignupFieldsToggle(true); yield break; }
         Debug.Log("In coroutine to check email status");
 
         // Gets us prepared for the POST request to the Details endpoint
@@ -334,7 +334,7 @@ public class AnonUserFlowManager : MonoBehaviour
         byte[] details_boundary = UnityWebRequest.GenerateBoundary();
 
         // Assigns the request as a POST request and sends it
-        var detailsRequest = UnityWebRequest.Post(LoginConfig.AnonymousStatusRequest + LoginConfig.clientID, details_formData, details_boundary);
+        using var detailsRequest = UnityWebRequest.Post(LoginConfig.AnonymousStatusRequest + LoginConfig.clientID, details_formData, details_boundary);
 
         Debug.Log("Request posted");
         // Gets the respond back to the POST request
@@ -373,7 +373,7 @@ public class AnonUserFlowManager : MonoBehaviour
     IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt(bool registered = false)
     {
         // Check that we are still online
-        if (IsInternetConnectionLost()) yield break;
+        if (IsInternetConnectionLost()) { if (registered) RegisterFieldsToggle(true); else LoginFieldsToggle(true); yield break; }
 
         Debug.Log("In coroutine to login");
 
@@ -389,7 +389,7 @@ public class AnonUserFlowManager : MonoBehaviour
         byte[] login_boundary = UnityWebRequest.GenerateBoundary();
 
         // This is passed to the HTTP error and can help debugging
-        var loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, login_formData, login_boundary);
+        using var loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, login_formData, login_boundary);
 
         Debug.Log("Request posted");
         // Wait for the request to come back and process accordingly
@@ -399,7 +399,7 @@ public class AnonUserFlowManager : MonoBehaviour
         if (loginRequest.isNetworkError || loginRequest.isHttpError)
         {
             Debug.Log("Request error");
-            LoginFieldsToggle(true);
+            if (registered) RegisterFieldsToggle(true); else LoginFieldsToggle(true);
 
             // 'downloadHandler.text' is the response and should have details about what if any errors occured from the call
             // This is to display errors on the Login and Register pages
@@ -429,7 +429,7 @@ public class AnonUserFlowManager : MonoBehaviour
     IEnumerator<UnityWebRequestAsyncOperation> RegisterAttempt()
     {
         // Check that we are still online
-        if (IsInternetConnectionLost()) yield break;
+        if (IsInternetConnectionLost()) { RegisterFieldsToggle(true); yield break; }
 
         List<IMultipartFormSection> register_formData = new List<IMultipartFormSection>();
         byte[] register_boundary;
@@ -485,7 +485,7 @@ public class AnonUserFlowManager : MonoBehaviour
 
         // Creates the post request
         register_boundary = UnityWebRequest.GenerateBoundary();
-        var registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, register_formData, register_boundary);
+        using var registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, register_formData, register_boundary);
         // Sends the post request and waits for a response back
         yield return registerRequest.SendWebRequest();
 
@@ -528,9 +528,17 @@ public class AnonUserFlowManager : MonoBehaviour
 
     void JanusErrorHandler(string downloadText)
     {
-        LoginErrorWrapper responseWrapper = JsonUtility.FromJson<LoginErrorWrapper>(downloadText);
-        string errorType = responseWrapper.error.type;
-        string errorMessage = responseWrapper.error.message;
+        // A body that is empty or no error JSON (e.g. after a network error) gets the generic message
+        LoginErrorWrapper responseWrapper = null;
+        try
+        {
+            responseWrapper = JsonUtility.FromJson<LoginErrorWrapper>(downloadText);
+        }
+        catch (ArgumentException)
+        {
+        }
+        string errorType = responseWrapper?.error?.type;
+        string errorMessage = responseWrapper?.error?.message;
 
         switch (errorType)
         {
@@ -606,7 +614,9 @@ public class AnonUserFlowManager : MonoBehaviour
 
     private void OnPlayerPrefErrorLoading(PlayFabError result)
     {
-
+        if (registerPage.activeSelf) RegisterFieldsToggle(true); else LoginFieldsToggle(true);
+        activeStatusText.color = errorTextColor;
+        activeStatusText.text = "Sorry, an error occurred. Please try again and if the problem persists, please email help@support.example";
     }
 
     void GoToLoader()

@@ -170,7 +170,7 @@ public class LoginManager : MonoBehaviour
     {
         // The first three options are fixed: index 0 is the placeholder, then USA and UK are
         // pinned to the top. Dropdown indexes therefore do not line up with countryCodeListings,
-        // which is what Register's value - 1 relies on.
+        // so Register looks the chosen option up by its name.
         countryCodeDropdown.ClearOptions();
         countryCodeDropdown.AddOptions(new List<string> { "Select country" });
         countryCodeDropdown.AddOptions(new List<string> { "USA" });
@@ -398,7 +398,7 @@ public class LoginManager : MonoBehaviour
         activeStatusText.color = mainTextColor;
         activeStatusText.text = "Logging you in ... please wait a moment.";
 
-        // The fields stay disabled until the request ends; only the error path re-enables them.
+        // The fields stay disabled until the request ends; only a failure re-enables them.
         LoginFieldsToggle(false);
 
         StartCoroutine(LoginAttempt());
@@ -439,8 +439,8 @@ public class LoginManager : MonoBehaviour
         password = registerPasswordInput.text;
         firstName = registerFirstNameInput.text;
         lastName = registerLastNameInput.text;
-        // Minus one skips the placeholder option.
-        countryCode = LoginCountryCodeLookup.GetCountryCode(countryCodeDropdown.value - 1);
+        // The placeholder option is found nowhere in the list, which gives no country.
+        countryCode = LoginCountryCodeLookup.GetCountryCode(LoginCountryCodeLookup.countryCodeListings.FindIndex(listing => listing.countryName == countryCodeDropdown.options[countryCodeDropdown.value].text));
         newsletter = newsletterToggle.isOn;
         policy = policyToggle.isOn;
 
@@ -458,11 +458,19 @@ public class LoginManager : MonoBehaviour
     /// Posts multipart credentials to the card service. On success it stores the returned custom id
     /// and token, then logs into PlayFab without creating an account.
     /// </summary>
-    IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt()
+    IEnumerator<UnityWebRequestAsyncOperation> LoginAttempt(bool registered = false)
     {
-        // With no connection this exits with the fields still disabled.
+        // With no connection this exits with the fields of the form that started it enabled again.
         if (IsInternetConnectionLost())
         {
+            if (registered)
+            {
+                RegisterFieldsToggle(true);
+            }
+            else
+            {
+                LoginFieldsToggle(true);
+            }
             yield break;
         }
 
@@ -475,7 +483,7 @@ public class LoginManager : MonoBehaviour
 
         byte[] boundary = UnityWebRequest.GenerateBoundary();
 
-        UnityWebRequest loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, loginForm, boundary);
+        using UnityWebRequest loginRequest = UnityWebRequest.Post(LoginConfig.LoginRequest + LoginConfig.clientID, loginForm, boundary);
         Debug.Log("Request posted");
 
         yield return loginRequest.SendWebRequest();
@@ -484,7 +492,14 @@ public class LoginManager : MonoBehaviour
         if (loginRequest.isNetworkError || loginRequest.isHttpError)
         {
             Debug.Log("Request error");
-            LoginFieldsToggle(true);
+            if (registered)
+            {
+                RegisterFieldsToggle(true);
+            }
+            else
+            {
+                LoginFieldsToggle(true);
+            }
             JanusErrorHandler(loginRequest.downloadHandler.text);
 
         }
@@ -515,6 +530,7 @@ public class LoginManager : MonoBehaviour
     {
         if (IsInternetConnectionLost())
         {
+            RegisterFieldsToggle(true);
             yield break;
         }
 
@@ -576,7 +592,7 @@ public class LoginManager : MonoBehaviour
 
         byte[] boundary = UnityWebRequest.GenerateBoundary();
 
-        UnityWebRequest registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, registerForm, boundary);
+        using UnityWebRequest registerRequest = UnityWebRequest.Post(LoginConfig.RegisterRequest + LoginConfig.clientID, registerForm, boundary);
         yield return registerRequest.SendWebRequest();
 
         if (registerRequest.isNetworkError || registerRequest.isHttpError)
@@ -589,7 +605,7 @@ public class LoginManager : MonoBehaviour
             activeStatusText.color = mainTextColor;
             activeStatusText.text = "Logging you in ... please wait a moment.";
             // After registering, the same email and password are used to log straight in.
-            StartCoroutine(LoginAttempt());
+            StartCoroutine(LoginAttempt(true));
         }
     }
     

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using PlayFab;
@@ -71,6 +72,11 @@ namespace Program.Tests
             login.CheckLoginButton();
             Assert.False(login.loginButton.interactable);
             login.emailTextInput.text = user.Email;
+            login.passwordTextInput.text = "Secret12";
+            Application.internetReachability = NetworkReachability.NotReachable;
+            login.loginButton.onClick.Invoke();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Assert.True(popups.modalPopup.window.gameObject.activeSelf && login.loginButton.interactable && login.emailTextInput.interactable); // offline: the form is usable again
             login.passwordTextInput.text = "Wrong123";
             login.loginButton.onClick.Invoke();
             Assert.True(EngineHost.RunUntil(() => login.loginButton.interactable));
@@ -98,11 +104,18 @@ namespace Program.Tests
             login.registerLastNameInput.text = "Moss";
             login.registerEmailInput.text = "bea@example.com";
             login.registerPasswordInput.text = "password";
+            // A country file in alphabetical order: USA and UK are pinned above the rest, so the dropdown's order is not the list's.
+            LoginCountryCodeLookup.countryCodeListings.Sort((a, b) => string.CompareOrdinal(a.countryName, b.countryName));
+            typeof(LoginManager).GetMethod("SetupCountryCodeDropdown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(login, null);
             login.countryCodeDropdown.value = 2;
-            Assert.Equal("UNITED KINGDOM", LoginCountryCodeLookup.GetCountryCode(login.countryCodeDropdown.value - 1)); // what Register sends
             login.ageToggle.isOn = login.policyToggle.isOn = true;
             login.CheckRegisterButton();
             Assert.True(login.registerButton.interactable);
+            Application.internetReachability = NetworkReachability.NotReachable;
+            login.registerButton.onClick.Invoke();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Assert.True(popups.modalPopup.window.gameObject.activeSelf && login.registerButton.interactable && login.registerEmailInput.interactable); // offline: the form is usable again
+            Assert.Equal("UNITED KINGDOM", Get<string>(login, "countryCode")); // what Register sends
             login.registerButton.onClick.Invoke();
             EngineHost.RunFrames(2);
             Assert.True(login.RegisterPasswordError.activeSelf);
@@ -204,6 +217,25 @@ namespace Program.Tests
             Assert.True(CheckEmail(flow, member.Email, flow.loginPage) && !flow.CSPage.activeSelf);
             Assert.Equal(member.Email, flow.emailTextInput.text);
             flow.passwordTextInput.text = "Secret12";
+            Application.internetReachability = NetworkReachability.NotReachable;
+            flow.Login();
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+            Assert.True(popups.modalPopup.window.gameObject.activeSelf && flow.loginButton.interactable && flow.passwordTextInput.interactable); // offline: the form is usable again
+            string oauth = LoginConfig.productionLoginRequest;
+            LoginConfig.stageLoginRequest = LoginConfig.productionLoginRequest = "http://127.0.0.1:" + FreePort() + "/simple/oauth?client_id="; // the service can't be reached
+            flow.Login();
+            Assert.True(EngineHost.RunUntil(() => flow.loginButton.interactable));
+            LoginConfig.stageLoginRequest = LoginConfig.productionLoginRequest = oauth;
+            Assert.StartsWith("Sorry, an error occurred.", flow.loginStatusText.text);
+            var lost = cards.AddUser("fay@example.com", "Secret12", "Fay", "Yew");
+            (lost.CustomId, lost.PlayFabId) = ("gone", "LINKED"); // a member whose PlayFab player is gone
+            flow.emailTextInput.text = lost.Email;
+            flow.Login();
+            Assert.True(EngineHost.RunUntil(() => popups.modalTwoOptionPopup.window.gameObject.activeSelf));
+            popups.modalTwoOptionPopup.rightButton.onClick.Invoke(); // Cancel
+            Assert.True(flow.loginButton.interactable);
+            Assert.StartsWith("Sorry, an error occurred.", flow.loginStatusText.text);
+            flow.emailTextInput.text = member.Email;
             flow.Login();
             Assert.True(Loaded());
             Assert.Equal(anonId, member.PlayFabId); // the ticket tied the device's player to the member

@@ -60,6 +60,8 @@ namespace UnityEngine.Networking
             this.content = content;
         }
 
+        public void Dispose() => content?.Dispose();
+
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", null);
 
         public static UnityWebRequest Post(string uri, List<IMultipartFormSection> multipartFormSections, byte[] boundary) =>
@@ -119,7 +121,5 @@ namespace UnityEngine.Networking
             });
             return op;
         }
-
-        public void Dispose() { }
     }
 }
