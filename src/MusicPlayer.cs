@@ -54,6 +54,7 @@ public class MusicPlayer : MonoBehaviour
     [SerializeField] private AssetLabelReference cottageAmbientAddressableLabel;
 
     AsyncOperationHandle<AudioClip> currentTrackHandle;
+    Coroutine fadeCoroutine;
 
     //events
     public event Action OnMusicTrackChanged;
@@ -418,8 +419,11 @@ public class MusicPlayer : MonoBehaviour
         if (instance != null)
         {
             // Stops any running fade so two fades don't fight over the same mixer parameter.
-            instance.StopAllCoroutines();
-            instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 0));
+            if (instance.fadeCoroutine != null)
+            {
+                instance.StopCoroutine(instance.fadeCoroutine);
+            }
+            instance.fadeCoroutine = instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 0));
         }
     }
 
@@ -427,8 +431,11 @@ public class MusicPlayer : MonoBehaviour
     {
         if (instance != null)
         {
-            instance.StopAllCoroutines();
-            instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 1));
+            if (instance.fadeCoroutine != null)
+            {
+                instance.StopCoroutine(instance.fadeCoroutine);
+            }
+            instance.fadeCoroutine = instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 1));
         }
     }
 

@@ -22,8 +22,9 @@ namespace Program.Tests
         }
 
         /// <summary>The music player as the persistent scene holds it: its mixer, its two labels and
-        /// its panel (tabs, play button art) under it; the lists are loaded and track 0 plays.</summary>
-        static MusicPlayer Music()
+        /// its panel (tabs, play button art) under it; the lists are loaded (whileLoading runs before they
+        /// are) and track 0 plays.</summary>
+        static MusicPlayer Music(Action whileLoading = null)
         {
             var player = Make<MusicPlayer>(m =>
             {
@@ -38,6 +39,7 @@ namespace Program.Tests
                     (ui.defaultSprite, ui.selectedSprite, ui.playButtonSprite, ui.pauseButtonSprite) = (new Sprite(), new Sprite(), new Sprite(), new Sprite());
                 }, m.transform).gameObject;
             });
+            whileLoading?.Invoke();
             Assert.True(EngineHost.RunUntil(() => player.musicSource.isPlaying));
             return player;
         }
@@ -99,7 +101,7 @@ namespace Program.Tests
         {
             Make<EventManager>();
             PlayerPrefs.SetFloat("MusicPlayerVolume", -80f);
-            var player = Music();
+            var player = Music(() => MusicPlayer.FadeInMusicPlayerVolume(0.5f));   // a fade at start leaves the tracks to load
             var ui = player.musicPlayerUI.GetComponent<MusicPlayerUIElement>();
             Assert.Equal(0.0001f, ui.musicSlider.value, 5);
             Assert.Equal(1f, ui.sfxSlider.value);
