@@ -161,6 +161,12 @@ public class MusicPlayer : MonoBehaviour
     /// <param name="obj">The AsyncOperationHandle objecty that gets automaically passed into the callback</param>
     public void PlayTrack(AsyncOperationHandle<AudioClip> obj)
     {
+        // A failed load (no clip, e.g. the empty key of NONE) leaves the current track as it is and
+        // is not marked loaded, so Update does not ask for the next track again and again.
+        if (obj.Result == null)
+        {
+            return;
+        }
         // Frees the previous clip's addressable handle before taking ownership of the new one; the
         // default handle is skipped.
         if (currentTrackHandle.DebugName != "InvalidHandle")

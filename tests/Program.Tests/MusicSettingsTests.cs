@@ -93,6 +93,10 @@ namespace Program.Tests
             ui.nextButton.onClick.Invoke();
             EngineHost.RunFrame();
             Assert.Equal("ambient/track01", player.musicSource.clip.name);
+            player.BackgroundAudioType = MusicType.NONE;                    // no track to load: the one playing goes on
+            ui.nextButton.onClick.Invoke();
+            EngineHost.RunFrames(3);
+            Assert.Equal(("ambient/track01", true), (player.musicSource.clip?.name, player.musicSource.isPlaying));
             Assert.Empty(EngineHost.exceptions);
         }
 
