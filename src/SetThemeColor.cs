@@ -30,6 +30,8 @@ public class SetThemeColor : MonoBehaviour
         switch (colorType)
         {
             case ColorType.Text:
+            // The preset has no label color of its own; a label takes the text color.
+            case ColorType.Label:
                 graphic.color = theme.text;
                 break;
             case ColorType.Background:

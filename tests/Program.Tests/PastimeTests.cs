@@ -243,6 +243,7 @@ namespace Program.Tests
             themes.CurrentTheme.background = Color.red;
             var camera = Make<SetCameraColor>();
             var text = Make<SetThemeColor>(s => s.gameObject.AddComponent<Image>());
+            var label = Make<SetThemeColor>(s => { s.gameObject.AddComponent<Image>(); Set(s, "colorType", Enum.Parse(Get<object>(s, "colorType").GetType(), "Label")); });
             EngineHost.RunFrame();
             Assert.Equal(Color.red, camera.GetComponent<Camera>().backgroundColor);
             var dark = ScriptableObject.CreateInstance<ThemePreset>();
@@ -250,6 +251,7 @@ namespace Program.Tests
             themes.CurrentTheme = dark;
             Assert.Equal(Color.black, camera.GetComponent<Camera>().backgroundColor);
             Assert.Equal(Color.green, text.GetComponent<Image>().color);
+            Assert.Equal(Color.green, label.GetComponent<Image>().color);
         }
     }
 }
