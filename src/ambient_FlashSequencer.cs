@@ -49,7 +49,8 @@ public class ambient_FlashSequencer : MonoBehaviour
     private void OnEnable()
     {
         int controllerCount = 0;
-        childArray = HelperMethods.GetChildren(gameObject);
+        // Only children with a clip controller take part; any other child is left as it is.
+        childArray = HelperMethods.GetChildren(gameObject).FindAll(child => child.GetComponent<SwfClipController>() != null);
         foreach (GameObject child in childArray)
         {
             SwfClipController controller = child.GetComponent<SwfClipController>();

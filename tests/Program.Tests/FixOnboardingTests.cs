@@ -409,6 +409,33 @@ namespace Program.Tests
     
 
         [Fact]
+        public void FlashSequencerPlaysOneClipChildAtATime()
+        {
+            var clips = new List<SwfClipController>();
+            Make<ambient_FlashSequencer>(s =>
+            {
+                foreach (var name in new[] { "bird", "cat" })
+                {
+                    var child = new GameObject(name);
+                    child.transform.SetParent(s.transform);
+                    child.AddComponent<SwfClip>().frameCount = 3;
+                    clips.Add(child.AddComponent<SwfClipController>());
+                }
+                new GameObject("shadow").transform.SetParent(s.transform);   // a plain sprite beside the clips
+            });
+            int framesPlayed = 0;
+            for (int frame = 0; frame < 20; frame++)
+            {
+                EngineHost.RunFrame();
+                Assert.True(clips.Count(c => c.isPlaying) <= 1 && clips.Count(c => c.gameObject.activeSelf) <= 1);
+                framesPlayed += clips.Count(c => c.isPlaying);
+            }
+            Assert.True(framesPlayed > 10);
+            Assert.Empty(EngineHost.exceptions);
+        }
+    
+
+        [Fact]
         public void GardenOnboardingKeepsItsOwnStepWaitsForCoinsThenFixesTheFrontage()
         {
             FixManager fixer = null; CombinedOnboardingManager tour = null; GardenStepRules rules = null;
