@@ -46,6 +46,7 @@ public class ScrollingSceneCamera : MonoBehaviour {
     public float bleedAreaInertiaDeceleration = 0.5f;
     [HideInInspector]
     public bool ScrollingToAnimationActive;
+    private Coroutine scrollCoroutine;
 
 	// Use this for initialization
 	void Awake () {
@@ -214,9 +215,10 @@ public class ScrollingSceneCamera : MonoBehaviour {
     /// curve.
     /// </summary>
     public void ScrollTo(Vector3 position, float timeInSeconds = 0.5f, ScrollType scrollType = ScrollType.Smooth) {
-        // Stopping by name only cancels coroutines started by name, and this one is started by
-        // handle.
-        StopCoroutine("scrollToOverTime");
+        // The running scroll is stopped by its handle, so only the new one moves the camera.
+        if (scrollCoroutine != null) {
+            StopCoroutine(scrollCoroutine);
+        }
         AnimationCurve curve;
         switch (scrollType) {
             case ScrollType.Linear:
@@ -232,12 +234,14 @@ public class ScrollingSceneCamera : MonoBehaviour {
                 curve = null;
                 break;
         }
-        StartCoroutine(scrollToOverTime(position, timeInSeconds, curve));
+        scrollCoroutine = StartCoroutine(scrollToOverTime(position, timeInSeconds, curve));
     }
 
     public void ScrollToUsingAnimationCurve(Vector3 position, float timeInSeconds = 0.5f, AnimationCurve scrollCurve = null) {
-        StopCoroutine("scrollToOverTime");
-        StartCoroutine(scrollToOverTime(position, timeInSeconds, scrollCurve));
+        if (scrollCoroutine != null) {
+            StopCoroutine(scrollCoroutine);
+        }
+        scrollCoroutine = StartCoroutine(scrollToOverTime(position, timeInSeconds, scrollCurve));
     }
 
     /// <summary>

@@ -335,6 +335,12 @@ namespace Program.Tests
             Assert.True(view.ScrollingToAnimationActive && view.transform.position.x is < 0 and > -1);
             Assert.True(EngineHost.RunUntil(() => !view.ScrollingToAnimationActive));
             Assert.Equal(-1f, view.transform.position.x);
+            view.ScrollTo(new Vector3(1, 0, 0), 1f);                        // a second target chosen mid-scroll wins
+            EngineHost.RunFrames(3);
+            view.ScrollTo(new Vector3(-1, 0, 0), 0.35f, ScrollingSceneCamera.ScrollType.EaseOut);
+            Assert.True(EngineHost.RunUntil(() => !view.ScrollingToAnimationActive));
+            EngineHost.RunFrames(60);
+            Assert.Equal(-1f, view.transform.position.x);
 
             Input.mousePosition = new Vector3(960, 540, 0);
             Input.SetMouseButton(0, true);
