@@ -68,7 +68,7 @@ public class EasterEggInteraction : MonoBehaviour
         // on mouse down - grab mouse pos to calculate a diff 
         if (Input.GetMouseButtonDown(0))
         {
-            var screenPoint = UnityEngine.Camera.main.WorldToViewportPoint(Input.mousePosition);
+            var screenPoint = UnityEngine.Camera.main.ScreenToViewportPoint(Input.mousePosition);
             MouseDownPos = new Vector2(screenPoint.x, screenPoint.y);
         }
 
@@ -82,7 +82,7 @@ public class EasterEggInteraction : MonoBehaviour
                 return;
             }
 
-            var screenPoint = UnityEngine.Camera.main.WorldToViewportPoint(Input.mousePosition);
+            var screenPoint = UnityEngine.Camera.main.ScreenToViewportPoint(Input.mousePosition);
             Vector2 MouseUpPos = new Vector2(screenPoint.x, screenPoint.y);
             // A press and release within clickThreshold (0.3 by default) counts as a tap. A larger
             // move is a drag and is ignored.

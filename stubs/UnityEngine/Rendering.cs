@@ -20,6 +20,8 @@ namespace UnityEngine
                 c.y + (p.y / Screen.height - 0.5f) * 2f * orthographicSize, c.z + p.z);
         }
 
+        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / Screen.width, p.y / Screen.height, p.z);
+
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
             Vector3 c = transform.position;

@@ -410,6 +410,14 @@ namespace Program.Tests
             popups.modalPopup.button.onClick.Invoke();
             Tap(new Vector3(3, 0, 0));
             Assert.False(lamp.lightOn || lamp.lightObject.activeSelf);
+            var at = Camera.main.WorldToViewportPoint(new Vector3(3, 0, 0));   // a tap that moves a few pixels is still a tap
+            Input.mousePosition = new Vector3(at.x * Screen.width, at.y * Screen.height, 0);
+            Input.SetMouseButton(0, true);
+            EngineHost.RunFrame();
+            Input.mousePosition += new Vector3(6, 4, 0);
+            Input.SetMouseButton(0, false);
+            EngineHost.RunFrame();
+            Assert.True(lamp.lightOn);
             Assert.Empty(EngineHost.exceptions);
         }
     
