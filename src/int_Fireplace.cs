@@ -32,9 +32,11 @@ public class int_Fireplace : MonoBehaviour, IEEToggle
     {
         if (isFixed())
         {
+            // Flames and glow show only in the lit state.
+            float flameAlpha = apply == 1 ? 1f : 0f;
             fire.color = new Color(1f, 1f, 1f, 1f);
-            flames.color = new Color(1f, 1f, 1f, 1f);
-            glow.color = new Color(1f, 1f, 1f, 1f);
+            flames.color = new Color(1f, 1f, 1f, flameAlpha);
+            glow.color = new Color(1f, 1f, 1f, flameAlpha);
         }
         if (apply == 1)
         {

@@ -402,6 +402,8 @@ namespace Program.Tests
             Tap(new Vector3(0, 2, 0));
             Assert.False(fire.isActive);
             Assert.True(EngineHost.RunUntil(() => fire.flames.color.a == 0f && fire.glow.color.a == 0f));
+            fire.ApplyCurrentState(0);                                    // put out again: no flames beside the unlit sprite
+            Assert.Equal((0f, 0f), (fire.flames.color.a, fire.glow.color.a));
             Assert.Single(cat.myAnimator.triggers);                       // no replay while it plays
 
             popups.modalPopup.OpenSimpleWindow("Hello", "Ok");
