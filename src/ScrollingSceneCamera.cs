@@ -104,7 +104,7 @@ public class ScrollingSceneCamera : MonoBehaviour {
                 // While dragging outside the soft bounds, part of the recent drag motion is undone
                 // when it points away from the centre, which makes the bleed area feel resistant.
                 transform.position -= (inertiaBuildUp * outerInertiaFriction 
-                                        * Mathf.Sign(Vector3.Dot(inertiaBuildUp, transform.position - realCenter)));
+                                        * Mathf.Max(0f, Mathf.Sign(Vector3.Dot(inertiaBuildUp, transform.position - realCenter))));
             }
         }
 
