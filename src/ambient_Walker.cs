@@ -39,9 +39,9 @@ public class ambient_Walker : MonoBehaviour
 		startPos = base.transform.position;
 		if (numberOfWalkerStates > 1)
 		{
-			// The int Range excludes its upper bound, so the first pick is 1 to
-			// numberOfWalkerStates minus 1, while later picks include numberOfWalkerStates.
-			myAnimator.SetInteger("CurrentWalker", UnityEngine.Random.Range(1, numberOfWalkerStates));
+			// The int Range excludes its upper bound, so the first pick, like later picks, is 1 to
+			// numberOfWalkerStates.
+			myAnimator.SetInteger("CurrentWalker", UnityEngine.Random.Range(1, numberOfWalkerStates + 1));
 			myAnimator.SetTrigger("SwitchWalker");
 		}
 		// Stop-motion easing snaps sequence time to frameRate steps; infinite loops with autokill
