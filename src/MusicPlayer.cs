@@ -54,6 +54,7 @@ public class MusicPlayer : MonoBehaviour
     [SerializeField] private AssetLabelReference cottageAmbientAddressableLabel;
 
     AsyncOperationHandle<AudioClip> currentTrackHandle;
+    Coroutine fadeCoroutine;
 
     //events
     public event Action OnMusicTrackChanged;
@@ -160,6 +161,12 @@ public class MusicPlayer : MonoBehaviour
     /// <param name="obj">The AsyncOperationHandle objecty that gets automaically passed into the callback</param>
     public void PlayTrack(AsyncOperationHandle<AudioClip> obj)
     {
+        // A failed load (no clip, e.g. the empty key of NONE) leaves the current track as it is and
+        // is not marked loaded, so Update does not ask for the next track again and again.
+        if (obj.Result == null)
+        {
+            return;
+        }
         // Frees the previous clip's addressable handle before taking ownership of the new one; the
         // default handle is skipped.
         if (currentTrackHandle.DebugName != "InvalidHandle")
@@ -418,8 +425,11 @@ public class MusicPlayer : MonoBehaviour
         if (instance != null)
         {
             // Stops any running fade so two fades don't fight over the same mixer parameter.
-            instance.StopAllCoroutines();
-            instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 0));
+            if (instance.fadeCoroutine != null)
+            {
+                instance.StopCoroutine(instance.fadeCoroutine);
+            }
+            instance.fadeCoroutine = instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 0));
         }
     }
 
@@ -427,8 +437,11 @@ public class MusicPlayer : MonoBehaviour
     {
         if (instance != null)
         {
-            instance.StopAllCoroutines();
-            instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 1));
+            if (instance.fadeCoroutine != null)
+            {
+                instance.StopCoroutine(instance.fadeCoroutine);
+            }
+            instance.fadeCoroutine = instance.StartCoroutine(FadeNormalizationFilter(instance.audioMixer, "MusicPlayerScriptedVolumeControl", time, 1));
         }
     }
 

@@ -335,6 +335,12 @@ namespace Program.Tests
             Assert.True(view.ScrollingToAnimationActive && view.transform.position.x is < 0 and > -1);
             Assert.True(EngineHost.RunUntil(() => !view.ScrollingToAnimationActive));
             Assert.Equal(-1f, view.transform.position.x);
+            view.ScrollTo(new Vector3(1, 0, 0), 1f);                        // a second target chosen mid-scroll wins
+            EngineHost.RunFrames(3);
+            view.ScrollTo(new Vector3(-1, 0, 0), 0.35f, ScrollingSceneCamera.ScrollType.EaseOut);
+            Assert.True(EngineHost.RunUntil(() => !view.ScrollingToAnimationActive));
+            EngineHost.RunFrames(60);
+            Assert.Equal(-1f, view.transform.position.x);
 
             Input.mousePosition = new Vector3(960, 540, 0);
             Input.SetMouseButton(0, true);
@@ -396,6 +402,8 @@ namespace Program.Tests
             Tap(new Vector3(0, 2, 0));
             Assert.False(fire.isActive);
             Assert.True(EngineHost.RunUntil(() => fire.flames.color.a == 0f && fire.glow.color.a == 0f));
+            fire.ApplyCurrentState(0);                                    // put out again: no flames beside the unlit sprite
+            Assert.Equal((0f, 0f), (fire.flames.color.a, fire.glow.color.a));
             Assert.Single(cat.myAnimator.triggers);                       // no replay while it plays
 
             popups.modalPopup.OpenSimpleWindow("Hello", "Ok");
@@ -404,6 +412,41 @@ namespace Program.Tests
             popups.modalPopup.button.onClick.Invoke();
             Tap(new Vector3(3, 0, 0));
             Assert.False(lamp.lightOn || lamp.lightObject.activeSelf);
+            var at = Camera.main.WorldToViewportPoint(new Vector3(3, 0, 0));   // a tap that moves a few pixels is still a tap
+            Input.mousePosition = new Vector3(at.x * Screen.width, at.y * Screen.height, 0);
+            Input.SetMouseButton(0, true);
+            EngineHost.RunFrame();
+            Input.mousePosition += new Vector3(6, 4, 0);
+            Input.SetMouseButton(0, false);
+            EngineHost.RunFrame();
+            Assert.True(lamp.lightOn);
+            Assert.Empty(EngineHost.exceptions);
+        }
+    
+
+        [Fact]
+        public void FlashSequencerPlaysOneClipChildAtATime()
+        {
+            var clips = new List<SwfClipController>();
+            Make<ambient_FlashSequencer>(s =>
+            {
+                foreach (var name in new[] { "bird", "cat" })
+                {
+                    var child = new GameObject(name);
+                    child.transform.SetParent(s.transform);
+                    child.AddComponent<SwfClip>().frameCount = 3;
+                    clips.Add(child.AddComponent<SwfClipController>());
+                }
+                new GameObject("shadow").transform.SetParent(s.transform);   // a plain sprite beside the clips
+            });
+            int framesPlayed = 0;
+            for (int frame = 0; frame < 20; frame++)
+            {
+                EngineHost.RunFrame();
+                Assert.True(clips.Count(c => c.isPlaying) <= 1 && clips.Count(c => c.gameObject.activeSelf) <= 1);
+                framesPlayed += clips.Count(c => c.isPlaying);
+            }
+            Assert.True(framesPlayed > 10);
             Assert.Empty(EngineHost.exceptions);
         }
     
