@@ -67,6 +67,8 @@ public class DecorationManager : MonoBehaviour
 
             foreach (var button in decorationButtons)
             {
+                // Empty slots and buttons without a decoration load nothing, as in setEquippedDecorations.
+                if (button == null || button.decoration == null) continue;
                 itemClassList.Add(button.decoration.itemClass);
             }
             foreach (var decorationClasses in SaveData.equippedDecorations.Keys)
@@ -81,8 +83,13 @@ public class DecorationManager : MonoBehaviour
 
             // This flag is set before loading starts so that load events fired synchronously
             // during setEquippedDecorations are still counted.
-            areDecorationsLoading = true;
+            areDecorationsLoading = numberOfDecorationsToLoad > 0;
             setEquippedDecorations();
+            // With nothing to load no load event comes, so the scene's loading is complete now.
+            if (!areDecorationsLoading)
+            {
+                EventManager.instance.DispatchEvent("sceneDependentLoadCompleted", new { });
+            }
         }
     }
 
@@ -98,6 +105,7 @@ public class DecorationManager : MonoBehaviour
     {
         foreach (DecorationButton decorationButton in decorationButtons)
         {
+            if (decorationButton == null) continue;
             Decoration decoration = decorationButton.decoration;
 
             if (decoration != null && SaveData.equippedDecorations.ContainsKey(decoration.itemClass))

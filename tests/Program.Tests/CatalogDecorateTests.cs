@@ -274,7 +274,7 @@ namespace Program.Tests
                         { subItemSuffix = x, subItemRenderer = new GameObject(x).AddComponent<SpriteRenderer>() }).ToArray();
                 });
                 desk = Make<PrefabDecoration>(d => { d.itemClass = "int_deskchair"; new GameObject("old desk").transform.SetParent(d.transform); });
-                MakeDecorationManager(table, window, desk);
+                MakeDecorationManager(table, window, desk, null).decorationButtons.Add(null); // a button without a decoration, an empty slot
             }, p => p.ReadOnlyData["EquippedDecorations"] = JSONUtils.ToJSON(new Dictionary<string, string>
             {
                 ["int_fgtable"] = "int_fgtable_2", ["int_window"] = "int_window_2", ["int_deskchair"] = "int_deskchair_3", ["ext_roof"] = "ext_roof_2",
@@ -285,6 +285,13 @@ namespace Program.Tests
             Assert.Equal(new Vector3(1.5f, 2, 3), top.position);
             Assert.Equal(new[] { "int_window[int_window_2_l]", "int_window[int_window_2_r]" }, window.subDecorations.Select(e => e.subItemRenderer.sprite.name));
             Assert.Equal("int_deskchair_3(Clone)", desk.transform.Cast<Transform>().Single().name);
+
+            // A visit with no equipped decoration of this scene's waits for none.
+            player.ReadOnlyData["EquippedDecorations"] = JSONUtils.ToJSON(new Dictionary<string, string> { ["ext_roof"] = "ext_roof_2" });
+            loader.loaderTransition.triggers.Clear();
+            loader.Load(new LoaderSettings { loaderPreset = LoaderPreset.COTTAGE, nextScenes = new[] { "HomeInterior_Art" }, sceneDependentLoad = true,
+                loaderFunctionsSync = { LoaderManager.getUserReadOnlyData } });
+            Assert.True(EngineHost.RunUntil(() => loader.loaderTransition.triggers.Contains("End")));
         }
 
         [Fact]
