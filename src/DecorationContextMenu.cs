@@ -31,6 +31,7 @@ public class DecorationContextMenu : MonoBehaviour
     private Decoration previewDecoration;
     private CatalogItem previewDecorationItem;
     Coroutine scrollingCoroutine;
+    bool prevHorizontal;
     private bool decorationsDirty = false;
 
     public bool automaticallySpaceContent = true;
@@ -73,9 +74,9 @@ public class DecorationContextMenu : MonoBehaviour
     private void SetEqualSpacingForContentItems()
     {
         float viewportWidth = scrollRect.viewport.rect.width;
-        // If the viewport is narrower than one item this is 0 and the spacing division below
-        // yields infinity or NaN.
         int itemsThatCanFitInView = Mathf.FloorToInt(viewportWidth / itemWidth);
+        // A viewport narrower than one item (e.g. before layout) leaves the spacing as it is.
+        if (itemsThatCanFitInView == 0) return;
         scrollRectHorizontalLayout.spacing = (viewportWidth - itemsThatCanFitInView * itemWidth) / itemsThatCanFitInView;
         scrollRectHorizontalLayout.padding.left = (int)scrollRectHorizontalLayout.spacing / 2;
     }
@@ -401,6 +402,7 @@ public class DecorationContextMenu : MonoBehaviour
         if (scrollingCoroutine != null)
         {
             StopCoroutine(scrollingCoroutine);
+            scrollRect.horizontal = prevHorizontal;
         }
         scrollingCoroutine = StartCoroutine(scrollByItemCount(ScrollDirection.Left, scrollSettings.scrollTime, scrollSettings.scrollItemCount));
     }
@@ -410,6 +412,7 @@ public class DecorationContextMenu : MonoBehaviour
         if (scrollingCoroutine != null)
         {
             StopCoroutine(scrollingCoroutine);
+            scrollRect.horizontal = prevHorizontal;
         }
         scrollingCoroutine = StartCoroutine(scrollByItemCount(ScrollDirection.Right, scrollSettings.scrollTime, scrollSettings.scrollItemCount));
     }
@@ -430,19 +433,21 @@ public class DecorationContextMenu : MonoBehaviour
         float totalDistance = ((itemWidth + scrollRectHorizontalLayout.spacing) * itemCount) * multipler;
         Vector2 pos = scrollRect.content.anchoredPosition;
         Vector2 newPos = new Vector2(pos.x - totalDistance, pos.y);
-        bool prevHorizontal = scrollRect.horizontal;
-        // Manual dragging is switched off during the animation and restored on every exit path.
+        prevHorizontal = scrollRect.horizontal;
+        // Manual dragging is switched off during the animation and restored on every exit path,
+        // and by Prev and Next when they stop it.
         scrollRect.horizontal = false;
         float timer = 0;
         while (timer < time)
         {
             timer += Time.deltaTime;
             scrollRect.content.anchoredPosition = Vector2.Lerp(pos, newPos, timer / time);
-            // Clamps at the ends: x = 0 is the first panel and -content width is the far limit; a
-            // clamp stops the animation early.
-            if (scrollRect.content.anchoredPosition.x <= -scrollRect.content.sizeDelta.x)
+            // Clamps at the ends: x = 0 is the first panel and the last panel at the viewport's
+            // right edge is the far limit; a clamp stops the animation early.
+            float farLimit = scrollRect.viewport.rect.width - scrollRect.content.sizeDelta.x;
+            if (scrollRect.content.anchoredPosition.x <= farLimit)
             {
-                scrollRect.content.anchoredPosition = new Vector2(-scrollRect.content.sizeDelta.x, pos.y);
+                scrollRect.content.anchoredPosition = new Vector2(farLimit, pos.y);
                 scrollRect.velocity = Vector2.zero;
                 scrollRect.horizontal = prevHorizontal;
                 yield break;

@@ -195,6 +195,9 @@ namespace Program.Tests
             menu.menuObjects = new[] { new GameObject("menu") };
             menu.scrollRect.content = new GameObject("content").AddComponent<RectTransform>();
             menu.scrollRect.viewport = new GameObject("viewport").AddComponent<RectTransform>();
+            menu.scrollSettings = new ContextMenuScrollSettings();
+            menu.nextButton.onClick.AddListener(menu.Next);
+            menu.prevButton.onClick.AddListener(menu.Prev);
         });
 
         static string[] Panels(DecorationContextMenu m) => m.scrollRect.content.Cast<Transform>().Select(t => t.GetComponent<DecorationContextMenuItem>())
@@ -231,6 +234,20 @@ namespace Program.Tests
             button.SelectDecoration();
             Assert.True(menu.menuObjects[0].activeSelf);
             Assert.Equal(new[] { "Item Panel (Owned ext_roof_1) Apply", "Wishlist Panel (ext_roof_2) Preview", "Catalog Panel Catalogue" }, Panels(menu));
+            var (layout, content) = (menu.scrollRectHorizontalLayout, menu.scrollRect.content);
+            Assert.Equal((0f, 0), (layout.spacing, layout.padding.left));         // a viewport narrower than a panel spaces nothing
+            menu.scrollRect.viewport.sizeDelta = new Vector2(1000, 100);
+            EngineHost.RunFrame();
+            Assert.Equal((33.3f, 16), (MathF.Round(layout.spacing, 1), layout.padding.left));
+            (menu.scrollRect.viewport.sizeDelta, content.sizeDelta) = (new Vector2(600, 100), new Vector2(900, 100)); // two of the three panels in view
+            menu.nextButton.onClick.Invoke();
+            EngineHost.RunFrame();
+            menu.prevButton.onClick.Invoke();                                    // pressed again while it scrolls
+            EngineHost.RunFrames(20);
+            Assert.True(content.anchoredPosition.x == 0 && menu.scrollRect.horizontal);
+            menu.nextButton.onClick.Invoke();
+            EngineHost.RunFrames(20);
+            Assert.Equal(-300f, content.anchoredPosition.x);                     // the last panel at the right edge
 
             Press(menu, 0);
             Assert.Equal("ext_roof[ext_roof_1]", roof.GetComponent<SpriteRenderer>().sprite.name);
