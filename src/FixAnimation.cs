@@ -51,8 +51,8 @@ public class FixAnimation : MonoBehaviour
         foreach (SwfClipController swf in animationControllers)
         {
             swf.Play(true);
-            // The handler is added on every startAnimation, so repeated runs add it again and
-            // count each completion more than once.
+            // Removed first so a repeated startAnimation counts each completion once.
+            swf.OnRewindPlayingEvent -= onAnimationClipComplete;
             swf.OnRewindPlayingEvent += onAnimationClipComplete;
         }
         MusicPlayer.FadeOutMusicPlayerVolume(.5f);

@@ -194,6 +194,32 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AFixAnimationPlayedAgainShowsTheDecorationOnlyOnceAllItsClipsHaveEnded()
+        {
+            Make<EventManager>();
+            var fix = Make<FixAnimation>(f =>
+            {
+                f.decoration = new GameObject("decoration");
+                f.animationControllers = new[] { 3, 9 }.Select(frames =>
+                {
+                    var clip = new GameObject("clip");
+                    clip.transform.SetParent(f.transform);
+                    clip.AddComponent<SwfClip>().frameCount = frames;
+                    return clip.AddComponent<SwfClipController>();
+                }).ToList();
+            });
+            EngineHost.RunFrame();
+            for (int run = 0; run < 2; run++)
+            {
+                fix.startAnimation();
+                EngineHost.RunFrames(5);                                      // the short clip has ended
+                Assert.False(fix.decoration.activeSelf);
+                EngineHost.RunFrames(5);
+                Assert.True(fix.decoration.activeSelf && !fix.animationControllers[1].gameObject.activeSelf);
+            }
+        }
+
+        [Fact]
         public void FixingTheLastItemCompletesTheCottageAndStartsGraduation()
         {
             FixManager fixer = null; FixDialogButton door = null; Button mode = null, catalogButton = null, decorate = null;
