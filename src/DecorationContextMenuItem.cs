@@ -45,6 +45,7 @@ public class DecorationContextMenuItem : MonoBehaviour
             .HideSubtitle()
             .ResetAllText()
             .HideCurrencyText()
+            .HideDecorationAppliedMessage()
             .RemoveButtonAction()
             .ToggleSmallThumbnailButton(false)
             .ToggleBigThumbnailButton(false)
