@@ -110,6 +110,12 @@ public class CleanupHelper : MonoBehaviour
                     r.DOFade(1, fadeDuration).SetDelay(fadeAtTime);
                 }
             }
+
+            // With no clips to play no rewind comes, so the clean state follows at once.
+            if (playWhenFixing.Count == 0)
+            {
+                endAnimation();
+            }
         };
     }
 
