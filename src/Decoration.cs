@@ -16,6 +16,8 @@ public class Decoration : MonoBehaviour
     public DynamicallyPositionedObject[] dynamicallyPositionedObjects;
     private SpriteRenderer spriteRenderer;
     private Sprite spriteBeforePreview;
+    private AsyncOperationHandle<Sprite> equippedHandle;
+    private AsyncOperationHandle<Sprite> previewHandle;
 
     void Start()
     {
@@ -41,6 +43,12 @@ public class Decoration : MonoBehaviour
         if(handle.Result != null)
         {
             spriteRenderer.sprite = handle.Result;
+            // The replaced sprite's handle is released; the shown one's is kept.
+            if (equippedHandle.IsValid())
+            {
+                Addressables.Release(equippedHandle);
+            }
+            equippedHandle = handle;
         }
 
         // This sprite becomes the restore point for EndPreview, so it is set even when the load
@@ -72,6 +80,11 @@ public class Decoration : MonoBehaviour
         if (handle.Result != null)
         {
             spriteRenderer.sprite = handle.Result;
+            if (previewHandle.IsValid())
+            {
+                Addressables.Release(previewHandle);
+            }
+            previewHandle = handle;
         } 
 
         setPreviewDynamicPositioning(previewDecoration);
@@ -84,6 +97,11 @@ public class Decoration : MonoBehaviour
     public virtual void EndPreview()
     {
         spriteRenderer.sprite = spriteBeforePreview;
+        if (previewHandle.IsValid())
+        {
+            Addressables.Release(previewHandle);
+            previewHandle = default;
+        }
         endPreviewDynamicPositioning();
     }
 

@@ -75,6 +75,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public float PercentComplete => op == null ? 0f : op.done ? 1f : op.progress?.Invoke() ?? 0f;
         public string DebugName => op?.debugName ?? "InvalidHandle";
         public TObject Result => op?.result is TObject t ? t : default;
+        public bool IsValid() => op != null;
 
         object IEnumerator.Current => null;
         bool IEnumerator.MoveNext() => !IsDone;
