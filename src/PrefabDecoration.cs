@@ -16,6 +16,8 @@ public class PrefabDecoration : Decoration
 {
     private GameObject prefabBeforePreview;
     private GameObject previewedPrefab;
+    private AsyncOperationHandle<GameObject> prefabHandle;
+    private AsyncOperationHandle<GameObject> previewedPrefabHandle;
 
     void Start()
     {
@@ -37,6 +39,12 @@ public class PrefabDecoration : Decoration
             // Replaces the current child; instantiated under this transform keeping world
             // position.
             prefabBeforePreview = Instantiate(handle.Result, transform, true);
+            // The replaced object's handle is released; the shown one's is kept.
+            if (prefabHandle.IsValid())
+            {
+                Addressables.Release(prefabHandle);
+            }
+            prefabHandle = handle;
         }
 
         setDynamicPositioning(decoration);
@@ -57,6 +65,11 @@ public class PrefabDecoration : Decoration
         {
             Destroy(previewedPrefab);   
         }
+        if (previewedPrefabHandle.IsValid())
+        {
+            Addressables.Release(previewedPrefabHandle);
+        }
+        previewedPrefabHandle = handle;
         
         if (handle.Result != null)
         {
@@ -71,6 +84,11 @@ public class PrefabDecoration : Decoration
     {
         Destroy(previewedPrefab);
         previewedPrefab = null;
+        if (previewedPrefabHandle.IsValid())
+        {
+            Addressables.Release(previewedPrefabHandle);
+            previewedPrefabHandle = default;
+        }
         prefabBeforePreview.SetActive(true);
         endPreviewDynamicPositioning();
     }
