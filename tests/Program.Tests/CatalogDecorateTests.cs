@@ -208,6 +208,9 @@ namespace Program.Tests
             menu.menuObjects = new[] { new GameObject("menu") };
             menu.scrollRect.content = new GameObject("content").AddComponent<RectTransform>();
             menu.scrollRect.viewport = new GameObject("viewport").AddComponent<RectTransform>();
+            menu.scrollSettings = new ContextMenuScrollSettings();
+            menu.nextButton.onClick.AddListener(menu.Next);
+            menu.prevButton.onClick.AddListener(menu.Prev);
         });
 
         static string[] Panels(DecorationContextMenu m) => m.scrollRect.content.Cast<Transform>().Select(t => t.GetComponent<DecorationContextMenuItem>())
@@ -244,6 +247,20 @@ namespace Program.Tests
             button.SelectDecoration();
             Assert.True(menu.menuObjects[0].activeSelf);
             Assert.Equal(new[] { "Item Panel (Owned ext_roof_1) Apply", "Wishlist Panel (ext_roof_2) Preview", "Catalog Panel Catalogue" }, Panels(menu));
+            var (layout, content) = (menu.scrollRectHorizontalLayout, menu.scrollRect.content);
+            Assert.Equal((0f, 0), (layout.spacing, layout.padding.left));         // a viewport narrower than a panel spaces nothing
+            menu.scrollRect.viewport.sizeDelta = new Vector2(1000, 100);
+            EngineHost.RunFrame();
+            Assert.Equal((33.3f, 16), (MathF.Round(layout.spacing, 1), layout.padding.left));
+            (menu.scrollRect.viewport.sizeDelta, content.sizeDelta) = (new Vector2(600, 100), new Vector2(900, 100)); // two of the three panels in view
+            menu.nextButton.onClick.Invoke();
+            EngineHost.RunFrame();
+            menu.prevButton.onClick.Invoke();                                    // pressed again while it scrolls
+            EngineHost.RunFrames(20);
+            Assert.True(content.anchoredPosition.x == 0 && menu.scrollRect.horizontal);
+            menu.nextButton.onClick.Invoke();
+            EngineHost.RunFrames(20);
+            Assert.Equal(-300f, content.anchoredPosition.x);                     // the last panel at the right edge
 
             Press(menu, 0);
             Assert.Equal("ext_roof[ext_roof_1]", roof.GetComponent<SpriteRenderer>().sprite.name);
@@ -287,7 +304,7 @@ namespace Program.Tests
                         { subItemSuffix = x, subItemRenderer = new GameObject(x).AddComponent<SpriteRenderer>() }).ToArray();
                 });
                 desk = Make<PrefabDecoration>(d => { d.itemClass = "int_deskchair"; new GameObject("old desk").transform.SetParent(d.transform); });
-                MakeDecorationManager(table, window, desk);
+                MakeDecorationManager(table, window, desk, null).decorationButtons.Add(null); // a button without a decoration, an empty slot
             }, p => p.ReadOnlyData["EquippedDecorations"] = JSONUtils.ToJSON(new Dictionary<string, string>
             {
                 ["int_fgtable"] = "int_fgtable_2", ["int_window"] = "int_window_2", ["int_deskchair"] = "int_deskchair_3", ["ext_roof"] = "ext_roof_2",
@@ -298,6 +315,13 @@ namespace Program.Tests
             Assert.Equal(new Vector3(1.5f, 2, 3), top.position);
             Assert.Equal(new[] { "int_window[int_window_2_l]", "int_window[int_window_2_r]" }, window.subDecorations.Select(e => e.subItemRenderer.sprite.name));
             Assert.Equal("int_deskchair_3(Clone)", desk.transform.Cast<Transform>().Single().name);
+
+            // A visit with no equipped decoration of this scene's waits for none.
+            player.ReadOnlyData["EquippedDecorations"] = JSONUtils.ToJSON(new Dictionary<string, string> { ["ext_roof"] = "ext_roof_2" });
+            loader.loaderTransition.triggers.Clear();
+            loader.Load(new LoaderSettings { loaderPreset = LoaderPreset.COTTAGE, nextScenes = new[] { "HomeInterior_Art" }, sceneDependentLoad = true,
+                loaderFunctionsSync = { LoaderManager.getUserReadOnlyData } });
+            Assert.True(EngineHost.RunUntil(() => loader.loaderTransition.triggers.Contains("End")));
         }
 
         [Fact]
