@@ -28,7 +28,10 @@ public class GameController1010PlayFabController : MonoBehaviour
             // GameSelector is in the scene.
             var modalText = gameSelector != null ? gameSelector.gameOverMessage : null;
             var score = current.Score;
-            gameSelector.pointGoalModal.CallSent();
+            if (gameSelector != null)
+            {
+                gameSelector.pointGoalModal.CallSent();
+            }
             ExecuteCloudScriptRequest request = new ExecuteCloudScriptRequest()
             {
                 FunctionName = "completedTenByTenGame",
@@ -49,7 +52,10 @@ public class GameController1010PlayFabController : MonoBehaviour
                 {
                     modalText.text = $"You gained <b>{jsonResponse.moneyAwarded}</b> based on your score!\nYour total is now at <b>{jsonResponse.currentVC}</b>.";
                 }
-                gameSelector.pointGoalModal.FillModalValues(jsonResponse.moneyAwarded, score, jsonResponse.highScore, jsonResponse.playerEarnedPoints, jsonResponse.pointGoalPointCap, false, jsonResponse.timerMinutesRemaining, jsonResponse.bonusAmount);
+                if (gameSelector != null)
+                {
+                    gameSelector.pointGoalModal.FillModalValues(jsonResponse.moneyAwarded, score, jsonResponse.highScore, jsonResponse.playerEarnedPoints, jsonResponse.pointGoalPointCap, false, jsonResponse.timerMinutesRemaining, jsonResponse.bonusAmount);
+                }
                 AnalyticsUtils.FirePastimeCompletedEvent("10x10", jsonResponse.moneyAwarded, score, 0, false, jsonResponse.playerEarnedPoints);
             }, error =>
             {

@@ -42,6 +42,12 @@ namespace Program.Tests
             Assert.Equal(520, SaveData.fentetiaCoins);
             Assert.Equal("Score: 40  |  High Score: 40", Get<TMPro.TMP_Text>(selector.pointGoalModal, "scoreHighScoreText").text);
             Assert.Equal("50 for reaching your goal!", Get<TMPro.TMP_Text>(selector.pointGoalModal, "GoalMetText2Text").text);
+
+            UnityEngine.Object.Destroy(selector.gameObject); // a scene without the game selector still sends the score
+            Play("1010", 60);
+            controller.GameOverCloudScript();
+            Assert.True(EngineHost.RunUntil(() => PlayFabServer.Player("p1").Statistics["TenByTenHighScore"] == 60));
+            EngineHost.RunFrame();
             Assert.Empty(EngineHost.exceptions);
         }
 
