@@ -50,8 +50,9 @@ namespace SolitaireEngine {
                         // the next space, e.g. " maxredeals:2" gives 2. The name needs a leading
                         // space, so it cannot come first in the string.
                         string[] cols = rules.Substring(rules.IndexOf(" " + name) + name.Length + 1).Split(new char[] { ' ' });
+                        string[] nameValue = cols[0].Split(new char[] { ':' });
                         int n;
-                        if (int.TryParse(cols[0].Split(new char[] { ':' })[1], out n))
+                        if (nameValue.Length > 1 && int.TryParse(nameValue[1], out n))
                             info.SetValue(obj, n);
                     }
                 }
@@ -89,6 +90,8 @@ namespace SolitaireEngine {
                     }
                 }
             }
+
+            Log(text);
         }
     }
 }

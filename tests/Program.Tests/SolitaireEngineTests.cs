@@ -190,5 +190,21 @@ namespace Program.Tests
             Assert.Equal(readable, manager.SaveBoardStateToText(true));
         }
 
+        class Rules { public bool descending; public int maxredeals = -1; }
+
+        [Fact]
+        public void RuleWordsSetTheirFieldsAndPrintingShowsTheSetOnes()
+        {
+            var rules = new Rules();
+            Utility.ReflectObject(rules, " descending maxredeals"); // a number rule named without its value
+            Assert.Equal((true, -1), (rules.descending, rules.maxredeals));
+            Utility.ReflectObject(rules, " maxredeals:2");
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            Utility.PrintObject(rules);
+            Console.SetOut(console);
+            Assert.Equal("descending\nmaxredeals=2\n" + Environment.NewLine, printed.ToString());
+        }
     }
 }
