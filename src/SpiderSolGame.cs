@@ -111,7 +111,8 @@ public class SpiderSolGame : SolGame_spider
 
             if (spiderStacks.Count > 0)
             {
-                if (spiderLastCardClicked != stack[cardIndex])
+                // A rebuilt list can be shorter than the cycle's place in it: the cycle starts again.
+                if (spiderLastCardClicked != stack[cardIndex] || spiderTapMoveIndex >= spiderStacks.Count)
                 {
                     spiderTapMoveIndex = 0;
                 }

@@ -197,6 +197,25 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void SpiderTapsSendACardToItsTargetsInTurnAndAfterADealToTheFewerLeft()
+        {
+            var cards = Pointer();
+            var sol = Board<SpiderSolitaireComponent>(null, c => c.Spider1SuitGameFile = "Games/Spider1Suit");
+            EngineHost.RunFrame();
+            Lay(sol, new[] { (0, "?KD,?KD,?KD,?KD,?KD,?KD,?KD,?4S,?6C,?KD"), (9, "9D,5S"), (10, "6S"), (11, "6H"), (12, "6D") }
+                .Concat(Enumerable.Range(13, 6).Select(id => (id, "KS"))).ToArray());
+            var five = (GameObject)sol.game.stacks[9].TopCard().gameObject;
+            Tap(cards, five.transform.position + new Vector3(0, 0.4f));
+            Tap(cards, five.transform.position + new Vector3(0, 0.4f));
+            Assert.Equal(("9D", "6S", "6H 5S"), (sol.game.stacks[9].Print(), sol.game.stacks[10].Print(), sol.game.stacks[11].Print()));
+            Card(sol, 0).OnPointerDown(); // the deal leaves the 6C as the only other target
+            EngineHost.RunFrames(40);
+            Tap(cards, five.transform.position + new Vector3(0, 0.4f));
+            Assert.Equal(("6S 6C 5S 4S", "6H"), (sol.game.stacks[10].Print(), sol.game.stacks[11].Print()));
+            Assert.Empty(EngineHost.exceptions);
+        }
+
+        [Fact]
         public void TriPeaksTutorialOpensTheStockForTheAceDraggedOntoTheWasteAndStepsToAWinAndANewGameEndsIt()
         {
             SolitaireComponent.solitaireName = SolitaireGame.DEFAULT; // as the app starts
