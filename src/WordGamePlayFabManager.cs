@@ -53,7 +53,7 @@ public class WordGamePlayFabManager : MonoBehaviour
 
         // Only the date is kept, so the time of day is lost on a round trip and a loaded value is
         // midnight of that day.
-        packData.Add("NextDailyPuzzleAt", data.nextDailyPuzzleAt.ToString("yyyyMMdd"));
+        packData.Add("NextDailyPuzzleAt", data.nextDailyPuzzleAt.ToString("yyyyMMdd", CultureInfo.InvariantCulture));
         packData.Add("completedLevels", data.completedLevels);
         
         return Utilities.ConvertToJsonString(packData);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using BizzyBeeGames.WordGame;
 using PlayFab;
@@ -178,7 +179,10 @@ namespace Program.Tests
             Assert.True(words.CompletedLevels["easy_0"]);
             words.ActiveCategory = "Medium";
             words.CompletedLevels["medium_3"] = true;
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH"); // a device whose calendar counts other years
             EventManager.instance.DispatchEvent("onWordGamePuzzleComplete", new WordGamePuzzleCompleteEventData { puzzleIndex = 3, category = "Medium", firstCompletion = true });
+            CultureInfo.CurrentCulture = culture;
             Assert.True(EngineHost.RunUntil(() => PlayFabServer.Player("p1").ReadOnlyData.ContainsKey("WordGameSaveData")));
             EngineHost.RunFrame();
             var saved = WordGamePlayFabManager.ConvertJSONStringtoPlayfabData(PlayFabServer.Player("p1").ReadOnlyData["WordGameSaveData"]);
