@@ -148,12 +148,12 @@ public class PointGoalStatusModalManager : MonoBehaviour
                 FillModalValues(SaveData.fentetiaCoins, response.playerEarnedPoints, response.pointGoalPointCap,
                     response.timerMinutesRemaining, response.bonusAmount);
             },
-            null,
+            error => loadingCurtain.SetActive(false),
             PlayfabUtils.PlayfabErrorResponseType
                 .OpenModal
         ); 
-        // Runs right after the request is issued, so the curtain is up until the success callback
-        // hides it.
+        // Runs right after the request is issued, so the curtain is up until the reply, or the
+        // error popup's closing, hides it.
         CallSent();
     }
 }

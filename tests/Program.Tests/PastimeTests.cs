@@ -224,6 +224,14 @@ namespace Program.Tests
             Assert.Equal("500", Get<TMPro.TMP_Text>(status, "pointsText").text);
             Assert.Equal(("40", "100"), (Get<TMPro.TMP_Text>(status, "earnedTodayText").text, Get<TMPro.TMP_Text>(status, "dailyGoalText").text));
             Assert.Equal("You have 2 hours left to meet your goal.", Get<TMPro.TMP_Text>(status, "BonusTimeText").text);
+
+            PlayFabServer.Reset(); // the session ends, so the next opening's request fails
+            status.gameObject.SetActive(false);
+            status.gameObject.SetActive(true);
+            EngineHost.RunFrame();
+            Assert.True(Get<GameObject>(status, "loadingCurtain").activeSelf);
+            GlobalPopUpWindows.instance.modalPopup.button.onClick.Invoke();
+            Assert.False(Get<GameObject>(status, "loadingCurtain").activeSelf);
         }
 
         [Fact]
