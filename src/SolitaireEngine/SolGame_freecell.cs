@@ -78,6 +78,8 @@ namespace SolitaireEngine
         public override bool MoveAndBuildWithFreecells(SolStack from, int index, SolStack to)
         {
             List<SolStack> freeCells = GetFreeCells();
+            // An empty target tableau is no place to park the run's cards.
+            freeCells.Remove(to);
             int maxCards = freeCells.Count;
             for (int i = maxCards; i > 0; i--)
             {

@@ -88,6 +88,12 @@ namespace Program.Tests
             Lay(game, (0, "2C"), (1, "2D"), (2, "2S"), (8, "9H 8S 7D"), (9, "TC"), (10, "KH"), (11, "KD"), (12, "KS"), (13, "KC"), (14, "QD"), (15, "QS"));
             game.MoveAndBuild(game.stacks[8], 0, game.stacks[9]);
             Assert.False(game.HasQueuedMoves());
+
+            // cells full, two empty columns: the run goes to the first, parked on the other
+            Lay(game, (0, "2C"), (1, "2D"), (2, "2S"), (3, "2H"), (8, "KC 8S 7D"), (11, "KH"), (12, "KD"), (13, "KS"), (14, "QD"), (15, "QS"));
+            game.MoveAndBuild(game.stacks[8], 1, game.stacks[9]);
+            while (game.PlayQueuedMove()) { }
+            Assert.Equal(("KC", "8S 7D", 0), (game.stacks[8].Print(), game.stacks[9].Print(), game.stacks[10].Count));
         }
 
         [Fact]
