@@ -12,6 +12,15 @@ public class PuzzlePlayfabIntegration : MonoBehaviour
         // The completions table is built only when none was loaded, so saved progress is never
         // overwritten here.
         if(SaveData.puzzleCompletions == null) SaveData.puzzleCompletions = CreateNewPuzzleCompletionArray();
+        // A table saved before puzzles or modes were added grows to the list's counts; its flags stay.
+        TotalPuzzleCompletionsArray completions = SaveData.puzzleCompletions;
+        int savedPuzzles = completions.puzzle.Length;
+        if(savedPuzzles < puzzleList.numPuzzles) Array.Resize(ref completions.puzzle, puzzleList.numPuzzles);
+        for(int i = savedPuzzles; i < completions.puzzle.Length; i++) completions.puzzle[i] = new PuzzleModeCompletion { mode = new bool[0] };
+        foreach(PuzzleModeCompletion puzzle in completions.puzzle)
+        {
+            if(puzzle.mode.Length < puzzleList.numPuzzleModes) Array.Resize(ref puzzle.mode, puzzleList.numPuzzleModes);
+        }
 
         EventManager.instance.AddEventListener("puzzleGameWin", completedCurrentPuzzle);
     }

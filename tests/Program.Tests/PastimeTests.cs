@@ -121,6 +121,16 @@ namespace Program.Tests
             EngineHost.RunFrames(3);
             Assert.False(results.pointGoalModal.star.activeSelf);
             Assert.Equal(500 + 70 + 20, SaveData.fentetiaCoins);
+
+            UnityEngine.Object.Destroy(results.gameObject); // the next visit loads a table saved before puzzles and modes were added
+            SaveData.puzzleCompletions = new TotalPuzzleCompletionsArray { puzzle = new[] { new PuzzleModeCompletion { mode = new[] { true } } } };
+            Make<PuzzlePlayfabIntegration>(p => p.puzzleList = list);
+            EngineHost.RunFrame();
+            game.RestartPuzzle();
+            game.PiecePlaced();
+            game.PiecePlaced();
+            EngineHost.RunFrames(3);
+            Assert.Contains("{\"mode\":[true,false]},{\"mode\":[true,false]},{\"mode\":[false,false]}", PlayFabServer.Player("p1").ReadOnlyData["PuzzleCompletions"]);
         }
 
         [Fact]
