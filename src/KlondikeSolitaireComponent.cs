@@ -25,8 +25,9 @@ public class KlondikeSolitaireComponent : SolitaireComponent
         game.OnTalonDeal += ResetHintIndex;
         game.OnTalonDeal += CheckIfNoMovesAvailable;
 
-        OnNewGame += CheckIfNoMovesAvailable;
+        // The new game's flag is cleared before its first no-moves check.
         OnNewGame += delegate { forfeitDetectedThisGame = false; UnpauseTimer(); };
+        OnNewGame += CheckIfNoMovesAvailable;
         OnGameForfeit += delegate { PauseTimer(); };
 
         OnUpdateGameStats += DisplayMoveCount;
