@@ -10,6 +10,11 @@ public class NoPathWarning : MonoBehaviour
         gameController.NoPath += OnNoPath;
     }
 
+    private void OnDestroy()
+    {
+        gameController.NoPath -= OnNoPath;
+    }
+
     private void OnNoPath()
     {
         // Needs an Animator with a "Play" trigger.
