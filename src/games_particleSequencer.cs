@@ -17,7 +17,9 @@ public class games_particleSequencer : MonoBehaviour
 	{
 		if (renderCamera != null && renderImage != null)
 		{
-			// A new screen-sized texture with a 16-bit depth buffer is created on every call.
+			// A new screen-sized texture with a 16-bit depth buffer is created on every call; the
+			// previous one is released.
+			if (renderCamera.targetTexture != null) renderCamera.targetTexture.Release();
 			renderImage.texture = (renderCamera.targetTexture = new RenderTexture(Screen.width, Screen.height, 16, RenderTextureFormat.ARGB32));
 			renderImage.enabled = true;
 			renderCamera.enabled = true;

@@ -82,6 +82,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format) { this.width = width; this.height = height; }
+        public void Release() { }
     }
 
     public class Sprite : Object
