@@ -93,8 +93,10 @@ public class PasttimeTutorial : MonoBehaviour
         if (currentStep - 1 >= 0)
         {
             currentStep--;
-            // Unlike NextStep, going back leaves the overlay choice unchanged.
+            // As in NextStep, the step's overlay choice is applied.
             GoToStep(currentStep);
+            Overlay.SetActive(!OnboardingSteps[currentStep].UseInvisibleOverlay);
+            EllipsesOverlay.SetActive(OnboardingSteps[currentStep].UseInvisibleOverlay);
         }
     }
 
