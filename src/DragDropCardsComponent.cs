@@ -74,6 +74,8 @@ public class DragDropCardsComponent : MonoBehaviour, IPointerDownHandler, IPoint
                     CardComponent subccomponent = ((GameObject)card.gameObject).GetComponent<CardComponent>();
                     if (subccomponent.OnBeginDrag()) {
                         DraggedInstance = (GameObject)card.gameObject;
+                        // The grab offset moves to this card, so it keeps its place under the pointer.
+                        _offsetToMouse += DraggedInstance.transform.position - _startPosition;
                         return;
                     }
                 }
