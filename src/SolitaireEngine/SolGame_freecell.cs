@@ -80,7 +80,8 @@ namespace SolitaireEngine
             List<SolStack> freeCells = GetFreeCells();
             // An empty target tableau is no place to park the run's cards.
             freeCells.Remove(to);
-            int maxCards = freeCells.Count;
+            // The run starts no lower than the card taken at index.
+            int maxCards = System.Math.Min(freeCells.Count, move.fromStack.Count - 1 - index);
             for (int i = maxCards; i > 0; i--)
             {
                 Stack tops = move.fromStack.CardsAt(move.fromStack.Count - 1 - i);

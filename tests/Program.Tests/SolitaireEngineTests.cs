@@ -94,6 +94,12 @@ namespace Program.Tests
             game.MoveAndBuild(game.stacks[8], 1, game.stacks[9]);
             while (game.PlayQueuedMove()) { }
             Assert.Equal(("KC", "8S 7D", 0), (game.stacks[8].Print(), game.stacks[9].Print(), game.stacks[10].Count));
+
+            // two free cells: a run taken below the top of a longer one moves alone
+            Lay(game, (2, "2S"), (3, "2H"), (8, "9H 8S 7D 6C"), (10, "KC"), (11, "KH"), (12, "KD"), (13, "KS"), (14, "QD"), (15, "QS"));
+            game.MoveAndBuild(game.stacks[8], 2, game.stacks[9]);
+            while (game.PlayQueuedMove()) { }
+            Assert.Equal(("9H 8S", "7D 6C"), (game.stacks[8].Print(), game.stacks[9].Print()));
         }
 
         [Fact]
