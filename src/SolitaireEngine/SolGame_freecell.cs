@@ -78,7 +78,10 @@ namespace SolitaireEngine
         public override bool MoveAndBuildWithFreecells(SolStack from, int index, SolStack to)
         {
             List<SolStack> freeCells = GetFreeCells();
-            int maxCards = freeCells.Count;
+            // An empty target tableau is no place to park the run's cards.
+            freeCells.Remove(to);
+            // The run starts no lower than the card taken at index.
+            int maxCards = System.Math.Min(freeCells.Count, move.fromStack.Count - 1 - index);
             for (int i = maxCards; i > 0; i--)
             {
                 Stack tops = move.fromStack.CardsAt(move.fromStack.Count - 1 - i);

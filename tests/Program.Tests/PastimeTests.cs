@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using BizzyBeeGames.WordGame;
 using PlayFab;
@@ -42,6 +43,12 @@ namespace Program.Tests
             Assert.Equal(520, SaveData.fentetiaCoins);
             Assert.Equal("Score: 40  |  High Score: 40", Get<TMPro.TMP_Text>(selector.pointGoalModal, "scoreHighScoreText").text);
             Assert.Equal("50 for reaching your goal!", Get<TMPro.TMP_Text>(selector.pointGoalModal, "GoalMetText2Text").text);
+
+            UnityEngine.Object.Destroy(selector.gameObject); // a scene without the game selector still sends the score
+            Play("1010", 60);
+            controller.GameOverCloudScript();
+            Assert.True(EngineHost.RunUntil(() => PlayFabServer.Player("p1").Statistics["TenByTenHighScore"] == 60));
+            EngineHost.RunFrame();
             Assert.Empty(EngineHost.exceptions);
         }
 
@@ -114,6 +121,16 @@ namespace Program.Tests
             EngineHost.RunFrames(3);
             Assert.False(results.pointGoalModal.star.activeSelf);
             Assert.Equal(500 + 70 + 20, SaveData.fentetiaCoins);
+
+            UnityEngine.Object.Destroy(results.gameObject); // the next visit loads a table saved before puzzles and modes were added
+            SaveData.puzzleCompletions = new TotalPuzzleCompletionsArray { puzzle = new[] { new PuzzleModeCompletion { mode = new[] { true } } } };
+            Make<PuzzlePlayfabIntegration>(p => p.puzzleList = list);
+            EngineHost.RunFrame();
+            game.RestartPuzzle();
+            game.PiecePlaced();
+            game.PiecePlaced();
+            EngineHost.RunFrames(3);
+            Assert.Contains("{\"mode\":[true,false]},{\"mode\":[true,false]},{\"mode\":[false,false]}", PlayFabServer.Player("p1").ReadOnlyData["PuzzleCompletions"]);
         }
 
         [Fact]
@@ -172,7 +189,10 @@ namespace Program.Tests
             Assert.True(words.CompletedLevels["easy_0"]);
             words.ActiveCategory = "Medium";
             words.CompletedLevels["medium_3"] = true;
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("th-TH"); // a device whose calendar counts other years
             EventManager.instance.DispatchEvent("onWordGamePuzzleComplete", new WordGamePuzzleCompleteEventData { puzzleIndex = 3, category = "Medium", firstCompletion = true });
+            CultureInfo.CurrentCulture = culture;
             Assert.True(EngineHost.RunUntil(() => PlayFabServer.Player("p1").ReadOnlyData.ContainsKey("WordGameSaveData")));
             EngineHost.RunFrame();
             var saved = WordGamePlayFabManager.ConvertJSONStringtoPlayfabData(PlayFabServer.Player("p1").ReadOnlyData["WordGameSaveData"]);
@@ -214,6 +234,14 @@ namespace Program.Tests
             Assert.Equal("500", Get<TMPro.TMP_Text>(status, "pointsText").text);
             Assert.Equal(("40", "100"), (Get<TMPro.TMP_Text>(status, "earnedTodayText").text, Get<TMPro.TMP_Text>(status, "dailyGoalText").text));
             Assert.Equal("You have 2 hours left to meet your goal.", Get<TMPro.TMP_Text>(status, "BonusTimeText").text);
+
+            PlayFabServer.Reset(); // the session ends, so the next opening's request fails
+            status.gameObject.SetActive(false);
+            status.gameObject.SetActive(true);
+            EngineHost.RunFrame();
+            Assert.True(Get<GameObject>(status, "loadingCurtain").activeSelf);
+            GlobalPopUpWindows.instance.modalPopup.button.onClick.Invoke();
+            Assert.False(Get<GameObject>(status, "loadingCurtain").activeSelf);
         }
 
         [Fact]

@@ -88,6 +88,18 @@ namespace Program.Tests
             Lay(game, (0, "2C"), (1, "2D"), (2, "2S"), (8, "9H 8S 7D"), (9, "TC"), (10, "KH"), (11, "KD"), (12, "KS"), (13, "KC"), (14, "QD"), (15, "QS"));
             game.MoveAndBuild(game.stacks[8], 0, game.stacks[9]);
             Assert.False(game.HasQueuedMoves());
+
+            // cells full, two empty columns: the run goes to the first, parked on the other
+            Lay(game, (0, "2C"), (1, "2D"), (2, "2S"), (3, "2H"), (8, "KC 8S 7D"), (11, "KH"), (12, "KD"), (13, "KS"), (14, "QD"), (15, "QS"));
+            game.MoveAndBuild(game.stacks[8], 1, game.stacks[9]);
+            while (game.PlayQueuedMove()) { }
+            Assert.Equal(("KC", "8S 7D", 0), (game.stacks[8].Print(), game.stacks[9].Print(), game.stacks[10].Count));
+
+            // two free cells: a run taken below the top of a longer one moves alone
+            Lay(game, (2, "2S"), (3, "2H"), (8, "9H 8S 7D 6C"), (10, "KC"), (11, "KH"), (12, "KD"), (13, "KS"), (14, "QD"), (15, "QS"));
+            game.MoveAndBuild(game.stacks[8], 2, game.stacks[9]);
+            while (game.PlayQueuedMove()) { }
+            Assert.Equal(("9H 8S", "7D 6C"), (game.stacks[8].Print(), game.stacks[9].Print()));
         }
 
         [Fact]
@@ -190,5 +202,21 @@ namespace Program.Tests
             Assert.Equal(readable, manager.SaveBoardStateToText(true));
         }
 
+        class Rules { public bool descending; public int maxredeals = -1; }
+
+        [Fact]
+        public void RuleWordsSetTheirFieldsAndPrintingShowsTheSetOnes()
+        {
+            var rules = new Rules();
+            Utility.ReflectObject(rules, " descending maxredeals"); // a number rule named without its value
+            Assert.Equal((true, -1), (rules.descending, rules.maxredeals));
+            Utility.ReflectObject(rules, " maxredeals:2");
+            var console = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            Utility.PrintObject(rules);
+            Console.SetOut(console);
+            Assert.Equal("descending\nmaxredeals=2\n" + Environment.NewLine, printed.ToString());
+        }
     }
 }
