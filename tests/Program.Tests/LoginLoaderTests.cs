@@ -189,6 +189,7 @@ namespace Program.Tests
         /// <summary>An anonymous player in the portal, with coins of its own: the device's PlayFab session and the sign-up panel.</summary>
         static (string anonId, AnonUserFlowManager flow) AnonPortal()
         {
+            PlayFabSettings.TitleId = LoginConfig.ProdTitleID; // as the login scene left it
             PlayfabUtils.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "device-9", CreateAccount = true },
                 r => (SaveData.playFabID, SaveData.playerSessionTicket) = (r.PlayFabId, r.SessionTicket));
             EngineHost.RunFrame();
