@@ -15,8 +15,9 @@ public class PreloadManager : MonoBehaviour
 		{
 			List<Resolution> list = ResolutionSettings.pickAcceptableResList();
 			// Without saved sizes the second acceptable resolution is used, or the only one.
-			int width = PlayerPrefs.GetInt("Windowed_size_width", list[Mathf.Min(1, list.Count - 1)].width);
-			int height = PlayerPrefs.GetInt("Windowed_size_height", list[Mathf.Min(1, list.Count - 1)].height);
+			int fallback = Mathf.Min(1, list.Count - 1);
+			int width = PlayerPrefs.GetInt("Windowed_size_width", list[fallback].width);
+			int height = PlayerPrefs.GetInt("Windowed_size_height", list[fallback].height);
 			Screen.SetResolution(width, height, false, 60);
 		}
 	}

@@ -16,7 +16,7 @@ public class PuzzlePlayfabIntegration : MonoBehaviour
         TotalPuzzleCompletionsArray completions = SaveData.puzzleCompletions;
         int savedPuzzles = completions.puzzle.Length;
         if(savedPuzzles < puzzleList.numPuzzles) Array.Resize(ref completions.puzzle, puzzleList.numPuzzles);
-        for(int i = savedPuzzles; i < completions.puzzle.Length; i++) completions.puzzle[i] = new PuzzleModeCompletion { mode = new bool[0] };
+        for(int i = savedPuzzles; i < completions.puzzle.Length; i++) completions.puzzle[i] = new PuzzleModeCompletion { mode = new bool[puzzleList.numPuzzleModes] };
         foreach(PuzzleModeCompletion puzzle in completions.puzzle)
         {
             if(puzzle.mode.Length < puzzleList.numPuzzleModes) Array.Resize(ref puzzle.mode, puzzleList.numPuzzleModes);
