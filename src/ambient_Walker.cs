@@ -46,12 +46,12 @@ public class ambient_Walker : MonoBehaviour
 		}
 		// Stop-motion easing snaps sequence time to frameRate steps; infinite loops with autokill
 		// off keep the sequence reusable.
-		TweenParams p = new TweenParams().SetEase(EaseFactory.StopMotion(frameRate, Ease.Linear)).SetAutoKill(autoKillOnCompletion: false).SetLoops(-1, loopType)
+		TweenParams walkParams = new TweenParams().SetEase(EaseFactory.StopMotion(frameRate, Ease.Linear)).SetAutoKill(autoKillOnCompletion: false).SetLoops(-1, loopType)
 			.OnStepComplete(pickNewWalker);
 		walkSequence = DOTween.Sequence();
 		walkSequence.AppendCallback(playMovieClip).Append(base.transform.DOLocalMove(endPos, duration).SetEase(EaseType))
 			.AppendCallback(playMovieClip);
-		walkSequence.SetAs(p);
+		walkSequence.SetAs(walkParams);
 		if (randomStart)
 		{
 			walkSequence.Goto(jumpToRandomFrame(frameRate, duration), true);
@@ -99,8 +99,8 @@ public class ambient_Walker : MonoBehaviour
 		// Halves fps, so with 12 fps and duration 1 it picks one of 6 steps, a start of 0 to 5/6
 		// seconds.
 		fps /= 2;
-		int frameCount = Mathf.CeilToInt((float)fps * maxRange);
-		return (float)UnityEngine.Random.Range(0, frameCount) * (1f / (float)fps);
+		int frameCount = Mathf.CeilToInt(fps * maxRange);
+		return UnityEngine.Random.Range(0, frameCount) * (1f / fps);
 	}
 	private void OnDestroy()
 	{

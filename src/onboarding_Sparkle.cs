@@ -9,28 +9,28 @@ public class onboarding_Sparkle : MonoBehaviour
 {
 	private Sequence sparkleSequence;
 
-	private SpriteRenderer mySR;
+	private SpriteRenderer spriteRenderer;
 	private float startY;
 
     private void Start()
     {
-        mySR = GetComponent<SpriteRenderer>();
-        mySR.color = new Color(1f, 1f, 1f, 0f);
+        spriteRenderer = GetComponent<SpriteRenderer>();
+        spriteRenderer.color = new Color(1f, 1f, 1f, 0f);
         startY = base.transform.position.y;
-        TweenParams p = new TweenParams().SetEase(EaseFactory.StopMotion(12, Ease.Linear)).SetAutoKill(autoKillOnCompletion: false).SetLoops(-1);
+        TweenParams sparkleParams = new TweenParams().SetEase(EaseFactory.StopMotion(12, Ease.Linear)).SetAutoKill(autoKillOnCompletion: false).SetLoops(-1);
         sparkleSequence = DOTween.Sequence().Append(base.transform.DOMoveY(startY - 0.9f, 1f).SetEase(Ease.Linear))
-            .Join(mySR.DOFade(0f, 0.8f).SetEase(Ease.Linear));
+            .Join(spriteRenderer.DOFade(0f, 0.8f).SetEase(Ease.Linear));
         // Prepend shifts the move and fade-out to start after the 0.2 second fade-in, making each
         // loop 1.2 seconds.
-        sparkleSequence.Prepend(mySR.DOFade(1f, 0.2f).SetEase(Ease.Linear));
-        sparkleSequence.SetAs(p).Goto(jumpToRandomFrame(12, 1f), true);
+        sparkleSequence.Prepend(spriteRenderer.DOFade(1f, 0.2f).SetEase(Ease.Linear));
+        sparkleSequence.SetAs(sparkleParams).Goto(jumpToRandomFrame(12, 1f), true);
     }
     private float jumpToRandomFrame(int fps, float maxRange)
 	{
 		// With 12 fps and 1 second this picks one of 6 start times, 0 to 5/6 seconds.
 		fps /= 2;
-		int frameCount = Mathf.CeilToInt((float)fps * maxRange);
-		return (float)UnityEngine.Random.Range(0, frameCount) * (1f / (float)fps);
+		int frameCount = Mathf.CeilToInt(fps * maxRange);
+		return UnityEngine.Random.Range(0, frameCount) * (1f / fps);
 	}
 	private void OnDestroy()
 	{
