@@ -24,9 +24,8 @@ public class int_Fireplace : MonoBehaviour, IEEToggle
 	private bool isAnimating;
     private void Start()
     {
-        int startState = 1;
         // Always starts in the lit state, whatever isActive holds in the inspector.
-        ApplyCurrentState(startState);
+        ApplyCurrentState(1);
     }
     public void ApplyCurrentState(int apply)
     {

@@ -46,8 +46,7 @@ public class int_LampOnOff : MonoBehaviour, IEEToggle
         {
             state = 1;
         }
-        int apply = state;
-        ApplyCurrentState(apply);
-        return apply;
+        ApplyCurrentState(state);
+        return state;
     }
 }
