@@ -48,7 +48,6 @@ public class ambient_FlashSequencer : MonoBehaviour
 	}
     private void OnEnable()
     {
-        int controllerCount = 0;
         // Only children with a clip controller take part; any other child is left as it is.
         childArray = HelperMethods.GetChildren(gameObject).FindAll(child => child.GetComponent<SwfClipController>() != null);
         foreach (GameObject child in childArray)
@@ -60,7 +59,6 @@ public class ambient_FlashSequencer : MonoBehaviour
                 child.SetActive(value: false);
                 // Rewind marks the end of one play-through, which triggers the next random pause.
                 controller.OnRewindPlayingEvent += detectRepeat;
-                controllerCount++;
             }
         }
         // The first clip also waits a random pause, from loopPauseRange x to y seconds.

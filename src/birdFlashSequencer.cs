@@ -40,14 +40,14 @@ public class birdFlashSequencer : MonoBehaviour
     private void OnEnable()
     {
         // Before Start has run no bird is chosen, so nothing is resubscribed.
-        if ((bool)chosenBirdController)
+        if (chosenBirdController)
         {
             chosenBirdController.OnRewindPlayingEvent += detectRepeat;
         }
     }
     private void OnDisable()
     {
-        if ((bool)chosenBirdController)
+        if (chosenBirdController)
         {
             chosenBirdController.OnRewindPlayingEvent -= detectRepeat;
         }
