@@ -89,11 +89,11 @@ public class EasterEggInteraction : MonoBehaviour
             if (Vector2.Distance(MouseDownPos, MouseUpPos) <= clickThreshold)
             {
 
-                Vector3 ws = UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition);
-                Vector2 screenPos = new Vector2(ws.x, ws.y);
+                Vector3 worldPoint = UnityEngine.Camera.main.ScreenToWorldPoint(Input.mousePosition);
+                Vector2 worldPos = new Vector2(worldPoint.x, worldPoint.y);
                 // A zero direction makes this a point query that returns every collider at that
                 // spot.
-                RaycastHit2D[] hits = Physics2D.RaycastAll(screenPos, Vector2.zero);
+                RaycastHit2D[] hits = Physics2D.RaycastAll(worldPos, Vector2.zero);
                 if (hits.Length != 0)
                 {
                     for (int i = 0; i < hits.Length; i++)

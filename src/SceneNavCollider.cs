@@ -74,10 +74,10 @@ public class SceneNavCollider : MonoBehaviour
                 return;
             }
 
-            Vector3 oPos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+            Vector3 worldPoint = Camera.main.ScreenToWorldPoint(Input.mousePosition);
             // A zero-direction ray returns the collider under the cursor. Every instance runs
             // Update, so each one loads only when the hit is its own collider.
-            RaycastHit2D hit = Physics2D.Raycast(new Vector2(oPos.x, oPos.y), Vector2.zero);
+            RaycastHit2D hit = Physics2D.Raycast(new Vector2(worldPoint.x, worldPoint.y), Vector2.zero);
             if (hit.collider != null && hit.collider.gameObject == gameObject)
             {
                 var loaderSettings = new LoaderSettings
