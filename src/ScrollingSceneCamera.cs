@@ -80,9 +80,9 @@ public class ScrollingSceneCamera : MonoBehaviour {
 
         CollideWithMaximumBoundary();
 
-        Vector3 lerpVelocity = transform.position;
-        lerpVelocity.x = GetBoundedCameraPositionX(cameraOrthoWidth, worldBoundsX[0], worldBoundsX[1]);
-        lerpVelocity.y = GetBoundedCameraPositionY(cameraOrthoHeight, worldBoundsY[0], worldBoundsY[1]);
+        Vector3 softBoundedPosition = transform.position;
+        softBoundedPosition.x = GetBoundedCameraPositionX(cameraOrthoWidth, worldBoundsX[0], worldBoundsX[1]);
+        softBoundedPosition.y = GetBoundedCameraPositionY(cameraOrthoHeight, worldBoundsY[0], worldBoundsY[1]);
 
         if (Input.GetMouseButton(0) == false) {
             SlowDownInertiaInBleedArea();
@@ -95,7 +95,7 @@ public class ScrollingSceneCamera : MonoBehaviour {
                                                && inertia.magnitude < 0.01f) {
                 // With a factor of 0.25, each frame closes a quarter of the remaining gap, e.g. an
                 // overshoot of 2 units becomes 1.5, then 1.125.
-                transform.position = Vector3.Lerp(transform.position, lerpVelocity, bleedAreaLerpInwardFactor);
+                transform.position = Vector3.Lerp(transform.position, softBoundedPosition, bleedAreaLerpInwardFactor);
             }
         }
         else {
