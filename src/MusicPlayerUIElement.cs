@@ -297,9 +297,9 @@ public class MusicPlayerUIElement : MonoBehaviour
     {
         for (int i = 0; i < selectors.Length; i++)
         {
-            bool flag = i == tab;
-            selectors[i].SetActive(flag);
-            tabs[i].SetActive(flag);
+            bool isSelected = i == tab;
+            selectors[i].SetActive(isSelected);
+            tabs[i].SetActive(isSelected);
         }
 
         // Tab 2 is the only one that hides the playback controls.
