@@ -77,9 +77,9 @@ public class FixManager : MonoBehaviour
         if (AllFixableObjectsFixed()) { return; }
         if (AreWeInAnOnboardingSituation()) { return; }
         
-        FixButtonPressedEventData Data = (FixButtonPressedEventData)eventData;
+        FixButtonPressedEventData buttonData = (FixButtonPressedEventData)eventData;
 
-        fixModeButton = Data.fixButton.gameObject;
+        fixModeButton = buttonData.fixButton.gameObject;
         
         onFixModeButtonClicked();
     }
@@ -119,10 +119,10 @@ public class FixManager : MonoBehaviour
         {
             return false;
         }
-        string myClass = CottageData.itemCatalog[fixedDecorationId].ItemClass;
+        string itemClass = CottageData.itemCatalog[fixedDecorationId].ItemClass;
         // A decoration counts as fixed once its id appears in the owned list for its catalog item
         // class.
-        if (SaveData.ownedDecorations.ContainsKey(myClass) && SaveData.ownedDecorations[myClass].IndexOf(fixedDecorationId) != -1)
+        if (SaveData.ownedDecorations.ContainsKey(itemClass) && SaveData.ownedDecorations[itemClass].IndexOf(fixedDecorationId) != -1)
         {
             return true;
         }
@@ -246,8 +246,8 @@ public class FixManager : MonoBehaviour
                 // bundled items are then equipped, replacing whatever occupies each class.
                 FixGraduationCloudscriptResult cloudScriptResult = JsonUtility.FromJson<FixGraduationCloudscriptResult>(result.FunctionResult.ToString());
 
-                var fixgraduationItemIds = CottageData.itemCatalog[cloudScriptResult.fixGraduationStarterBundleID].Bundle.BundledItems;
-                foreach (string itemId in fixgraduationItemIds)
+                var fixGraduationItemIds = CottageData.itemCatalog[cloudScriptResult.fixGraduationStarterBundleID].Bundle.BundledItems;
+                foreach (string itemId in fixGraduationItemIds)
                 {
                     CatalogItem storeCatalogItem = CottageData.itemCatalog[itemId];
                     if (!SaveData.equippedDecorations.ContainsKey(storeCatalogItem.ItemClass))
