@@ -429,8 +429,8 @@ public class DecorationContextMenu : MonoBehaviour
         {
             yield break;
         }
-        int multipler = (scrollDirection) == ScrollDirection.Left ? -1 : 1;
-        float totalDistance = ((itemWidth + scrollRectHorizontalLayout.spacing) * itemCount) * multipler;
+        int multiplier = (scrollDirection) == ScrollDirection.Left ? -1 : 1;
+        float totalDistance = ((itemWidth + scrollRectHorizontalLayout.spacing) * itemCount) * multiplier;
         Vector2 pos = scrollRect.content.anchoredPosition;
         Vector2 newPos = new Vector2(pos.x - totalDistance, pos.y);
         prevHorizontal = scrollRect.horizontal;
