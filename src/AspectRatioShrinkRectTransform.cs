@@ -7,10 +7,8 @@ public class AspectRatioShrinkRectTransform : MonoBehaviour
     {
         // Screens narrower than 1.75:1 are scaled to smallSize. A 1920x1080 screen gives about
         // 1.78, so it keeps scale 1. A 1024x768 screen gives about 1.33, so it shrinks.
-        float num = (float)Screen.width / (float)Screen.height;
-        float num2 = 1.75f;
-        bool flag = num < num2;
-        this.trans.localScale = Vector3.one * (flag ? this.smallSize : 1f);
+        float ratio = (float)Screen.width / Screen.height;
+        this.trans.localScale = Vector3.one * (ratio < 1.75f ? this.smallSize : 1f);
     }
 
     private void Awake()
