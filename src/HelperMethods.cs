@@ -12,13 +12,12 @@ public static class HelperMethods
     /// </summary>
     public static List<GameObject> GetChildren(this GameObject go)
     {
-        List<GameObject> list = new List<GameObject>();
-        foreach (object obj in go.transform)
+        List<GameObject> children = new List<GameObject>();
+        foreach (Transform child in go.transform)
         {
-            Transform transform = (Transform)obj;
-            list.Add(transform.gameObject);
+            children.Add(child.gameObject);
         }
-        return list;
+        return children;
     }
 
     /// <summary>
@@ -27,10 +26,9 @@ public static class HelperMethods
     /// </summary>
     public static Transform DestroyAllChildren(this Transform transform)
     {
-        foreach (object obj in transform)
+        foreach (Transform child in transform)
         {
-            Transform transform2 = (Transform)obj;
-            UnityEngine.Object.Destroy(transform2.gameObject);
+            UnityEngine.Object.Destroy(child.gameObject);
         }
         return transform;
     }
