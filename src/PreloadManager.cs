@@ -13,11 +13,11 @@ public class PreloadManager : MonoBehaviour
 	{
 		if (!Screen.fullScreen)
 		{
-			List<Resolution> list = ResolutionSettings.pickAcceptableResList();
+			List<Resolution> resolutions = ResolutionSettings.pickAcceptableResList();
 			// Without saved sizes the second acceptable resolution is used, or the only one.
-			int fallback = Mathf.Min(1, list.Count - 1);
-			int width = PlayerPrefs.GetInt("Windowed_size_width", list[fallback].width);
-			int height = PlayerPrefs.GetInt("Windowed_size_height", list[fallback].height);
+			int fallback = Mathf.Min(1, resolutions.Count - 1);
+			int width = PlayerPrefs.GetInt("Windowed_size_width", resolutions[fallback].width);
+			int height = PlayerPrefs.GetInt("Windowed_size_height", resolutions[fallback].height);
 			Screen.SetResolution(width, height, false, 60);
 		}
 	}
