@@ -7,16 +7,16 @@ using UnityEngine;
 /// </summary>
 public static class JSONUtils {
     public static string ToJSON(Dictionary<string, string> dictionary) {
-        List<StringStringDictionary> array = new List<StringStringDictionary>();
+        List<StringStringDictionary> pairs = new List<StringStringDictionary>();
         foreach (var pair in dictionary) {
-            array.Add(new StringStringDictionary {
+            pairs.Add(new StringStringDictionary {
                 key = pair.Key,
                 value = pair.Value
             });
         }
 
         return JsonUtility.ToJson(new StringStringDictionaryArray {
-            items = array.ToArray()
+            items = pairs.ToArray()
         });
     }
 
