@@ -568,9 +568,9 @@ public class LoaderManager : MonoBehaviour
 
         for (var i = 1; i < loaderSettings.nextScenes.Length; i++)
         {
-            var op2 = Addressables.LoadSceneAsync(loaderSettings.nextScenes[i], LoadSceneMode.Additive, false);
-            op2.Completed += OnSceneLoadComplete;
-            sceneLoadOperations.Add(op2);
+            var additiveOp = Addressables.LoadSceneAsync(loaderSettings.nextScenes[i], LoadSceneMode.Additive, false);
+            additiveOp.Completed += OnSceneLoadComplete;
+            sceneLoadOperations.Add(additiveOp);
         }
     }
 
@@ -581,11 +581,11 @@ public class LoaderManager : MonoBehaviour
         completedSceneLoads++;
     }
 
-    private void OnSceneLoadComplete(AsyncOperationHandle<SceneInstance> obj)
+    private void OnSceneLoadComplete(AsyncOperationHandle<SceneInstance> handle)
     {
         // A failed scene load never counts as completed, so isSceneLoadingComplete stays false and
         // loading does not finish.
-        if (obj.Status == AsyncOperationStatus.Succeeded)
+        if (handle.Status == AsyncOperationStatus.Succeeded)
         {
             stepLoadingBar();
             completedSceneLoads++;
