@@ -640,10 +640,10 @@ public class UpdateOperator : MonoBehaviour
 			File.Delete(permissionCheckFilePath);
 			AddMessage ("[PERMISSION CHECK] Authorized to write and delete files!");
 		}
-		catch (System.UnauthorizedAccessException wlem)
+		catch (System.UnauthorizedAccessException accessDeniedException)
 		{
 			AddMessage("[PERMISSION CHECK] Not authorized to write or delete files!");
-			throw wlem;
+			throw accessDeniedException;
 		}
         catch (Exception ex)
         {
