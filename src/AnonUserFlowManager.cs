@@ -586,16 +586,16 @@ public class AnonUserFlowManager : MonoBehaviour
         permissions.source = "jl542";
 
         // Convert to JSON
-        string temp = JsonUtility.ToJson(permissions).Replace("DASH", "-"); // work around for illegal characters in field names
-        temp = temp.Insert(0, "[");
-        return temp.Insert(temp.Length, "]");
+        string permissionsJSON = JsonUtility.ToJson(permissions).Replace("DASH", "-"); // work around for illegal characters in field names
+        permissionsJSON = permissionsJSON.Insert(0, "[");
+        return permissionsJSON.Insert(permissionsJSON.Length, "]");
     }
 
     string BuildCountryCodeJSON()
     {
-        LoginCountryCode jsonDictionary = new LoginCountryCode();
-        jsonDictionary.country = countryCode;
-        return JsonUtility.ToJson(jsonDictionary);
+        LoginCountryCode newCountryCode = new LoginCountryCode();
+        newCountryCode.country = countryCode;
+        return JsonUtility.ToJson(newCountryCode);
     }
 
     private void PlayFabLogin(bool createAccount)
