@@ -91,33 +91,33 @@ public class CardComponent : MonoBehaviour {
     public void OnEndDrag () {
         SelectedInstance = null;
         if (game.HasQueuedMoves()) { return; }
-        SolStack hoveringOverStackAsType = null;
+        SolStack hoveredStack = null;
         float pointDistanceFromSelf = 0f;
         Vector3 selfPos = this.gameObject.transform.position;
         // The drop target is the nearest card of another stack that lies within one orthoScale of
         // the dragged card's position; with no such card, the drop does nothing.
         for (int i = 0; i < this.transform.parent.childCount; i++) {
-            GameObject gameObject = this.transform.parent.GetChild (i).gameObject;
-            CardComponent component = gameObject.GetComponent<CardComponent>();
-            if (component == null
-                || component.cardIndex == -1
-                || stack.Equals(component.stack)
-                || component.card.Equals(card)) {
+            GameObject childObject = this.transform.parent.GetChild (i).gameObject;
+            CardComponent other = childObject.GetComponent<CardComponent>();
+            if (other == null
+                || other.cardIndex == -1
+                || stack.Equals(other.stack)
+                || other.card.Equals(card)) {
                 continue;
             }
-            Vector3 pointPos = gameObject.transform.position;
+            Vector3 pointPos = childObject.transform.position;
             float pointDist = Vector3.Distance (selfPos, pointPos);
             if (pointDist < 1 * SolitaireComponent.orthoScale) {
-                if (pointDist < pointDistanceFromSelf || hoveringOverStackAsType == null) {
+                if (pointDist < pointDistanceFromSelf || hoveredStack == null) {
                     pointDistanceFromSelf = pointDist;
-                    hoveringOverStackAsType = component.stack;
+                    hoveredStack = other.stack;
                 }
             }
         }
-        if (hoveringOverStackAsType == null) {
+        if (hoveredStack == null) {
             return;
         }
-        sol.MoveAndBuild (this.stack, this.cardIndex, hoveringOverStackAsType);
+        sol.MoveAndBuild (this.stack, this.cardIndex, hoveredStack);
     }
 
     void OnTapCard ()
@@ -134,16 +134,16 @@ public class CardComponent : MonoBehaviour {
     /// </summary>
     void OnSelectCard ()
     {
-        float tempTapTime = Time.time;
-        float timeSinceLastTap = lastTapTime;
-        lastTapTime = tempTapTime;
+        float tapTime = Time.time;
+        float previousTapTime = lastTapTime;
+        lastTapTime = tapTime;
         if (game.IsWon() || game.HasQueuedMoves()) { return; }
         
         // A second tap on the selected card within 4 seconds counts as a double tap and plays the
         // card; a later one only deselects it.
         if (this.gameObject.Equals(SelectedInstance)) {
             float doubleclickThreshold = 4;
-            float timeSinceLastClick = tempTapTime - timeSinceLastTap;
+            float timeSinceLastClick = tapTime - previousTapTime;
             if (timeSinceLastClick > doubleclickThreshold) { // not a doubletap
                 SelectedInstance = null;
                 return;
