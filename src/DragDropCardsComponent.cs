@@ -71,8 +71,8 @@ public class DragDropCardsComponent : MonoBehaviour, IPointerDownHandler, IPoint
                 }
                 // this next part checks down the stack for a legal drag if the card was unable to be dragged
                 foreach (SolitaireEngine.Card card in c.stack.cards) {
-                    CardComponent subccomponent = ((GameObject)card.gameObject).GetComponent<CardComponent>();
-                    if (subccomponent.OnBeginDrag()) {
+                    CardComponent cardComponent = ((GameObject)card.gameObject).GetComponent<CardComponent>();
+                    if (cardComponent.OnBeginDrag()) {
                         DraggedInstance = (GameObject)card.gameObject;
                         // The grab offset moves to this card, so it keeps its place under the pointer.
                         _offsetToMouse += DraggedInstance.transform.position - _startPosition;
