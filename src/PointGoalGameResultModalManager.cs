@@ -108,7 +108,7 @@ public class PointGoalGameResultModalManager : MonoBehaviour
             else
             {
                 // Hours are floored, so 119 minutes shows "1 hour" and 120 shows "2 hours".
-                int hoursRemaining = Mathf.FloorToInt((float)timerMinutesRemaining / 60f);
+                int hoursRemaining = Mathf.FloorToInt(timerMinutesRemaining / 60f);
                 if (hoursRemaining > 1)
                 {
                     RewardsTimerText.text = "Your next rewards goal will be available in " + hoursRemaining +
@@ -151,7 +151,7 @@ public class PointGoalGameResultModalManager : MonoBehaviour
             }
             else
             {
-                int hoursRemaining = Mathf.FloorToInt((float)timerMinutesRemaining / 60f);
+                int hoursRemaining = Mathf.FloorToInt(timerMinutesRemaining / 60f);
                 if (hoursRemaining > 1)
                 {
                     RewardsTimerText.text = "Your next rewards goal will be available in " + hoursRemaining +
@@ -191,7 +191,7 @@ public class PointGoalGameResultModalManager : MonoBehaviour
             }
             else
             {
-                int hoursRemaining = Mathf.FloorToInt((float)timerMinutesRemaining / 60f);
+                int hoursRemaining = Mathf.FloorToInt(timerMinutesRemaining / 60f);
                 if (hoursRemaining > 1)
                 {
                     RewardsTimerText.text = "You have " + hoursRemaining +

@@ -74,7 +74,7 @@ public class PointGoalStatusModalManager : MonoBehaviour
             }
             else
             {
-                int hoursRemaining = Mathf.FloorToInt((float)timerMinutesRemaining / 60f);
+                int hoursRemaining = Mathf.FloorToInt(timerMinutesRemaining / 60f);
                 if (hoursRemaining > 1)
                 {
                     BonusTimeText.text = "Your next rewards goal will be available in " + hoursRemaining +
@@ -106,7 +106,7 @@ public class PointGoalStatusModalManager : MonoBehaviour
             }
             else
             {
-                int hoursRemaining = Mathf.FloorToInt((float)timerMinutesRemaining / 60f);
+                int hoursRemaining = Mathf.FloorToInt(timerMinutesRemaining / 60f);
                 if (hoursRemaining > 1)
                 {
                     BonusTimeText.text = "You have " + hoursRemaining +

@@ -16,7 +16,7 @@ public class ScoreCounter : MonoBehaviour
     private void Start()
     {
         // currently need offset to fit it in the score card background
-        float screenAspect = (float)Screen.width / (float)Screen.height;
+        float screenAspect = (float)Screen.width / Screen.height;
 
         // A 1920x1080 screen is about 1.78, so it gets no offset. A 2048x1536 screen is about
         // 1.33, so its parent shifts 35 units along x.
