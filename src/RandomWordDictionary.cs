@@ -13,13 +13,13 @@ public class RandomWordDictionary : MonoBehaviour
     {
         // The text is uppercased once at load, so every returned word is uppercase. A trailing
         // newline leaves an empty final entry that can be picked.
-        string text = this.dictionaryFile.text.ToUpperInvariant();
-        this.dictionaryWords = Regex.Split(text, "\r\n|\n|\r");
+        string upperCaseText = this.dictionaryFile.text.ToUpperInvariant();
+        this.dictionaryWords = Regex.Split(upperCaseText, "\r\n|\n|\r");
     }
 
     public string[] getRandomWords()
     {
-        string[] array = new string[this.wordCount];
+        string[] words = new string[this.wordCount];
         switch (this.mode)
         {
             case RandomWordDictionary.DictionaryMode.Random:
@@ -27,7 +27,7 @@ public class RandomWordDictionary : MonoBehaviour
                 {
                     // The upper bound of this integer Range is exclusive, so every index is valid.
                     // Repeats are possible.
-                    array[i] = this.dictionaryWords[UnityEngine.Random.Range(0, this.dictionaryWords.Length)];
+                    words[i] = this.dictionaryWords[UnityEngine.Random.Range(0, this.dictionaryWords.Length)];
                 }
                 break;
 
@@ -37,11 +37,11 @@ public class RandomWordDictionary : MonoBehaviour
                 Array.Sort(this.dictionaryWords, (string a, string b) => b.Length - a.Length);
                 for (int j = 0; j < this.wordCount; j++)
                 {
-                    array[j] = this.dictionaryWords[j];
+                    words[j] = this.dictionaryWords[j];
                 }
                 break;
         }
-        return array;
+        return words;
     }
 
     public TextAsset dictionaryFile;
