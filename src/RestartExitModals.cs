@@ -65,7 +65,7 @@ public class RestartExitModals : MonoBehaviour
     /// </summary>
     public void back()
     {
-        LoaderSettings loaderSettinigs = new LoaderSettings()
+        LoaderSettings loaderSettings = new LoaderSettings()
         {
             loaderPreset = LoaderPreset.COTTAGE,
             nextScenes = new string[]
@@ -73,7 +73,7 @@ public class RestartExitModals : MonoBehaviour
                 "HomeInterior_Art"
             }
         };
-        LoaderManager.instance.Load(loaderSettinigs);
+        LoaderManager.instance.Load(loaderSettings);
 
         // reset minigame 
         NewGame();
