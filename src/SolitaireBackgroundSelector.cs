@@ -23,8 +23,8 @@ public class SolitaireBackgroundSelector : MonoBehaviour
 
 	private void Start()
     {
-		var background = PlayerPrefs.GetInt(backgroundKey, defaultBackground);
-		SetBackground(background);
+		var backgroundIndex = PlayerPrefs.GetInt(backgroundKey, defaultBackground);
+		SetBackground(backgroundIndex);
 		if (dropDown != null){
         	dropDown.onValueChanged.AddListener(ChangeBackground);
 
