@@ -65,8 +65,8 @@ namespace SolitaireEngine
         {
             foreach (T t in to)
             {
-                Stack move = from.CardsAt(index);
-                if (game.CanBuild((SolStack)(object)t, move, from))
+                Stack cards = from.CardsAt(index);
+                if (game.CanBuild((SolStack)(object)t, cards, from))
                 {
                     return t;
                 }
