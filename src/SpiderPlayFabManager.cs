@@ -99,7 +99,7 @@ public class SpiderPlayFabManager : MonoBehaviour
         
        var timeSpanInSeconds = (int) solitaireComponent.gameTimeSpan.TotalSeconds;
        var foundationsComplete = solitaireComponent.FoundationsCompleted();
-       var selectedSuitIndex = solitaireComponent.SelectedSuitIndexToSuitCount();
+       var selectedSuitCount = solitaireComponent.SelectedSuitIndexToSuitCount();
        // A game counts as won only when all 8 foundations are complete.
        var isGameWon = foundationsComplete ==8;
         
@@ -112,7 +112,7 @@ public class SpiderPlayFabManager : MonoBehaviour
            {
                gameTimeInSeconds = timeSpanInSeconds,
                foundationsComplete = foundationsComplete,
-               selectedSuitCount = selectedSuitIndex,
+               selectedSuitCount = selectedSuitCount,
                isGameWon = isGameWon
            }
        }, result =>
