@@ -40,8 +40,8 @@ public class WordGamePlayFabManager : MonoBehaviour
         packStatus.nextDailyPuzzleAt = gameManager.NextDailyPuzzleAt;
 
         packStatus.completedLevels = new List<string>();
-        foreach (var timeSlot in gameManager.CompletedLevels) {
-            packStatus.completedLevels.Add(timeSlot.Key);
+        foreach (var completedLevel in gameManager.CompletedLevels) {
+            packStatus.completedLevels.Add(completedLevel.Key);
         }
 
         return packStatus;
