@@ -43,8 +43,8 @@ public class SolitaireStateManager : MonoBehaviour
                 if (line.StartsWith("###Notation", StringComparison.Ordinal))
                 {
                     // Unknown notation words leave the current mode as it is.
-                    string characteristic = line.Substring("###Notation".Length).Trim();
-                    switch (characteristic)
+                    string notation = line.Substring("###Notation".Length).Trim();
+                    switch (notation)
                     {
                         case "hashed":
                             hashedNotation = true;
