@@ -50,7 +50,6 @@ public class TripeaksSolitaireComponent : SolitaireComponent
 
     private void LostGame()
     {
-        bool isWon = game.IsWon();
         Utility.Log("Hey this is where we call cloudscriot for the loss!");
         // Check if game is TripeaksTutorial, if it is don't call endgame functions
         bool callEndGameFunctions = true;
