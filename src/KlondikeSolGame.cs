@@ -25,20 +25,20 @@ public class KlondikeSolGame : SolGame {
             }
             if (index >= 0) {
                 Card card = stack [index];
-                Move foundationToMake = null;
+                Move moveToMake = null;
                 // Any move of the selected card is kept, but a foundation move is preferred and
                 // ends the search.
                 foreach (Move move in moves) {
                     Card moveCard = move.fromStack [move.cardIndex];
                     if (card == moveCard) {
-                        foundationToMake = move;
+                        moveToMake = move;
                         if (move.toStack is Foundation) {
                             break;
                         }
                     }
                 }
-                if (foundationToMake != null) {
-                    MoveAndBuild (stack, index, foundationToMake.toStack);
+                if (moveToMake != null) {
+                    MoveAndBuild (stack, index, moveToMake.toStack);
                 }
             }
         }
