@@ -154,13 +154,13 @@ public partial class Catalog : MonoBehaviour
     public void RefreshCatalogDisplaysAccordingToInventory()
     {
         var allCatalogItemDisplays = gameObject.GetComponentsInChildren<CatalogItemDisplay>(true);
-        foreach (ItemInstance hasItem in SaveData.userInventory)
+        foreach (ItemInstance ownedItem in SaveData.userInventory)
         {
             foreach (var itemDisplay in allCatalogItemDisplays)
             {
-                if (itemDisplay.associatedItemID == hasItem.ItemId)
+                if (itemDisplay.associatedItemID == ownedItem.ItemId)
                 {
-                    var storeItem = GetStoreItemByID(hasItem.ItemId);
+                    var storeItem = GetStoreItemByID(ownedItem.ItemId);
                     SetupStoreItemDisplay(itemDisplay, storeItem);
                 }
             }
@@ -271,11 +271,11 @@ public partial class Catalog : MonoBehaviour
         }
     }
 
-    private void MoveStorePageToPosition(CatalogPage leftPage, RectTransform pagePosition)
+    private void MoveStorePageToPosition(CatalogPage page, RectTransform pagePosition)
     {
-        leftPage.gameObject.SetActive(true);
-        leftPage.rectTransform.SetParent(pagePosition);
-        leftPage.rectTransform.anchoredPosition = new Vector2(0, 0);
+        page.gameObject.SetActive(true);
+        page.rectTransform.SetParent(pagePosition);
+        page.rectTransform.anchoredPosition = new Vector2(0, 0);
     }
 
     /// <summary>
@@ -582,12 +582,12 @@ public partial class Catalog : MonoBehaviour
         var loadedItemImage = Resources.Load(resourcesLoadPath) as Texture2D;
         if (loadedItemImage != null)
         {
-            var createSpriteFromThumbnail = Sprite.Create(loadedItemImage,
+            var thumbnailSprite = Sprite.Create(loadedItemImage,
             new Rect(0, 0, loadedItemImage.width, loadedItemImage.height), Vector2.one / 2);
 
-            if (createSpriteFromThumbnail != null)
+            if (thumbnailSprite != null)
             {
-                return createSpriteFromThumbnail;
+                return thumbnailSprite;
             }
         }
 
@@ -619,7 +619,7 @@ public partial class Catalog : MonoBehaviour
 
         // A store price of 75 against a catalog price of 100 shows -25%. Rounding happens on the
         // ratio, so 2 against 3 shows -33%.
-        var percentReduced = 100 - Mathf.RoundToInt((float)newPrice / (float)fullPrice * 100);
+        var percentReduced = 100 - Mathf.RoundToInt((float)newPrice / fullPrice * 100);
 
         return string.Format("<b>{0}</b> <size=18><color=#FF0000>-{1}%</color></size>", newPrice, percentReduced);
     }
@@ -669,15 +669,15 @@ public partial class Catalog : MonoBehaviour
         string[] fileLines = Resources.Load<TextAsset>("itemClassNames").text.Split('\n');
         itemClassDisplayNames = new Dictionary<string, string>();
 
-        foreach (string file in fileLines)
+        foreach (string line in fileLines)
         {
-            int splitIndex = file.LastIndexOf('|');
+            int splitIndex = line.LastIndexOf('|');
             if (splitIndex < 0)
             {
                 continue;
             }
-            string itemClass = file.Substring(0, splitIndex).Trim();
-            string itemClassPrettyName = file.Substring(splitIndex + 1).Trim();
+            string itemClass = line.Substring(0, splitIndex).Trim();
+            string itemClassPrettyName = line.Substring(splitIndex + 1).Trim();
 
             itemClassDisplayNames.Add(itemClass, itemClassPrettyName);
         }
