@@ -92,7 +92,7 @@ namespace Cottage
 
         public void HideSpotArtForRestrictiveAspectRatios()
         {
-            float aspectRatio = (float)Screen.width / (float)Screen.height;
+            float aspectRatio = (float)Screen.width / Screen.height;
 
             // Aspect ratios below 1.75 hide the spot art, e.g. 4:3 (1.33) hides it while 19.5:9
             // (2.17) keeps it.
@@ -108,22 +108,22 @@ namespace Cottage
             downloadSizeReturn.Completed += DownloadSizeAcquired;
         }
 
-        void DownloadComplete(AsyncOperationHandle obj)
+        void DownloadComplete(AsyncOperationHandle download)
         {
             ReadyToContinue();
         }
 
-        void DownloadSizeAcquired(AsyncOperationHandle<long> obj)
+        void DownloadSizeAcquired(AsyncOperationHandle<long> sizeCheck)
         {
             // A failed size check enables the button and reads no Result.
-            if (obj.Status != AsyncOperationStatus.Succeeded)
+            if (sizeCheck.Status != AsyncOperationStatus.Succeeded)
             {
                 ReadyToContinue();
-                Addressables.Release(obj);
+                Addressables.Release(sizeCheck);
                 return;
             }
 
-            if (obj.Result > DownloadThreshold)
+            if (sizeCheck.Result > DownloadThreshold)
             {
                 CommenceAddressableDownload();
             }
@@ -131,7 +131,7 @@ namespace Cottage
             {
                 ReadyToContinue();
             }
-            Addressables.Release(obj);
+            Addressables.Release(sizeCheck);
         }
 
         public void CommenceAddressableDownload()
