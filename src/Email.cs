@@ -115,7 +115,7 @@ public class Email : MonoBehaviour
         output.text = "Uploading message...";
 
         // Get PNG from Image asset
-        byte[] byteArray = writingDeskManager.GenerateOutputTexture().EncodeToPNG();
+        byte[] pngBytes = writingDeskManager.GenerateOutputTexture().EncodeToPNG();
         
         // The uploadImage endpoint expects an authentication token as a
         // request parameter and the file to be uploaded (as bytes) under the
@@ -126,7 +126,7 @@ public class Email : MonoBehaviour
         };
         Dictionary<string, byte[]> fileParams = new Dictionary<string, byte[]>
         {
-            { "file", byteArray }
+            { "file", pngBytes }
         };
 
         // The PNG goes under the "file" key, so the request is multipart form data.
