@@ -119,8 +119,8 @@ public static class WishlistManager {
         // IDs are collected first because RemoveFromWishlist changes the entry lists and the table
         // that are being enumerated here.
         List<string> itemIDsToRemoveList = new List<string>();
-        foreach(var entry in wishlistData.wishlistTable.Values) {
-            foreach(var wishlistedItem in entry.entries) {
+        foreach(var wishlist in wishlistData.wishlistTable.Values) {
+            foreach(var wishlistedItem in wishlist.entries) {
                 // Find which itemIDs to remove
                 ItemInstance ownedItem = SaveData.userInventory.Find(x => x.ItemId == wishlistedItem.itemID);
                 if(ownedItem != null) {
