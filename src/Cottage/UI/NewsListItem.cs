@@ -23,10 +23,10 @@ namespace Cottage.UI
         /// The news body is JSON parsed into NewsData; a malformed body makes JsonUtility throw
         /// here.
         /// </summary>
-        public void Setup(TitleNewsItem newsItem, NotificationCenterModal notifactionCenter)
+        public void Setup(TitleNewsItem newsItem, NotificationCenterModal notificationCenter)
         {
             this.newsItem = newsItem;
-            this.notificationCenter = notifactionCenter; 
+            this.notificationCenter = notificationCenter; 
 
             parsedData = JsonUtility.FromJson<NewsData>(newsItem.Body);
 
