@@ -73,14 +73,14 @@ public class PortalECardCheck : MonoBehaviour
         // The user ID is cached in PlayerPrefs, so the user lookup request runs only until one ID
         // has been stored.
         if (string.IsNullOrWhiteSpace(JANUSUserID)) {
-            string _environmentDomain = GetEnvironmentDomain(PlayFabSettings.TitleId);
-            if (string.IsNullOrWhiteSpace(_environmentDomain))
+            string environmentDomain = GetEnvironmentDomain(PlayFabSettings.TitleId);
+            if (string.IsNullOrWhiteSpace(environmentDomain))
             {
                 yield break;
             }
             
             using UnityWebRequest janusRequest = UnityWebRequest.Get(
-                $"{_environmentDomain}/user?oauth_token={UnityWebRequest.EscapeURL(OAuthToken)}&client_id={UnityWebRequest.EscapeURL(clientID)}"
+                $"{environmentDomain}/user?oauth_token={UnityWebRequest.EscapeURL(OAuthToken)}&client_id={UnityWebRequest.EscapeURL(clientID)}"
             );
             yield return janusRequest.SendWebRequest();
 
