@@ -495,12 +495,12 @@ public partial class Catalog : MonoBehaviour
     /// </summary>
     private CatalogPage InstantiatePagePrefab(CatalogPage pagePrefab)
     {
-        var instantiatedItemPage = Instantiate(pagePrefab);
-        instantiatedItemPage.rectTransform.SetParent(catalogUI.leftPagePosition);
-        instantiatedItemPage.rectTransform.anchoredPosition = new Vector2(0, 0);
-        instantiatedItemPage.transform.localScale = Vector3.one;
+        var instantiatedPage = Instantiate(pagePrefab);
+        instantiatedPage.rectTransform.SetParent(catalogUI.leftPagePosition);
+        instantiatedPage.rectTransform.anchoredPosition = new Vector2(0, 0);
+        instantiatedPage.transform.localScale = Vector3.one;
 
-        return instantiatedItemPage;
+        return instantiatedPage;
     }
 
     private void SetupStoreItemDisplay(CatalogItemDisplay itemDisplay, StoreItem storeItem)
