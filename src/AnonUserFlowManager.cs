@@ -306,7 +306,7 @@ public class AnonUserFlowManager : MonoBehaviour
         password = registerPasswordInput.text;
         firstName = registerFirstNameInput.text;
         lastName = registerLastNameInput.text;
-        countryCode = LoginCountryCodeLookup.GetCountryCode(LoginCountryCodeLookup.countryCodeListings.FindIndex(listing => listing.countryName == countryCodeDropdown.options[countryCodeDropdown.value].text));
+        countryCode = LoginCountryCodeLookup.GetCountryCodeByName(countryCodeDropdown.options[countryCodeDropdown.value].text);
         newsletter = newsletterToggle.isOn;
         policy = policyToggle.isOn;
 

@@ -51,8 +51,8 @@ public static class LoginCountryCodeLookup
     }
 
     /// <summary>
-    /// Takes an index into countryCodeListings and returns "" when it is out of range. The callers
-    /// pass the index of the chosen option's country name, -1 for the "Select country" placeholder.
+    /// Takes an index into countryCodeListings and returns "" when it is out of range.
+    /// GetCountryCodeByName passes the index of a country name, -1 for a name not listed.
     /// </summary>
     public static string GetCountryCode(int dropDownValue)
     {
@@ -65,5 +65,14 @@ public static class LoginCountryCodeLookup
         }
 
         return returnCountryCode;
+    }
+
+    /// <summary>
+    /// GetCountryCode for the listing of the given country name; a name not listed, such as the
+    /// "Select country" placeholder, gives "".
+    /// </summary>
+    public static string GetCountryCodeByName(string countryName)
+    {
+        return GetCountryCode(countryCodeListings.FindIndex(listing => listing.countryName == countryName));
     }
 }

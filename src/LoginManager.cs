@@ -440,7 +440,7 @@ public class LoginManager : MonoBehaviour
         firstName = registerFirstNameInput.text;
         lastName = registerLastNameInput.text;
         // The placeholder option is found nowhere in the list, which gives no country.
-        countryCode = LoginCountryCodeLookup.GetCountryCode(LoginCountryCodeLookup.countryCodeListings.FindIndex(listing => listing.countryName == countryCodeDropdown.options[countryCodeDropdown.value].text));
+        countryCode = LoginCountryCodeLookup.GetCountryCodeByName(countryCodeDropdown.options[countryCodeDropdown.value].text);
         newsletter = newsletterToggle.isOn;
         policy = policyToggle.isOn;
 
