@@ -53,13 +53,10 @@ public class ambient_FlashSequencer : MonoBehaviour
         foreach (GameObject child in childArray)
         {
             SwfClipController controller = child.GetComponent<SwfClipController>();
-            if (controller != null)
-            {
-                controller.Stop(true);
-                child.SetActive(value: false);
-                // Rewind marks the end of one play-through, which triggers the next random pause.
-                controller.OnRewindPlayingEvent += detectRepeat;
-            }
+            controller.Stop(true);
+            child.SetActive(value: false);
+            // Rewind marks the end of one play-through, which triggers the next random pause.
+            controller.OnRewindPlayingEvent += detectRepeat;
         }
         // The first clip also waits a random pause, from loopPauseRange x to y seconds.
         base.transform.DOMoveZ(1f, UnityEngine.Random.Range(loopPauseRange.x, loopPauseRange.y)).OnComplete(delayCall)
